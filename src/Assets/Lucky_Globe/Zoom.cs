@@ -1,0 +1,46 @@
+using UnityEngine;
+
+public class Zoom : MonoBehaviour 
+{
+	public float scaleSpeed = 0.01f;
+	public float lerpSpeed = 0.01f;
+
+	public float minScale = 1;
+	public float maxScale = 4;
+
+	private float oldDelta;
+
+	void Update () 
+	{
+		if (Input.touchCount == 2)
+		{
+			Touch touch0 = Input.GetTouch (0);
+			Touch touch1 = Input.GetTouch (1);	
+
+			Vector2 touch0DeltaPosition = touch0.position - touch0.deltaPosition;
+			Vector2 touch1DeltaPosition = touch1.position - touch1.deltaPosition;
+
+			float delta = (touch0DeltaPosition - touch1DeltaPosition).magnitude;
+			float delta2 = (touch0.position - touch1.position).magnitude;
+			float d = delta - delta2;
+			oldDelta = d;
+		}
+			
+		if (transform.localScale.x > minScale && transform.localScale.x < maxScale)
+		{
+			transform.localScale -= new Vector3 (oldDelta, oldDelta, oldDelta) * scaleSpeed;
+		}
+		else if (transform.localScale.x > maxScale)
+		{
+			transform.localScale = new Vector3 (maxScale - 0.01f, maxScale - 0.01f, maxScale - 0.01f);
+			oldDelta = -0.1f;
+		}
+		else if (transform.localScale.x < minScale)
+		{
+			transform.localScale = new Vector3 (minScale + 0.01f, minScale + 0.01f, minScale + 0.01f);
+			oldDelta = 0.1f;
+		}
+
+		oldDelta = Mathf.Lerp (oldDelta, 0, Time.time * lerpSpeed);
+	}
+}

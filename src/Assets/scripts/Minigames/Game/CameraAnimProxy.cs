@@ -1,0 +1,9 @@
+using UnityEngine;
+
+public class CameraAnimProxy : MonoBehaviour
+{
+	public void cameraAnimCallback()
+	{
+		GlobeSpinner.instance.cameraAnimCallback();
+	}
+}

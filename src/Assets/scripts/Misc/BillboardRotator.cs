@@ -1,0 +1,12 @@
+using UnityEngine;
+
+public class BillboardRotator:MonoBehaviour
+{
+    void LateUpdate()
+    {
+        transform.LookAt(transform.position + Camera.main.transform.rotation * Vector3.forward, 
+            Camera.main.transform.rotation * Vector3.up);
+    }
+	
+	
+}

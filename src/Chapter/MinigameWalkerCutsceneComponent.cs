@@ -1,0 +1,4 @@
+public class MinigameWalkerCutsceneComponent : CutsceneComponent
+{
+    MinigameWalkerCutsceneComponent() : base(CutsceneComponent.Type.MinigameWalker) { }
+}

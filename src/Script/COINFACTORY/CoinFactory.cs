@@ -1,0 +1,11 @@
+using UnityEngine;
+
+public abstract class CoinGenerator : MonoBehaviour
+{
+
+}
+
+public class CoinFactory : CoinGenerator
+{
+
+}

@@ -1,0 +1,10 @@
+using UnityEngine;
+
+public class MinigameMissionScoreButtonScript : MonoBehaviour {
+
+    public void onButtonClick()
+    {
+        if (GameEngine.instance)
+            GameEngine.instance.missionFinished(null);
+    }
+}

@@ -1,0 +1,8 @@
+using UnityEngine;
+
+public class RescueExitSlot : RescueSlot {
+
+	public RescueExitSlot()
+	{
+	}
+}
