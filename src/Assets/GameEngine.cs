@@ -8,7 +8,6 @@ using DarkTonic.MasterAudio;
 using UnityEngine.UI;
 using UnityEngine.SceneManagement;
 using Facebook.Unity;
-using ArabicSupport;
 using TapjoyUnity;
 
 public class GameEngine : MonoBehaviour 

@@ -1,5 +1,4 @@
 using UnityEngine;
-using MEC;
 using DarkTonic.MasterAudio;
 
 public class RescueSavior : MonoBehaviour

@@ -1,7 +1,6 @@
 using UnityEngine;
 using System.Collections;
 using UnityEngine.UI;
-using ArabicSupport;
 using System.Collections.Generic;
 
 public class LevelupDialogDesc {

@@ -3,7 +3,7 @@ using UnityEngine.EventSystems;
 
 public class InputHelper {
 
-	static public bool isOverGui(bool continuous)
+	static public bool isOverGui(bool continuous = false)
 	{
 		if (EventSystem.current == null)
 		{

@@ -5,7 +5,6 @@ using LitJson;
 using UnityEngine;
 using UnityEngine.Analytics;
 
-using ArabicSupport;
 
 public class TriviaDataHolder : MonoBehaviour {
 

@@ -1,11 +1,9 @@
 using System;
 using System.Collections.Generic;
-using Soomla.Store;
 using DarkTonic.MasterAudio;
 using UnityEngine;
 using UnityEngine.UI;
 
-using AssemblyCSharp;
 
 
 public class TriviaMinigame : Minigame

@@ -1,5 +1,4 @@
 using DarkTonic.MasterAudio;
-using GameColorPalette;
 using I2.Loc;
 using System;
 using System.Collections;

@@ -2,8 +2,6 @@ using System;
 using System.Collections;
 using System.Collections.Generic;
 using UnityEngine;
-using TutorialTooltipDictionaryType = System.Collections.Generic.Dictionary<string, 
-	AidBHighlightTutorialsHelper.Highlight_Fill_Definition_Manager>;
 
 public class AidBDistributionHero : MonoBehaviour {
 

@@ -1,8 +1,6 @@
 using System.Collections.Generic;
 using UnityEngine;
 
-using TutorialTooltipDictionaryType = System.Collections.Generic.Dictionary<string, 
-    AidBHighlightTutorialsHelper.Highlight_Fill_Definition_Manager>;
 
 public class AidBDistributorSpot : AidBSpot {
 

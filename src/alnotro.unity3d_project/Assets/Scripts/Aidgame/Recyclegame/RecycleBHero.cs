@@ -1,7 +1,6 @@
 using UnityEngine;
 using System.Collections;
 using System.Collections.Generic;
-using DG.Tweening;
 using DarkTonic.MasterAudio;
 
 public class RecycleBHero : QueueHero
@@ -192,8 +191,8 @@ public class RecycleBHero : QueueHero
 		queueindex = 0;
 		splineTime = 0.0f;
 		Vector3 fwd = queue.Queue.m_Spline.get_vel(0.0f).normalized;
-		float y,p;
-		MathUtil.Vector3ToEuler(fwd,out p,out y);
+		float y=0,p=0;
+		MathUtil.Vector3ToEuler(fwd,ref p,ref y);
 		Quaternion rot = new Quaternion();
 		rot.eulerAngles = new Vector3(0f,y * Mathf.Rad2Deg,0f);
 		transform.rotation = rot;
@@ -292,8 +291,8 @@ public class RecycleBHero : QueueHero
 			case eState.exithappy:
 			{
 				exittimer -= GameEngine.DT;
-				float y,p;
-				MathUtil.Vector3ToEuler(Vector3.back,out p,out y);
+				float y=0,p=0;
+				MathUtil.Vector3ToEuler(Vector3.back,ref p,ref y);
 				turnto(y * Mathf.Rad2Deg);
 				if (exittimer <= 0.0f)
 				{
@@ -305,8 +304,8 @@ public class RecycleBHero : QueueHero
 			{
 				exittimer -= GameEngine.DT;
 				transform.position += dt * vel * Game.ExitDirection;
-				float y,p;
-				MathUtil.Vector3ToEuler(Game.ExitDirection,out p,out y);
+				float y=0,p=0;
+				MathUtil.Vector3ToEuler(Game.ExitDirection,ref p,ref y);
 				turnto(y * Mathf.Rad2Deg);
 				if (exittimer <= 0.0f)
 				{
@@ -334,8 +333,8 @@ public class RecycleBHero : QueueHero
 				}
 				transform.position = queue.Queue.get_pos(splineTime);
 				Vector3 fwd = queue.Queue.m_Spline.get_vel(splineTime).normalized;
-				float y,p;
-				MathUtil.Vector3ToEuler(fwd,out p,out y);
+				float y=0,p=0;
+				MathUtil.Vector3ToEuler(fwd,ref p,ref y);
 				transform.eulerAngles = new Vector3(0f,y * Mathf.Rad2Deg,0f);
 			}
 			break;
@@ -385,8 +384,8 @@ public class RecycleBHero : QueueHero
 				{
 					vec.Normalize();
 					transform.position += dt * vel * vec;
-					float a,p;
-					MathUtil.Vector3ToEuler(vec,out p,out a);
+					float a=0,p=0;
+					MathUtil.Vector3ToEuler(vec,ref p,ref a);
 					turnto(a * Mathf.Rad2Deg);
 				}
 			}

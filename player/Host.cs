@@ -1,0 +1,135 @@
+// The start's host: builds the first scene through the registered scene builders, runs the fixed-step frame loop
+// and carries out the typed commands (wait, tap, drag, click, key, pause, resume, show, quit).
+using System;
+using System.Globalization;
+using System.IO;
+using System.Linq;
+using System.Text;
+using UnityEngine;
+using UnityEngine.EventSystems;
+
+public class Host
+{
+    public const string DefaultScene = "LuckyGlobe";
+
+    public bool Quit { get; private set; }
+    public TextWriter Out { get; set; } = Console.Out;
+
+    // A fresh world: seed, PlayerPrefs file, the scene builders; then the first scene and its first frame.
+    public Host(string firstScene = DefaultScene, int seed = 0, string prefsPath = null)
+    {
+        Engine.Reset(seed);
+        DarkTonic.MasterAudio.MasterAudio.ResetDevice();
+        if (prefsPath != null) PlayerPrefs.FilePath = prefsPath;
+        Scenes.Register();
+        Engine.BuildScene(firstScene, false);
+        Engine.Frame();
+    }
+
+    public void Run(TextReader commands)
+    {
+        string line;
+        while (!Quit && (line = commands.ReadLine()) != null) Execute(line);
+    }
+
+    public void Execute(string line)
+    {
+        var parts = line.Trim().Split(new[] { ' ' }, 2, StringSplitOptions.RemoveEmptyEntries);
+        if (parts.Length == 0 || parts[0].StartsWith("#")) return;
+        string arg = parts.Length > 1 ? parts[1].Trim() : "";
+        switch (parts[0])
+        {
+            case "wait": Engine.Run(float.Parse(arg, CultureInfo.InvariantCulture)); break;
+            case "tap": Tap(arg); break;
+            case "drag": var ends = arg.Split(' ', StringSplitOptions.RemoveEmptyEntries); Drag(ends[0], ends[1]); break;
+            case "click": Click(arg); break;
+            case "key": Input.QueueKey((KeyCode)Enum.Parse(typeof(KeyCode), arg, true)); Flush(); break;
+            case "pause": Engine.Broadcast("OnApplicationPause", true); Engine.Frame(); break;
+            case "resume": Engine.Broadcast("OnApplicationPause", false); Engine.Frame(); break;
+            case "show": Out.Write(Show()); break;
+            case "quit": Engine.Broadcast("OnApplicationQuit", null); Quit = true; break;
+            default: Out.WriteLine("unknown command: " + parts[0]); break;
+        }
+    }
+
+    static GameObject Find(string path)
+    {
+        var go = GameObject.Find(path);
+        if (go == null) Console.WriteLine("no active object at " + path);
+        return go;
+    }
+
+    // The screen point of an object: its collider's centre (or its position) through the main camera.
+    public static Vector2 ScreenPoint(GameObject go)
+    {
+        var col = go.GetComponent<Collider>();
+        var world = col != null ? col.bounds.center : go.transform.position;
+        var p = Camera.main.WorldToScreenPoint(world);
+        return new Vector2(p.x, p.y);
+    }
+
+    static Vector2 Point(string spec)
+    {
+        var xy = spec.Split(',');
+        if (xy.Length == 2 && float.TryParse(xy[0], NumberStyles.Float, CultureInfo.InvariantCulture, out float x)
+            && float.TryParse(xy[1], NumberStyles.Float, CultureInfo.InvariantCulture, out float y))
+            return new Vector2(x, y);
+        var go = Find(spec);
+        return go != null ? ScreenPoint(go) : new Vector2(float.NaN, float.NaN);
+    }
+
+    public void Tap(string path)
+    {
+        var p = Point(path);
+        if (float.IsNaN(p.x)) return;
+        Input.QueuePointer(p, TouchPhase.Began);
+        Input.QueuePointer(p, TouchPhase.Ended);
+        Flush();
+    }
+
+    // A finger from one point to the other over ten frames.
+    public void Drag(string from, string to)
+    {
+        Vector2 a = Point(from), b = Point(to);
+        if (float.IsNaN(a.x) || float.IsNaN(b.x)) return;
+        Input.QueuePointer(a, TouchPhase.Began);
+        for (int i = 1; i <= 10; i++) Input.QueuePointer(Vector2.Lerp(a, b, i / 10f), TouchPhase.Moved);
+        Input.QueuePointer(b, TouchPhase.Ended);
+        Flush();
+    }
+
+    public void Click(string path)
+    {
+        var go = Find(path);
+        if (go == null) return;
+        if (!EventSystem.Click(go)) Console.WriteLine("nothing takes a click at " + path);
+        Engine.Frame();
+    }
+
+    // Runs frames until the device has played all queued input, and one more.
+    static void Flush()
+    {
+        while (Input.Pending) Engine.Frame();
+        Engine.Frame();
+    }
+
+    // The screen: every active UI text, and every active object that carries one of the game's scripts.
+    public static string Show()
+    {
+        var sb = new StringBuilder();
+        foreach (var root in Engine.Roots())
+            Describe(root.transform, root.name, sb);
+        return sb.ToString();
+    }
+
+    static void Describe(Transform t, string path, StringBuilder sb)
+    {
+        if (!t.gameObject.activeInHierarchy) return;
+        var text = t.GetComponent<UnityEngine.UI.Text>();
+        if (text != null && text.enabled && !string.IsNullOrEmpty(text.text))
+            sb.AppendLine(path + ": \"" + text.text.Replace("\n", "\\n") + "\"");
+        var scripts = t.GetComponents<MonoBehaviour>().Where(m => m.GetType().Assembly.GetName().Name == "Game").Select(m => m.GetType().Name).ToArray();
+        if (scripts.Length > 0 && text == null) sb.AppendLine(path + " [" + string.Join(", ", scripts) + "]");
+        foreach (Transform child in t) Describe(child, path + "/" + child.name, sb);
+    }
+}

@@ -1,0 +1,7 @@
+// The scene builders: one a scene, under the name the scripts load; each creates only what the scripts look up or bind.
+public static partial class Scenes
+{
+    public static void Register()
+    {
+    }
+}

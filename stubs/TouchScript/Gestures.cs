@@ -1,0 +1,106 @@
+// Stand-ins for TouchScript's TapGesture, PressGesture, ReleaseGesture and TransformGesture (TouchScript 8 API), written from the scripts' calls.
+using System;
+using UnityEngine;
+
+namespace TouchScript.Gestures
+{
+    // Tapped: a touch that began on the object ends on it within TimeLimit seconds (unscaled time) and never moved
+    // more than DistanceLimit pixels from where it began.
+    public class TapGesture : Gesture
+    {
+        public const float TimeLimit = 0.5f, DistanceLimit = 20f;
+
+        [field: NonSerialized] public event EventHandler<EventArgs> Tapped;
+
+        [NonSerialized] bool failed;
+
+        protected override void touchBegan(TouchPoint touch) { if (ActiveTouches.Count == 1) failed = false; }
+
+        protected override void touchMoved(TouchPoint touch)
+        {
+            if ((touch.Position - touch.StartPosition).magnitude > DistanceLimit) failed = true;
+        }
+
+        protected override void touchEnded(TouchPoint touch)
+        {
+            if (ActiveTouches.Count > 0 || failed) return;
+            if (Time.unscaledTime - touch.StartTime <= TimeLimit + 1e-4f && Hits(touch.Position)) Raise(Tapped);
+        }
+
+        protected override void onCancelled() { failed = true; }
+    }
+
+    // Pressed: the first touch begins on the object.
+    public class PressGesture : Gesture
+    {
+        [field: NonSerialized] public event EventHandler<EventArgs> Pressed;
+
+        protected override void touchBegan(TouchPoint touch) { if (ActiveTouches.Count == 1) Raise(Pressed); }
+    }
+
+    // Released: the last of the touches that began on the object ends (wherever it is); ActiveTouches is then empty.
+    public class ReleaseGesture : Gesture
+    {
+        [field: NonSerialized] public event EventHandler<EventArgs> Released;
+
+        protected override void touchEnded(TouchPoint touch) { if (ActiveTouches.Count == 0) Raise(Released); }
+    }
+
+    // Once the first touch has moved more than ScreenThreshold pixels: TransformStarted, then Transformed in every frame
+    // in which it moves, with DeltaPosition the movement of its world point on the plane through the object parallel to
+    // the camera's view plane (the first one counts from where the touch began); TransformCompleted when the touches end
+    // or on Cancel. The deltas keep their last values until the next transform starts. The device feeds one finger:
+    // DeltaScale stays 1.
+    public class TransformGesture : Gesture
+    {
+        public const float ScreenThreshold = 5f;
+
+        [field: NonSerialized] public event EventHandler<EventArgs> TransformStarted;
+        [field: NonSerialized] public event EventHandler<EventArgs> Transformed;
+        [field: NonSerialized] public event EventHandler<EventArgs> TransformCompleted;
+
+        [NonSerialized] bool transforming;
+        [NonSerialized] Vector3 deltaPosition;
+
+        public Vector3 DeltaPosition { get { return deltaPosition; } }
+        // The same movement in the parent's space (what localPosition would move by).
+        public Vector3 LocalDeltaPosition
+        {
+            get { return transform.parent == null ? deltaPosition : transform.parent.InverseTransformVector(deltaPosition); }
+        }
+        public float DeltaScale { get { return 1f; } }
+
+        protected override void touchBegan(TouchPoint touch) { if (ActiveTouches.Count == 1) transforming = false; }
+
+        protected override void touchMoved(TouchPoint touch)
+        {
+            if (touch != ActiveTouches[0]) return;
+            if (!transforming)
+            {
+                if ((touch.Position - touch.StartPosition).magnitude <= ScreenThreshold) return;
+                transforming = true;
+                deltaPosition = Delta(touch.StartPosition, touch.Position);
+                Raise(TransformStarted);
+            }
+            else deltaPosition = Delta(touch.PreviousPosition, touch.Position);
+            Raise(Transformed);
+        }
+
+        Vector3 Delta(Vector2 from, Vector2 to)
+        {
+            Vector3? a = Project(from), b = Project(to);
+            return a.HasValue && b.HasValue ? b.Value - a.Value : Vector3.zero;
+        }
+
+        protected override void touchEnded(TouchPoint touch) { if (ActiveTouches.Count == 0) Complete(); }
+
+        protected override void onCancelled() { Complete(); }
+
+        void Complete()
+        {
+            if (!transforming) return;
+            transforming = false;
+            Raise(TransformCompleted);
+        }
+    }
+}

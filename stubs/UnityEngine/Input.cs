@@ -1,0 +1,103 @@
+// Stand-in for UnityEngine.Input (headless): a device that the start feeds, one frame of touches, mouse and keys at a time.
+using System.Collections.Generic;
+
+namespace UnityEngine
+{
+    public enum TouchPhase { Began, Moved, Stationary, Ended, Canceled }
+
+    public struct Touch
+    {
+        public int fingerId { get; set; }
+        public Vector2 position { get; set; }
+        public Vector2 rawPosition { get { return position; } }
+        public Vector2 deltaPosition { get; set; }
+        public float deltaTime { get; set; }
+        public int tapCount { get; set; }
+        public TouchPhase phase { get; set; }
+    }
+
+    public static class Input
+    {
+        class FrameInput { public bool HasPointer; public Vector2 Position; public TouchPhase Phase; public KeyCode[] Keys; }
+
+        static readonly Queue<FrameInput> queue = new Queue<FrameInput>();
+        static readonly HashSet<KeyCode> held = new HashSet<KeyCode>(), down = new HashSet<KeyCode>(), up = new HashSet<KeyCode>();
+        static Touch[] current = new Touch[0];
+        static Vector2 lastPosition;
+        static bool mouseHeld, mouseDown, mouseUp;
+
+        public static bool multiTouchEnabled { get; set; } = true;
+        public static bool simulateMouseWithTouches { get; set; } = true;
+        public static bool touchSupported { get { return true; } }
+        public static Touch[] touches { get { return (Touch[])current.Clone(); } }
+        public static int touchCount { get { return current.Length; } }
+        public static Touch GetTouch(int index) { return current[index]; }
+        public static Vector3 mousePosition { get { return new Vector3(lastPosition.x, lastPosition.y, 0f); } }
+        public static bool GetMouseButton(int button) { return button == 0 && mouseHeld; }
+        public static bool GetMouseButtonDown(int button) { return button == 0 && mouseDown; }
+        public static bool GetMouseButtonUp(int button) { return button == 0 && mouseUp; }
+        public static bool GetKey(KeyCode key) { return held.Contains(key); }
+        public static bool GetKeyDown(KeyCode key) { return down.Contains(key); }
+        public static bool GetKeyUp(KeyCode key) { return up.Contains(key); }
+        public static bool anyKeyDown { get { return down.Count > 0 || mouseDown; } }
+
+        // ---- the device side, used by the start and the tests ----
+        public static bool Pending { get { return queue.Count > 0; } }
+
+        // One frame with one finger (also the left mouse button) at a screen position in the given phase.
+        public static void QueuePointer(Vector2 screenPosition, TouchPhase phase)
+        {
+            queue.Enqueue(new FrameInput { HasPointer = true, Position = screenPosition, Phase = phase });
+        }
+
+        // A key pressed for one frame, released in the next.
+        public static void QueueKey(KeyCode key)
+        {
+            queue.Enqueue(new FrameInput { Keys = new[] { key } });
+            queue.Enqueue(new FrameInput());
+        }
+
+        internal static void Reset()
+        {
+            queue.Clear(); held.Clear(); down.Clear(); up.Clear();
+            current = new Touch[0];
+            lastPosition = Vector2.zero;
+            mouseHeld = mouseDown = mouseUp = false;
+        }
+
+        internal static void BeginFrame()
+        {
+            down.Clear(); up.Clear();
+            mouseDown = mouseUp = false;
+            var f = queue.Count > 0 ? queue.Dequeue() : new FrameInput();
+            foreach (var k in held) if (f.Keys == null || System.Array.IndexOf(f.Keys, k) < 0) up.Add(k);
+            held.ExceptWith(up);
+            if (f.Keys != null) foreach (var k in f.Keys) if (held.Add(k)) down.Add(k);
+            if (f.HasPointer)
+            {
+                var delta = f.Phase == TouchPhase.Began ? Vector2.zero : f.Position - lastPosition;
+                current = new[] { new Touch { fingerId = 0, position = f.Position, deltaPosition = delta, deltaTime = Time.deltaTime, tapCount = 1, phase = f.Phase } };
+                lastPosition = f.Position;
+                bool pressed = f.Phase != TouchPhase.Ended && f.Phase != TouchPhase.Canceled;
+                mouseDown = pressed && !mouseHeld;
+                mouseUp = !pressed && mouseHeld;
+                mouseHeld = pressed;
+            }
+            else
+            {
+                current = new Touch[0];
+                if (mouseHeld) { mouseUp = true; mouseHeld = false; }
+            }
+        }
+    }
+
+    public enum KeyCode
+    {
+        None = 0, Backspace = 8, Tab = 9, Return = 13, Escape = 27, Space = 32,
+        Alpha0 = 48, Alpha1, Alpha2, Alpha3, Alpha4, Alpha5, Alpha6, Alpha7, Alpha8, Alpha9,
+        A = 97, B, C, D, E, F, G, H, I, J, K, L, M, N, O, P, Q, R, S, T, U, V, W, X, Y, Z,
+        Delete = 127, UpArrow = 273, DownArrow = 274, RightArrow = 275, LeftArrow = 276,
+        F1 = 282, F2, F3, F4, F5, F6, F7, F8, F9, F10, F11, F12,
+        RightShift = 303, LeftShift = 304, RightControl = 305, LeftControl = 306, Mouse0 = 323, Mouse1 = 324
+    }
+}

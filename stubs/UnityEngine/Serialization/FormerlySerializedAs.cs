@@ -1,0 +1,12 @@
+// Stand-in for UnityEngine.Serialization.FormerlySerializedAsAttribute (headless): the scripts only import the namespace.
+using System;
+
+namespace UnityEngine.Serialization
+{
+    [AttributeUsage(AttributeTargets.Field, AllowMultiple = true)]
+    public sealed class FormerlySerializedAsAttribute : Attribute
+    {
+        public FormerlySerializedAsAttribute(string oldName) { this.oldName = oldName; }
+        public string oldName { get; private set; }
+    }
+}

@@ -1,0 +1,68 @@
+// Stand-in for UnityEngine.UI.Slider (headless), written from the scripts' calls: value clamped to min..max (whole
+// numbers rounded), onValueChanged sent when the value changes, the fill rect's anchors follow the value.
+using System;
+using UnityEngine.Events;
+
+namespace UnityEngine.UI
+{
+    public class Slider : Selectable
+    {
+        [Serializable] public class SliderEvent : UnityEvent<float> { }
+
+        [SerializeField] RectTransform m_FillRect;
+        [SerializeField] RectTransform m_HandleRect;
+        [SerializeField] float m_MinValue;
+        [SerializeField] float m_MaxValue = 1f;
+        [SerializeField] bool m_WholeNumbers;
+        [SerializeField] protected float m_Value;
+        [SerializeField] SliderEvent m_OnValueChanged = new SliderEvent();
+
+        public RectTransform fillRect { get { return m_FillRect; } set { m_FillRect = value; UpdateVisuals(); } }
+        public RectTransform handleRect { get { return m_HandleRect; } set { m_HandleRect = value; UpdateVisuals(); } }
+        public float minValue { get { return m_MinValue; } set { if (m_MinValue == value) return; m_MinValue = value; Set(m_Value); UpdateVisuals(); } }
+        public float maxValue { get { return m_MaxValue; } set { if (m_MaxValue == value) return; m_MaxValue = value; Set(m_Value); UpdateVisuals(); } }
+        public bool wholeNumbers { get { return m_WholeNumbers; } set { if (m_WholeNumbers == value) return; m_WholeNumbers = value; Set(m_Value); UpdateVisuals(); } }
+        public SliderEvent onValueChanged { get { return m_OnValueChanged; } set { m_OnValueChanged = value; } }
+
+        public virtual float value
+        {
+            get { return m_WholeNumbers ? (float)Math.Round(m_Value) : m_Value; }
+            set { Set(value); }
+        }
+        public float normalizedValue
+        {
+            get { return Mathf.Approximately(minValue, maxValue) ? 0f : Mathf.InverseLerp(minValue, maxValue, value); }
+            set { this.value = Mathf.Lerp(minValue, maxValue, value); }
+        }
+
+        protected virtual void OnEnable() { Set(m_Value, false); UpdateVisuals(); }
+
+        protected virtual void Set(float input) { Set(input, true); }
+        protected virtual void Set(float input, bool sendCallback)
+        {
+            float v = Mathf.Clamp(input, minValue, maxValue);
+            if (m_WholeNumbers) v = (float)Math.Round(v);
+            if (m_Value == v) return;
+            m_Value = v;
+            UpdateVisuals();
+            if (sendCallback) m_OnValueChanged.Invoke(v);
+        }
+
+        // Left to right: the fill spans 0..value of its parent (or a filled image shows it), the handle sits at the value.
+        void UpdateVisuals()
+        {
+            float n = normalizedValue;
+            if (m_FillRect != null)
+            {
+                var img = m_FillRect.GetComponent<Image>();
+                if (img != null && img.type == Image.Type.Filled) img.fillAmount = n;
+                else { m_FillRect.anchorMin = new Vector2(0f, 0f); m_FillRect.anchorMax = new Vector2(n, 1f); }
+            }
+            if (m_HandleRect != null)
+            {
+                m_HandleRect.anchorMin = new Vector2(n, 0f);
+                m_HandleRect.anchorMax = new Vector2(n, 1f);
+            }
+        }
+    }
+}
