@@ -3,5 +3,6 @@ public static partial class Scenes
 {
     public static void Register()
     {
+        Boot();
     }
 }

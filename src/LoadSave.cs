@@ -480,9 +480,9 @@ public class LoadSave : MonoBehaviour
 	public static void load_minigame_tutorial_playtimes()
 	{
 		Minigame.last_tutorial_play_hours[(int)MinigameTest.Type.Aid] = PlayerPrefs.GetInt("AidTutorialPlayTime", 0);
-		Minigame.last_tutorial_play_hours[(int)MinigameTest.Type.AidB] = PlayerPrefs.GetInt("AidBTutorialPlayTime", 0);
+		Minigame.last_tutorial_play_hours[(int)MinigameTest.Type.Aidb] = PlayerPrefs.GetInt("AidBTutorialPlayTime", 0);
 		Minigame.last_tutorial_play_hours[(int)MinigameTest.Type.Recycle] = PlayerPrefs.GetInt("RecycleTutorialPlayTime", 0);
-		Minigame.last_tutorial_play_hours[(int)MinigameTest.Type.RecycleB] = PlayerPrefs.GetInt("RecycleBTutorialPlayTime", 0);
+		Minigame.last_tutorial_play_hours[(int)MinigameTest.Type.Recycleb] = PlayerPrefs.GetInt("RecycleBTutorialPlayTime", 0);
 		Minigame.last_tutorial_play_hours[(int)MinigameTest.Type.Rescue] = PlayerPrefs.GetInt("RescueTutorialPlayTime", 0);
 		Minigame.last_tutorial_play_hours[(int)MinigameTest.Type.Calendar] = PlayerPrefs.GetInt("CalendarTutorialPlayTime", 0);
 		Minigame.last_tutorial_play_hours[(int)MinigameTest.Type.Trivia] = PlayerPrefs.GetInt("TriviaTutorialPlayTime", 0);
@@ -492,9 +492,9 @@ public class LoadSave : MonoBehaviour
 	public static void save_minigame_tutorial_playtimes()
 	{
 		PlayerPrefs.SetInt("AidTutorialPlayTime", Minigame.last_tutorial_play_hours[(int)MinigameTest.Type.Aid]);
-		PlayerPrefs.SetInt("AidBTutorialPlayTime", Minigame.last_tutorial_play_hours[(int)MinigameTest.Type.AidB]);
+		PlayerPrefs.SetInt("AidBTutorialPlayTime", Minigame.last_tutorial_play_hours[(int)MinigameTest.Type.Aidb]);
 		PlayerPrefs.SetInt("RecycleTutorialPlayTime", Minigame.last_tutorial_play_hours[(int)MinigameTest.Type.Recycle]);
-		PlayerPrefs.SetInt("RecycleBTutorialPlayTime", Minigame.last_tutorial_play_hours[(int)MinigameTest.Type.RecycleB]);
+		PlayerPrefs.SetInt("RecycleBTutorialPlayTime", Minigame.last_tutorial_play_hours[(int)MinigameTest.Type.Recycleb]);
 		PlayerPrefs.SetInt("RescueTutorialPlayTime", Minigame.last_tutorial_play_hours[(int)MinigameTest.Type.Rescue]);
 		PlayerPrefs.SetInt("CalendarTutorialPlayTime", Minigame.last_tutorial_play_hours[(int)MinigameTest.Type.Calendar]);
 		PlayerPrefs.SetInt("TriviaTutorialPlayTime", Minigame.last_tutorial_play_hours[(int)MinigameTest.Type.Trivia]);

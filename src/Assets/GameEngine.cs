@@ -490,7 +490,7 @@ public class GameEngine : MonoBehaviour
             {
                 var item = root[i];
                 var hint = string.Empty;
-                if (WRUtil.TryGetString(item, "Hint", out hint))
+                if (WRUtil.TryGetString(item, "Hint", ref hint))
                 {
                     if (!cleared)
                     {

@@ -38,7 +38,7 @@ namespace UnityEngine
             foreach (var g in live.Where(g => !g.destroyed && g.transform.parent == null).ToArray()) DestroyNow(g);
             live.Clear(); behaviours.Clear(); coroutines.Clear(); invokes.Clear(); pendingDestroy.Clear();
             sceneBuilders.Clear(); endOfFrame.Clear(); timed.Clear(); scenes.Clear(); Exceptions.Clear();
-            deferred = null; BuildingAsset = false; nextScene = 0; FrameCount = 0;
+            deferred = null; mouseTarget = null; BuildingAsset = false; nextScene = 0; FrameCount = 0;
             CurrentSceneHandle = activeScene = NewScene("DontDestroyOnLoad");
             Time.Reset();
             Input.Reset();
@@ -421,6 +421,7 @@ namespace UnityEngine
                     mb.started = true;
                     Call(mb, "Start");
                 }
+            MouseMessages();
             ForEachActive("FixedUpdate");
             foreach (var co in coroutines.ToArray()) if (co.Waiting is WaitForFixedUpdate && !co.Done && co.YieldFrame < FrameCount) { co.Waiting = null; Step(co); }
             ForEachActive("Update");
@@ -437,6 +438,43 @@ namespace UnityEngine
             var loads = endOfFrame.ToArray();
             endOfFrame.Clear();
             foreach (var a in loads) a();
+        }
+
+        // OnMouseDown / OnMouseDrag / OnMouseUp for the collider under the mouse, through the main camera.
+        static GameObject mouseTarget;
+
+        static GameObject UnderMouse()
+        {
+            var cam = Camera.main;
+            if (cam == null) return null;
+            var ray = cam.ScreenPointToRay(Input.mousePosition);
+            GameObject best = null;
+            float bestDistance = float.MaxValue;
+            foreach (var g in LiveObjects())
+                if (g.activeInHierarchy)
+                    foreach (var c in g.GetComponents<Collider>())
+                    {
+                        RaycastHit hit;
+                        if (c.Raycast(ray, out hit, cam.farClipPlane) && hit.distance < bestDistance) { bestDistance = hit.distance; best = g; }
+                    }
+            return best;
+        }
+
+        static void MouseMessages()
+        {
+            if (Input.GetMouseButtonDown(0))
+            {
+                mouseTarget = UnderMouse();
+                if (mouseTarget) mouseTarget.SendMessage("OnMouseDown", SendMessageOptions.DontRequireReceiver);
+            }
+            else if (Input.GetMouseButton(0) && mouseTarget) mouseTarget.SendMessage("OnMouseDrag", SendMessageOptions.DontRequireReceiver);
+            if (Input.GetMouseButtonUp(0) && mouseTarget)
+            {
+                var target = mouseTarget;
+                mouseTarget = null;
+                target.SendMessage("OnMouseUp", SendMessageOptions.DontRequireReceiver);
+                if (UnderMouse() == target) target.SendMessage("OnMouseUpAsButton", SendMessageOptions.DontRequireReceiver);
+            }
         }
 
         static void ForEachActive(string message)

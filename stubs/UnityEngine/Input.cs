@@ -39,6 +39,18 @@ namespace UnityEngine
         public static bool GetKey(KeyCode key) { return held.Contains(key); }
         public static bool GetKeyDown(KeyCode key) { return down.Contains(key); }
         public static bool GetKeyUp(KeyCode key) { return up.Contains(key); }
+        public static bool GetKey(string name) { return GetKey(KeyOf(name)); }
+        public static bool GetKeyDown(string name) { return GetKeyDown(KeyOf(name)); }
+        public static bool GetKeyUp(string name) { return GetKeyUp(KeyOf(name)); }
+
+        // Unity's key names: "a".."z", "0".."9", "escape", "space", "return", ...
+        static KeyCode KeyOf(string name)
+        {
+            KeyCode k;
+            if (name.Length == 1 && char.IsDigit(name[0])) return KeyCode.Alpha0 + (name[0] - '0');
+            if (!System.Enum.TryParse(name, true, out k)) throw new System.ArgumentException("Input Key named: " + name + " is unknown");
+            return k;
+        }
         public static bool anyKeyDown { get { return down.Count > 0 || mouseDown; } }
 
         // ---- the device side, used by the start and the tests ----

@@ -91,8 +91,10 @@ namespace UnityEngine
         public bool useGravity = true;
         public bool isKinematic;
 
+        // A kinematic body takes no forces.
         public void AddForce(Vector3 force, ForceMode mode)
         {
+            if (isKinematic) return;
             switch (mode)
             {
                 case ForceMode.VelocityChange: velocity += force; break;

@@ -49,7 +49,7 @@ public abstract class AbstractDialog : MonoBehaviour
         }
     }
 
-    protected void Awake()
+    protected virtual void Awake()
     {
         m_Window = transform.FindDeepChild("Window");
         m_InitialScale = m_Window.localScale;

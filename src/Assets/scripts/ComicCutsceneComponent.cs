@@ -12,7 +12,7 @@ public class ComicCutsceneComponent : CutsceneComponent
 
     public override void onFinished()
     {
-        comic.fingerUp();
+        comic.fingerUp(null);
         gameObject.SetActive(false);
     }
 

@@ -343,7 +343,7 @@ public class ShoppingCartGame : Minigame
 				List<Vector3> list = new List<Vector3>();
 				list.Add(rightCharacterSpeechPoint.position);
 				list.Add(leftCharacterSpeechPoint.position);
-				_start_cutscene_dialog.setPositions(list);
+				((MinigameDialogCutsceneComponent)_start_cutscene_dialog).setPositions(list);
 			}
 		}
 
@@ -389,7 +389,7 @@ public class ShoppingCartGame : Minigame
 			WRUtil.applyLayerRecursively(characterObject.transform, layer);
 
 			float headHeightOffset = 4f;
-			if (mc.age == eAge.CHILD)
+			if (mc.age == character_age.child)
 				headHeightOffset = 2.7f;
 
 			Vector3 headPos = pos + mc.head.transform.up * headHeightOffset;

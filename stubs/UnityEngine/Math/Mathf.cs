@@ -140,6 +140,11 @@ namespace UnityEngine
         public static float Floor(float f) { return MathF.Floor(f); }
         public static float Ceil(float f) { return MathF.Ceiling(f); }
         public static int FloorToInt(float f) { return (int)MathF.Floor(f); }
+        public static int RoundToInt(float f) { return (int)MathF.Round(f, MidpointRounding.ToEven); }
+        public static float MoveTowards(float current, float target, float maxDelta)
+        {
+            return MathF.Abs(target - current) <= maxDelta ? target : current + MathF.Sign(target - current) * maxDelta;
+        }
         public static int CeilToInt(float f) { return (int)MathF.Ceiling(f); }
     }
 }

@@ -990,7 +990,7 @@ public class AidDistributionGame : Minigame
         pos.y = grab_height;
         if (h)
         {
-            if(h.mc.age == people_age_under_six.ChildUnderSix)
+            if(h.mc.age == character_age.child)
             {
                 pos.y *= CharacterGenerator.instance.child_body_scale;
             }

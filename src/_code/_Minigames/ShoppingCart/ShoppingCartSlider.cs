@@ -62,7 +62,7 @@ public class ShoppingCartSlider : MonoBehaviour
             m_fillRectWhite2.gameObject.SetActive(true);
         setAnchor(m_fillRectWhite2, newValue,false, true);
     }
-    public void setValueShowDifference(float newValue, bool showAddendum)
+    public void setValueShowDifference(float newValue, bool showAddendum = true)
     {
         float oldValue = value;
         m_Value = newValue;

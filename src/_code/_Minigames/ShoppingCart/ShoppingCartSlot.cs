@@ -15,7 +15,7 @@ public class ShoppingCartSlot : MonoBehaviour
             _timeRangeText.text = text;
         }
     }
-    public void setElement(ShoppingCartElement newElement, bool destroyOld)
+    public void setElement(ShoppingCartElement newElement, bool destroyOld = false)
     {
         if (destroyOld && _elementOnMe != null && _elementOnMe.gameObject != null && _elementOnMe != newElement)
         {

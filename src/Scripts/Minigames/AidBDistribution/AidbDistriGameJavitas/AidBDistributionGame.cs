@@ -78,7 +78,7 @@ public class AidBDistributionGame : Minigame {
 	public float 					consumeSpeed 	= 0.1f;
 	private float[] 				productMaxAmounts = new float[3];
 	public Text[] 					productAmountDisplay = new Text[3];
-	private AidBResourceColorizer[] colorizer = new AidBResourceColorizer[3];
+	private AidResourceColorizer[] colorizer = new AidResourceColorizer[3];
 	private Pathfinder 				pf = new Pathfinder();
 	public AidBQueue 				queue;
 	public static AidBDistributionGame instance;
@@ -577,7 +577,7 @@ public class AidBDistributionGame : Minigame {
 		Ray wr = Camera.main.ScreenPointToRay (sp);
 		Vector3 height = transform.position;
 		height.y = grab_height;
-		if (h && h.mc.age == CharacterGenerator.Age.Child){
+		if (h && h.mc.age == character_age.child){
 			height.y *= CharacterGenerator.instance.child_body_scale;
 		}
 		Plane heropaneto = new Plane(Vector3.up, height);

@@ -53,7 +53,7 @@ public class ShoppingCartElement : MonoBehaviour
     }
 
     //creates an element of cart for a given product prefab.
-    public void create(CartProduct task, bool locked)
+    public void create(CartProduct task, bool locked = false)
     {
         _product = task;
         _locked = locked;

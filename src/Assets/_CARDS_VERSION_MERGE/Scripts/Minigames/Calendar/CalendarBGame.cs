@@ -374,7 +374,7 @@ public class CalendarBGame : Minigame {
                 List<Vector3> positions = new List<Vector3>();
                 positions.Add(rightCharacterSpeechPoint.transform.position);
                 positions.Add(leftCharacterSpeechPoint.transform.position);
-                _start_cutscene_dialog.setPositions(positions);
+                ((MinigameDialogCutsceneComponent)_start_cutscene_dialog).setPositions(positions);
             }
         }
 

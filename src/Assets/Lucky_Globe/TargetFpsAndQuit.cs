@@ -1,0 +1,30 @@
+using UnityEngine;
+using UnityEngine.SceneManagement;
+
+public class TargetFpsAndQuit : MonoBehaviour {
+
+	public static TargetFpsAndQuit instance = null;
+
+	public int targetFps = 60;
+
+	private void Awake () {
+		instance = this;
+		Application.targetFrameRate = targetFps;
+	}
+
+	private void OnDestroy () {
+		if (instance == this) {
+			instance = null;
+		}
+	}
+
+	void Update () {
+		if (Input.GetKeyDown (KeyCode.Escape)) {
+			Application.Quit ();
+		}
+	}
+
+	public void loadMap () {
+		SceneManager.LoadScene ("world_map_test");
+	}
+}

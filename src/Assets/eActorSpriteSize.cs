@@ -1,0 +1,5 @@
+public enum eActorSpriteSize
+{
+    Small,
+    INVALID
+}

@@ -1,0 +1,7 @@
+public enum sdg_state
+{
+	locked,
+	inprogress,
+	seen,
+	completed
+}

@@ -1,0 +1,8 @@
+public enum eConsumeActionType
+{
+    invalid,
+    normal,
+    waiting,
+    overeating,
+    overrecycling
+}

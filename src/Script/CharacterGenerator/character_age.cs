@@ -1,0 +1,5 @@
+public enum character_age
+{
+	child,
+	adult
+}

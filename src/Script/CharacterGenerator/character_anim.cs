@@ -1,0 +1,19 @@
+public enum character_anim
+{
+	walk,
+	walkhappy,
+	walksad,
+	walkmixed,
+	hang,
+	put,
+	fall,
+	beckon,
+	idle1,
+	idle2,
+	idle3,
+	idle4,
+	idle5,
+	angry,
+	handexit,
+	num
+}

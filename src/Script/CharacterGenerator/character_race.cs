@@ -1,0 +1,7 @@
+public enum character_race
+{
+	caucasian,
+	african,
+	asian,
+	latino
+}

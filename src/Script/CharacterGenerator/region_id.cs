@@ -1,0 +1,8 @@
+public enum region_id
+{
+	America,
+	Africa,
+	Europe,
+	Australia,
+	Asia
+}

@@ -1,0 +1,9 @@
+public enum RescueLighting
+{
+    Random,
+    Del,
+    Delelott,
+    Delutan,
+    Este,
+    Reggel
+}
