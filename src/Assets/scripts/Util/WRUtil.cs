@@ -8,7 +8,7 @@ using I2.Loc;
 
 public static class WRUtil
 {
-    // Sheet rows to columns: result[row "Situation" label][column key] = cell.
+    // Sheet rows (one a situation) to columns: result[column key][row "Situation" label] = cell.
     public static Dictionary<string, Dictionary<string, JsonData>> transposeJson(JsonData[] rows)
     {
         var result = new Dictionary<string, Dictionary<string, JsonData>>();
@@ -18,18 +18,17 @@ public static class WRUtil
             if (!TryGetString(row, "Situation", ref label))
                 continue;
 
-            Dictionary<string, JsonData> columns;
-            if (!result.TryGetValue(label, out columns))
-            {
-                columns = new Dictionary<string, JsonData>();
-                result[label] = columns;
-            }
-
             foreach (string key in row.Keys)
             {
                 if (key == "Situation" || row[key] == null)
                     continue;
-                columns[key] = row[key];
+                Dictionary<string, JsonData> column;
+                if (!result.TryGetValue(key, out column))
+                {
+                    column = new Dictionary<string, JsonData>();
+                    result[key] = column;
+                }
+                column[label] = row[key];
             }
         }
         return result;
