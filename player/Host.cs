@@ -1,5 +1,5 @@
 // The start's host: builds the first scene through the registered scene builders, runs the fixed-step frame loop
-// and carries out the typed commands (wait, tap, drag, click, key, pause, resume, show, quit).
+// and carries out the typed commands (wait, tap, drag, click, hold, key, pause, resume, show, quit).
 using System;
 using System.Globalization;
 using System.IO;
@@ -29,7 +29,7 @@ public class Host
     public void Run(TextReader commands)
     {
         string line;
-        while (!Quit && (line = commands.ReadLine()) != null) Execute(line);
+        while (!Quit && !Application.QuitRequested && (line = commands.ReadLine()) != null) Execute(line);
     }
 
     public void Execute(string line)
@@ -41,8 +41,9 @@ public class Host
         {
             case "wait": Engine.Run(float.Parse(arg, CultureInfo.InvariantCulture)); break;
             case "tap": Tap(arg); break;
-            case "drag": var ends = arg.Split(' ', StringSplitOptions.RemoveEmptyEntries); Drag(ends[0], ends[1]); break;
+            case "drag": Drag(arg); break;
             case "click": Click(arg); break;
+            case "hold": int cut = arg.LastIndexOf(' '); Hold(arg.Substring(0, Math.Max(cut, 0)).Trim(), float.Parse(arg.Substring(cut + 1), CultureInfo.InvariantCulture)); break;
             case "key": Input.QueueKey((KeyCode)Enum.Parse(typeof(KeyCode), arg, true)); Flush(); break;
             case "pause": Engine.Broadcast("OnApplicationPause", true); Engine.Frame(); break;
             case "resume": Engine.Broadcast("OnApplicationPause", false); Engine.Frame(); break;
@@ -87,6 +88,24 @@ public class Host
         Flush();
     }
 
+    // "FROM TO", where a path may hold spaces: the first split at which both ends are points.
+    void Drag(string arg)
+    {
+        for (int i = arg.IndexOf(' '); i > 0; i = arg.IndexOf(' ', i + 1))
+        {
+            string from = arg.Substring(0, i).Trim(), to = arg.Substring(i + 1).Trim();
+            if (IsPoint(from) && IsPoint(to)) { Drag(from, to); return; }
+        }
+        Console.WriteLine("no points to drag between in " + arg);
+    }
+
+    static bool IsPoint(string spec)
+    {
+        var xy = spec.Split(',');
+        return xy.Length == 2 && float.TryParse(xy[0], NumberStyles.Float, CultureInfo.InvariantCulture, out _)
+            && float.TryParse(xy[1], NumberStyles.Float, CultureInfo.InvariantCulture, out _) || GameObject.Find(spec) != null;
+    }
+
     // A finger from one point to the other over ten frames.
     public void Drag(string from, string to)
     {
@@ -106,6 +125,23 @@ public class Host
         Engine.Frame();
     }
 
+    // A finger held on a UI object (e.g. the fast-forward button) for SECONDS of frames, then lifted.
+    public void Hold(string path, float seconds)
+    {
+        var go = Find(path);
+        if (go == null) return;
+        var p = new Vector2(go.transform.position.x, go.transform.position.y);
+        EventSystem.PointerOverUI = true;
+        try
+        {
+            if (!EventSystem.PointerDown(go, p)) Console.WriteLine("nothing takes a press at " + path);
+            Engine.Run(seconds);
+            EventSystem.PointerUp(go, p);
+        }
+        finally { EventSystem.PointerOverUI = false; }
+        Engine.Frame();
+    }
+
     // Runs frames until the device has played all queued input, and one more.
     static void Flush()
     {
@@ -113,7 +149,7 @@ public class Host
         Engine.Frame();
     }
 
-    // The screen: every active UI text, and every active object that carries one of the game's scripts.
+    // The screen: every active UI text and slider, and every active object that carries one of the game's scripts.
     public static string Show()
     {
         var sb = new StringBuilder();
@@ -128,6 +164,9 @@ public class Host
         var text = t.GetComponent<UnityEngine.UI.Text>();
         if (text != null && text.enabled && !string.IsNullOrEmpty(text.text))
             sb.AppendLine(path + ": \"" + text.text.Replace("\n", "\\n") + "\"");
+        var slider = t.GetComponent<UnityEngine.UI.Slider>();
+        if (slider != null && slider.enabled)
+            sb.AppendLine(path + ": slider " + slider.value.ToString("0.##", CultureInfo.InvariantCulture) + " of " + slider.maxValue.ToString("0.##", CultureInfo.InvariantCulture));
         var scripts = t.GetComponents<MonoBehaviour>().Where(m => m.GetType().Assembly.GetName().Name == "Game").Select(m => m.GetType().Name).ToArray();
         if (scripts.Length > 0 && text == null) sb.AppendLine(path + " [" + string.Join(", ", scripts) + "]");
         foreach (Transform child in t) Describe(child, path + "/" + child.name, sb);

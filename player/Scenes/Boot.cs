@@ -24,7 +24,7 @@ public static partial class Scenes
 
         var cam = Make.MainCamera(new Vector3(0, 0, -6), Vector3.zero);
         cam.gameObject.AddComponent<CameraAnimProxy>();
-        cam.gameObject.AddComponent<Animator>().AddEvent("Zoom In", 1.5f, "cameraAnimCallback");
+        cam.gameObject.AddComponent<Animator>().AddEvent("Zoom In", 0.8f, "cameraAnimCallback");
         Make.EventSystem();
 
         var effect = Make.Prefab("Collect effect", () => Make.Go("Collect effect"));

@@ -314,7 +314,11 @@ public class GameEngine : MonoBehaviour
     public int SucceededTriviaMission
     {
         get { return succeeded_trivia_mission; }
-        set { succeeded_trivia_mission = value; }
+        set
+        {
+            succeeded_trivia_mission = value;
+            PlayerPrefs.SetInt("SucceededTriviaMission", succeeded_trivia_mission);
+        }
     }
 
     public int FailedTriviaMission

@@ -114,9 +114,21 @@ namespace UnityEngine
             return new Scene(handle);
         }
 
+        // A load is there from the next frame on; an async one first loads in the background for AsyncLoadFrames frames
+        // (progress rising to 0.9, as Unity reports it), then the scene activates.
+        public const int AsyncLoadFrames = 30;
+
         internal static void QueueLoad(string name, bool additive, AsyncOperation op)
         {
-            endOfFrame.Add(() => { BuildScene(name, additive); if (op != null) op.Finish(); });
+            int frames = 0;
+            Action step = null;
+            step = () =>
+            {
+                if (op != null && ++frames < AsyncLoadFrames) { op.progress = 0.9f * frames / AsyncLoadFrames; endOfFrame.Add(step); return; }
+                BuildScene(name, additive);
+                if (op != null) op.Finish();
+            };
+            endOfFrame.Add(step);
         }
 
         public static void UnloadScene(int handle)

@@ -107,9 +107,17 @@ namespace UnityEngine
                 foreach (var g in child.gameObject.SelfAndDescendants(includeInactive)) yield return g;
         }
 
+        // As Unity documents it: the object itself is always searched; its children only when active, or with includeInactive.
+        IEnumerable<GameObject> Searched(bool includeInactive)
+        {
+            yield return this;
+            foreach (var child in tr.children.ToArray())
+                foreach (var g in child.gameObject.SelfAndDescendants(includeInactive)) yield return g;
+        }
+
         public Component GetComponentInChildren(Type type, bool includeInactive)
         {
-            foreach (var g in SelfAndDescendants(includeInactive))
+            foreach (var g in Searched(includeInactive))
             {
                 var c = g.GetComponent(type);
                 if (c != null) return c;
@@ -122,7 +130,7 @@ namespace UnityEngine
         public T[] GetComponentsInChildren<T>() { return GetComponentsInChildren<T>(false); }
         public T[] GetComponentsInChildren<T>(bool includeInactive)
         {
-            return SelfAndDescendants(includeInactive).SelectMany(g => g.GetComponents<T>()).ToArray();
+            return Searched(includeInactive).SelectMany(g => g.GetComponents<T>()).ToArray();
         }
         public T GetComponentInParent<T>()
         {

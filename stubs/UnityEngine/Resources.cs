@@ -94,7 +94,7 @@ namespace UnityEngine
     public class AsyncOperation : YieldInstruction
     {
         public bool isDone { get; private set; }
-        public float progress { get; private set; }
+        public float progress { get; internal set; }
         public bool allowSceneActivation { get; set; } = true;
         public int priority { get; set; }
         internal void Finish() { isDone = true; progress = 1f; }

@@ -63,11 +63,9 @@ public class WayPoints : MonoBehaviour {
 
 		transform.Translate(new Vector3(0, 0, movingSpeed * GameEngine.DT));
 
-		bool reachedX = Mathf.Approximately(transform.position.x, targetWayPoint.position.x);
-		bool reachedY = Mathf.Approximately(transform.position.y, targetWayPoint.position.y);
-		bool reachedZ = Mathf.Approximately(transform.position.z, targetWayPoint.position.z);
+		bool reached = Vector3.Distance(transform.position, targetPosition) <= movingSpeed / rotationSpeed;
 
-		if(reachedX && reachedY && reachedZ) {
+		if(reached) {
 
 			currentWayPoint++;
 			if(looped) {

@@ -1,0 +1,53 @@
+using UnityEngine;
+using UnityEngine.UI;
+using Xunit;
+
+// J01 and J02: the two first scenes, each ending in the world map.
+public class BootTests : World
+{
+    [Fact]
+    public void GlobeSpinsGiftsAreCollectedAndTheMapLoads()
+    {
+        var host = new Host("LuckyGlobe", 0, PrefsFile);
+        host.Execute("drag Globe 1270,360");
+        var gift = GameObject.Find("Globe/Gifts/Gift 1");
+        Assert.NotNull(gift);
+        host.Execute("tap Globe/Gifts/Gift 1");
+        host.Execute("wait 0.1");
+        Assert.False(gift);
+        host.Execute("wait 10");
+        Assert.True(GameObject.Find("HUD/ExitScreen"));
+        host.Execute("click HUD/ExitScreen/Continue");
+        host.Execute("wait 4");
+        Assert.NotNull(GameEngine.instance);
+        Assert.Null(GameObject.Find("Globe"));
+        Assert.Equal(-25.8064f, PlayerPrefs.GetFloat("Last Map Position x"), 3);
+        Assert.Empty(Engine.Exceptions);
+    }
+
+    [Fact]
+    public void LoaderAsksAgainWithTheLongerTextAndLoadsOnceAllowed()
+    {
+        UniAndroidPermission.Allow = false;
+        try
+        {
+            var host = new Host("Loader", 0, PrefsFile);
+            Text text() => GameObject.Find("PermissionsDialog(Clone)/Window/Text").GetComponent<Text>();
+            for (int i = 0; i < 3; i++)
+            {
+                Assert.StartsWith("World Rescue needs access", text().text);
+                host.Execute("click PermissionsDialog(Clone)/Window/OK");
+                host.Execute("wait 1");
+            }
+            Assert.StartsWith("The game can not run without accepting the permissions.", text().text);
+            UniAndroidPermission.Allow = true;
+            host.Execute("click PermissionsDialog(Clone)/Window/OK");
+            host.Execute("wait 0.6");
+            Assert.StartsWith("Loading", GameObject.Find("Canvas/LoadingScreen/LoadingText").GetComponent<Text>().text);
+            Assert.True(GameObject.Find("Canvas/LoadingScreen/Progress").GetComponent<Slider>().value > 0);
+            host.Execute("wait 2");
+            Assert.NotNull(GameEngine.instance);
+        }
+        finally { UniAndroidPermission.Allow = true; }
+    }
+}

@@ -1,0 +1,102 @@
+using System.Linq;
+using UnityEngine;
+using UnityEngine.UI;
+using Xunit;
+
+// J03, J04, J05, J16 and J17: the world map started in the player.
+public class MapTests : World
+{
+    Host Map() { return new Host("world_map_test", 0, PrefsFile); }
+
+    static string TextAt(string path) { return GameObject.Find(path).GetComponent<Text>().text; }
+
+    [Fact]
+    public void HubStartsWithItsCatalogueHintsAndGameSpeedKeys()
+    {
+        var host = Map();
+        host.Execute("wait 1");
+        Assert.NotNull(MinigameDataPreLoader.get_game_data(MinigameTest.Type.Aid, "s1"));
+        Assert.NotNull(MinigameDataPreLoader.get_game_data(MinigameTest.Type.Recycleb, "s2"));
+        Assert.Equal("Tap a tile on the map to start a mission.", GameEngine.instance.getpausehint());
+        host.Execute("key P");
+        Assert.Equal(2f, GameEngine.GameSpeed);
+        host.Execute("key O");
+        Assert.Equal(1f, GameEngine.GameSpeed);
+        Assert.Equal(1f, Time.timeScale);
+        Assert.Empty(Engine.Exceptions);
+    }
+
+    [Fact]
+    public void DragPansTheCameraWithinTheMapBounds()
+    {
+        var host = Map();
+        host.Execute("wait 4");
+        var before = Camera.main.transform.position;
+        host.Execute("drag 640,300 400,300");
+        host.Execute("wait 2");
+        var after = Camera.main.transform.position;
+        Assert.True(after.x > before.x + 0.5f);
+        for (int i = 0; i < 6; i++) host.Execute("drag 640,100 640,700");
+        host.Execute("wait 3");
+        var box = GameObject.Find("Map").GetComponent<BoxCollider>().bounds;
+        Assert.True(Camera.main.transform.position.z >= box.min.z - 5f);
+        Assert.Empty(Engine.Exceptions);
+    }
+
+    [Fact]
+    public void ChapterTilesAreInOrderAndTheWalkerStandsAtTheActiveOne()
+    {
+        var host = Map();
+        host.Execute("wait 1");
+        var chapter = GameObject.Find("Map/Chapter 1").GetComponent<Chapter>();
+        Assert.Equal(Enumerable.Range(0, chapter.minigame_list.Count), chapter.minigame_list.Select(m => m.index));
+        Assert.Equal("Tile 1", chapter.minigame_list[0].name);
+        Assert.Equal("0/3", TextAt("Map/Chapter 1/Grind/Lock/Text"));
+        Assert.NotNull(GameObject.Find("Map/Chapter 1/Tile 1/Aid Icon(Clone)"));
+        var walker = GameObject.Find("Map/Chapter 1/Walker");
+        Assert.True(Vector3.Distance(walker.transform.position, chapter.active_minigame.transform.position) < 3f);
+        Assert.Empty(Engine.Exceptions);
+    }
+
+    [Fact]
+    public void PauseShowsAHintAndEscapeOpensTheQuitMenu()
+    {
+        var host = Map();
+        host.Execute("wait 4");
+        PlayerPrefs.SetInt("CutsceneAlredyPlayed", 1);
+        host.Execute("pause");
+        Assert.Equal("Tap a tile on the map to start a mission.", TextAt("HUD/PauseScreen/Hint"));
+        Assert.True(GameEngine.paused);
+        host.Execute("resume");
+        host.Execute("click HUD/PauseScreen");
+        Assert.False(GameEngine.paused);
+        Assert.Null(GameObject.Find("HUD/PauseScreen"));
+
+        host.Execute("key Escape");
+        Assert.NotNull(GameObject.Find("QuitMenu(Clone)"));
+        Assert.True(GameEngine.paused);
+        host.Execute("click QuitMenu(Clone)/Window/No");
+        host.Execute("wait 0.1");
+        Assert.Null(GameObject.Find("QuitMenu(Clone)"));
+        Assert.False(GameEngine.paused);
+        Assert.Empty(Engine.Exceptions);
+    }
+
+    [Fact]
+    public void ASecondRunFindsWhatTheFirstSaved()
+    {
+        var host = Map();
+        host.Execute("wait 2");
+        host.Execute("click HUD/Unlock All");
+        host.Execute("wait 1");
+        int session = GameEngine.instance.SessionNumber;
+        Assert.True(GameObject.Find("Map/Chapter 1").GetComponent<Chapter>().minigame_list.All(m => m.Rank == 3));
+
+        host = Map();
+        host.Execute("wait 2");
+        Assert.Equal(session + 1, GameEngine.instance.SessionNumber);
+        Assert.True(GameObject.Find("Map/Chapter 1").GetComponent<Chapter>().minigame_list.All(m => m.Rank == 3));
+        Assert.NotNull(GameObject.Find("Map/Chapter 2"));
+        Assert.Empty(Engine.Exceptions);
+    }
+}
