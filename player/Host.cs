@@ -106,15 +106,42 @@ public class Host
             && float.TryParse(xy[1], NumberStyles.Float, CultureInfo.InvariantCulture, out _) || GameObject.Find(spec) != null;
     }
 
-    // A finger from one point to the other over ten frames.
+    // A finger from one point to the other over ten frames; pressed on a UI object, the EventSystem takes the drag.
     public void Drag(string from, string to)
     {
+        var ui = UI(from);
+        if (ui != null)
+        {
+            var target = UI(to);
+            if (target == null && !IsPoint(to)) { Console.WriteLine("no point at " + to); return; }
+            if (!EventSystem.Drag(ui, UIPoint(ui), target, target != null ? UIPoint(target) : Point(to), 10))
+                Console.WriteLine("nothing takes a drag at " + from);
+            Engine.Frame();
+            return;
+        }
         Vector2 a = Point(from), b = Point(to);
         if (float.IsNaN(a.x) || float.IsNaN(b.x)) return;
         Input.QueuePointer(a, TouchPhase.Began);
         for (int i = 1; i <= 10; i++) Input.QueuePointer(Vector2.Lerp(a, b, i / 10f), TouchPhase.Moved);
         Input.QueuePointer(b, TouchPhase.Ended);
         Flush();
+    }
+
+    // The object at PATH when it is on a screen-space canvas, and its screen point (through the canvas's camera).
+    static GameObject UI(string spec)
+    {
+        var go = GameObject.Find(spec);
+        var canvas = go != null ? go.GetComponentInParent<Canvas>() : null;
+        return canvas != null && canvas.rootCanvas.renderMode != RenderMode.WorldSpace ? go : null;
+    }
+
+    static Vector2 UIPoint(GameObject go)
+    {
+        var canvas = go.GetComponentInParent<Canvas>().rootCanvas;
+        var p = go.transform.position;
+        if (canvas.renderMode == RenderMode.ScreenSpaceOverlay || canvas.worldCamera == null) return new Vector2(p.x, p.y);
+        var s = canvas.worldCamera.WorldToScreenPoint(p);
+        return new Vector2(s.x, s.y);
     }
 
     public void Click(string path)
@@ -149,13 +176,21 @@ public class Host
         Engine.Frame();
     }
 
-    // The screen: every active UI text and slider, and every active object that carries one of the game's scripts.
+    // The screen: every active UI text and slider, every image that shows art, and every active object that carries one of the game's scripts.
     public static string Show()
     {
         var sb = new StringBuilder();
         foreach (var root in Engine.Roots())
             Describe(root.transform, root.name, sb);
         return sb.ToString();
+    }
+
+    // The texture a script has put on the object's renderer (a tile's stone), if any.
+    static string Texture(Transform t)
+    {
+        var r = t.GetComponent<Renderer>();
+        var tex = r != null && r.sharedMaterial != null ? r.sharedMaterial.mainTexture : null;
+        return tex != null ? " texture " + tex.name : "";
     }
 
     static void Describe(Transform t, string path, StringBuilder sb)
@@ -167,8 +202,11 @@ public class Host
         var slider = t.GetComponent<UnityEngine.UI.Slider>();
         if (slider != null && slider.enabled)
             sb.AppendLine(path + ": slider " + slider.value.ToString("0.##", CultureInfo.InvariantCulture) + " of " + slider.maxValue.ToString("0.##", CultureInfo.InvariantCulture));
+        var image = t.GetComponent<UnityEngine.UI.Image>();
+        if (image != null && image.enabled && image.overrideSprite != null)
+            sb.AppendLine(path + ": image " + image.overrideSprite.name);
         var scripts = t.GetComponents<MonoBehaviour>().Where(m => m.GetType().Assembly.GetName().Name == "Game").Select(m => m.GetType().Name).ToArray();
-        if (scripts.Length > 0 && text == null) sb.AppendLine(path + " [" + string.Join(", ", scripts) + "]");
+        if (scripts.Length > 0 && text == null) sb.AppendLine(path + " [" + string.Join(", ", scripts) + "]" + Texture(t));
         foreach (Transform child in t) Describe(child, path + "/" + child.name, sb);
     }
 }

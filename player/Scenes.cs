@@ -5,5 +5,9 @@ public static partial class Scenes
     {
         Boot();
         Map();
+        Minigames();
+        Aid();
+        Trivia();
+        Cutscenes();
     }
 }

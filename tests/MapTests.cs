@@ -30,7 +30,7 @@ public class MapTests : World
     public void DragPansTheCameraWithinTheMapBounds()
     {
         var host = Map();
-        host.Execute("wait 4");
+        host.Execute("wait 20");
         var before = Camera.main.transform.position;
         host.Execute("drag 640,300 400,300");
         host.Execute("wait 2");

@@ -23,6 +23,7 @@ public static partial class Scenes
     {
         MasterAudio.DeclareGroups("GUI/DialogButtonClicked", "GUI/LifeFilled", "GUI/Window Open", "GUI/Window Close", "GUI/Button Click",
             "GUI/ResourceIconArrived", "GUI/PillarFall", "GUI/TextFall", "GUI/LittleStars", "GUI/Evaluation success", "GUI/Fireworks",
+            "GUI/Evaluation success 1", "GUI/Evaluation success 2", "GUI/LevelFailed",
             "Resource/Ongoing/Common", "Resource/Common", "Minigame/MissionStart", "Polaroid");
         Make.Go("Playlist Controller").AddComponent<PlaylistController>();
 
@@ -45,6 +46,7 @@ public static partial class Scenes
 
         var managers = Make.Go("Managers");
         managers.AddComponent<DidYouKnowManager>();
+        managers.AddComponent<TriviaDataHolder>();
         var sdg = managers.AddComponent<SDGManager>();
         sdg.sdgIcons = new[] { Resources.Load<Sprite>("Textures/SDG/sdg01"), Resources.Load<Sprite>("Textures/SDG/sdg02") };
         sdg.sdgColors = new[] { Color.red, Color.yellow };
@@ -114,6 +116,7 @@ public static partial class Scenes
             t.displayname = "Professor";
             t.face_texture = Resources.Load<Texture2D>("Characters/Minigame/heads/mini_head_male_caucasian_adult");
         });
+        MinigameCharacters(characters.transform);
         FillCharacterGenerator(generator);
 
         // Prefabs the hub instantiates.
@@ -146,6 +149,7 @@ public static partial class Scenes
         levels.levelUpDialog = LevelupDialogPrefab().GetComponent<LevelupDialog>();
         lifeShop.AddComponent<DialogInstantiater>().m_DialogPrefab = engine.BuyLifeDialogPrefab.gameObject;
         lifeShop.GetComponent<Button>().onClick.AddPersistentListener(lifeShop.GetComponent<DialogInstantiater>(), "instantiateDialog");
+        MapDialogButtons(hud.transform, areYouSure, shop);
 
         pickups.flyingIconPrefab = flyingIcon;
         pickups.resourcePickupIconsPrefab = new[] { PickupPrefab("Planet Pickup"), PickupPrefab("Manpower Pickup"), PickupPrefab("Assets Pickup") };
@@ -164,7 +168,7 @@ public static partial class Scenes
         Make.Add<MapPanner>(map, p => { p.targetCamera = cam; p.enabled = false; });
         map.AddComponent<WorldMapCamera>();
         loadSave.locationholder = engine.mapHolder = map;
-        engine._gameObjectsToHideDuringMinigame = new[] { map };
+        engine._gameObjectsToHideDuringMinigame = new[] { map, cam.gameObject };
 
         var cutscenes = Make.Go("Cutscenes");
         var ch1 = MakeChapter(map, "Chapter 1", new Vector3(0, 0, 0), "Chapter1", true, new[]
@@ -188,8 +192,7 @@ public static partial class Scenes
         act3.act3 = true;
         Grind(ch1, new Vector3(0, 0, -2), 3, new[] { (MinigameTest.Type.Aid, "s2"), (MinigameTest.Type.Rescue, "s2") });
         ch1.minigame_list[0].CutsceneOnLeave = WalkCutscene(cutscenes.transform, "Chapter 1 Tile 1 Leave");
-        ch1.unlock_cutscene = TutorialCutscene(cutscenes.transform, "Chapter 1 Unlock", tutorialMap);
-        ch2.unlock_cutscene = TutorialCutscene(cutscenes.transform, "Chapter 2 Unlock", tutorialPillars);
+        UnlockCutscenes(cutscenes.transform, ch1, ch2, story, tutorialMap, tutorialPillars);
         LockOver(map, ch2, new Vector3(12, 0, 0));
 
         var sdgTile = Make.Go("SDG Trivia", map.transform, new Vector3(-8, 0, 0)).AddComponent<MinigameTest>();
@@ -584,8 +587,8 @@ public static partial class Scenes
             d.tryAgainLabel = Make.Text("Try Again Label", w).gameObject;
             d.debugScoreText = Make.Text("Debug Score", w);
             d.debugScoreText.gameObject.SetActive(false);
-            d.didYouKnowRibbon = Make.Panel("Did You Know", w).gameObject;
-            Make.Text("Text", d.didYouKnowRibbon.transform).gameObject.AddComponent<SlowTyper>();
+            d.didYouKnowRibbon = Make.Text("Did You Know", w).gameObject;
+            d.didYouKnowRibbon.AddComponent<SlowTyper>();
         });
     }
 
@@ -598,46 +601,6 @@ public static partial class Scenes
             s.m_DarkeningPlane = Make.Image("Darkening", c.transform);
             s.m_Text = Make.Text("Text", c.transform, "Mission failed").gameObject;
             Make.Button("Done", c.transform, s, "done", "Ok");
-            return c.gameObject;
-        });
-    }
-
-    static GameObject TriviaDialogPrefab()
-    {
-        return Make.Prefab("TriviaDialog", () =>
-        {
-            var c = Make.Canvas("TriviaDialog");
-            var d = c.gameObject.AddComponent<TriviaDialog>();
-            var w = Make.Panel("Window", c.transform);
-            d.titleText = Make.Text("Title", w);
-            d.descriptionText = Make.Text("Description", w);
-            d.timer_text = Make.Text("Timer", w);
-            d.counter_text = Make.Text("Counter", w);
-            d.rows = Enumerable.Range(1, 3).Select(i => Make.Button("Answer " + i, w, label: "")).ToArray();
-            foreach (var r in d.rows) r.onClick.AddPersistentListener(d, "buttonPressed", r);
-            return c.gameObject;
-        });
-    }
-
-    static GameObject OrderDialogPrefab()
-    {
-        return Make.Prefab("OrderDialog", () =>
-        {
-            var c = Make.Canvas("OrderDialog");
-            var d = c.gameObject.AddComponent<OrderDialog>();
-            var w = Make.Panel("Window", c.transform);
-            d.titleText = Make.Text("Title", w);
-            d.descriptionText = Make.Text("Description", w);
-            d.timer_text = Make.Text("Timer", w);
-            d.counter_text = Make.Text("Counter", w);
-            d.rows = Enumerable.Range(1, 4).Select(i =>
-            {
-                var b = Make.Button("Row " + i, w, label: "");
-                b.transform.localPosition = new Vector3(0, 150 - 100 * i, 0);
-                b.gameObject.AddComponent<OrderDialogRow>();
-                return b;
-            }).ToArray();
-            Make.Button("Done", w, d, "done", "Done");
             return c.gameObject;
         });
     }

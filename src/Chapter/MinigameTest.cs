@@ -498,6 +498,7 @@ public class MinigameTest : MonoBehaviour
                     LoadSave.Save();
                 }
             }
+            else LoadSave.Save();
         }
         else
         {

@@ -21,7 +21,7 @@ namespace UnityEngine
         class AnimEvent { public string State; public float Time; public string Message; }
 
         readonly Dictionary<string, object> parameters = new Dictionary<string, object>();
-        readonly List<AnimEvent> events = new List<AnimEvent>();
+        List<AnimEvent> events = new List<AnimEvent>(); // not readonly: an instance of a prefab keeps its clips' events
         string state;
         float stateStart;
 

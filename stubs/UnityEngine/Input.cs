@@ -23,6 +23,7 @@ namespace UnityEngine
         static readonly Queue<FrameInput> queue = new Queue<FrameInput>();
         static readonly HashSet<KeyCode> held = new HashSet<KeyCode>(), down = new HashSet<KeyCode>(), up = new HashSet<KeyCode>();
         static Touch[] current = new Touch[0];
+        internal static int PressFrame = -1; // the last frame in which a finger (or the mouse button) went down
         static Vector2 lastPosition;
         static bool mouseHeld, mouseDown, mouseUp;
 
@@ -72,6 +73,7 @@ namespace UnityEngine
         internal static void Reset()
         {
             queue.Clear(); held.Clear(); down.Clear(); up.Clear();
+            PressFrame = -1;
             current = new Touch[0];
             lastPosition = Vector2.zero;
             mouseHeld = mouseDown = mouseUp = false;
@@ -94,6 +96,7 @@ namespace UnityEngine
                 mouseDown = pressed && !mouseHeld;
                 mouseUp = !pressed && mouseHeld;
                 mouseHeld = pressed;
+                if (f.Phase == TouchPhase.Began) PressFrame = Time.frameCount;
             }
             else
             {

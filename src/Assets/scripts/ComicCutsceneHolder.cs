@@ -104,7 +104,7 @@ public class ComicCutsceneHolder : MonoBehaviour
                 comicCutsceneDataList[ids[0]].byImages[imageIndex - 1].outTimes.Add(outTime);
                 comicCutsceneDataList[ids[0]].byImages[imageIndex - 1].fontSizes.Add(fontSize);
                 comicCutsceneDataList[ids[0]].byImages[imageIndex - 1].maxCharacterPerRow.Add(maxCharacterPerRow);
-                if (ids[2] == "text")
+                if (ids[2].StartsWith("text"))
                     comicCutsceneDataList[ids[0]].byImages[imageIndex - 1].types.Add(ComicCutsceneData.Type.Text);
                 else
                     comicCutsceneDataList[ids[0]].byImages[imageIndex - 1].types.Add(ComicCutsceneData.Type.Prefab);

@@ -218,9 +218,12 @@ public class Cutscene : MonoBehaviour
 					return;
 				}
 			}
+			int at = index;
 			alfaObject.SetActive(true);
-			if (index > 0)
-				transform.GetChild(index - 1).gameObject.SetActive(false);
+			if (at > 0)
+				transform.GetChild(at - 1).gameObject.SetActive(false);
+			if (index != at)
+				return; // the step moved on from its OnEnable (a replayed walk)
 
             if (chapter != null)
 			    MasterAudio.FadeAllPlaylistsToVolume(0, 1f);

@@ -44,21 +44,15 @@ namespace UnityEngine.EventSystems
         protected virtual void OnEnable() { if (!systems.Contains(this)) systems.Add(this); checkedFrame = -1; }
         protected virtual void OnDisable() { systems.Remove(this); }
 
-        // As with Unity's touch module: a press that reaches no UI object (a world press fed to Input) clears the selection.
+        // As with Unity's touch module: a press that reaches no UI object (a world press fed to Input, in a frame after the
+        // selection) clears the selection, from that press on.
         public GameObject currentSelectedGameObject
         {
             get
             {
-                if (selected != null && !pointerDown && Time.frameCount != selectedFrame && PressBegan()) selected = null;
+                if (selected != null && !pointerDown && Input.PressFrame > selectedFrame) selected = null;
                 return selected;
             }
-        }
-
-        static bool PressBegan()
-        {
-            if (Input.GetMouseButtonDown(0)) return true;
-            foreach (var t in Input.touches) if (t.phase == TouchPhase.Began) return true;
-            return false;
         }
 
         public void SetSelectedGameObject(GameObject selected) { SetSelectedGameObject(selected, null); }
@@ -71,12 +65,57 @@ namespace UnityEngine.EventSystems
         public bool IsPointerOverGameObject() { return PointerOverUI; }
         public bool IsPointerOverGameObject(int pointerId) { return PointerOverUI; }
 
-        // The UI object under the host's pointer, if any (Unity clears the list first).
+        // What the graphic raycasters find under the event's screen point, topmost first (Unity clears the list first):
+        // the UI object under the host's pointer, then every active graphic that is a raycast target, not under a
+        // CanvasGroup that blocks raycasts, whose rect holds the point (a higher canvas sorting order, then a later
+        // place in the hierarchy, is on top).
         public void RaycastAll(PointerEventData eventData, List<RaycastResult> raycastResults)
         {
             raycastResults.Clear();
             if (target != null)
                 raycastResults.Add(new RaycastResult { gameObject = target, screenPosition = eventData.position, worldPosition = target.transform.position });
+            var hits = new List<KeyValuePair<GameObject, long>>();
+            long order = 0;
+            foreach (var root in Engine.Roots()) GraphicsAt(root.transform, eventData.position, hits, ref order);
+            hits.Sort((a, b) => b.Value.CompareTo(a.Value));
+            foreach (var h in hits)
+                if (h.Key != target)
+                    raycastResults.Add(new RaycastResult { gameObject = h.Key, screenPosition = eventData.position, worldPosition = h.Key.transform.position });
+        }
+
+        static void GraphicsAt(Transform t, Vector2 screen, List<KeyValuePair<GameObject, long>> hits, ref long order)
+        {
+            if (!t.gameObject.activeInHierarchy) return;
+            order++;
+            var g = t.GetComponent<Graphic>();
+            if (g != null && g.isActiveAndEnabled && g.raycastTarget && g.canvas != null && Hittable(t.gameObject) && Contains(g, screen))
+                hits.Add(new KeyValuePair<GameObject, long>(t.gameObject, ((long)g.canvas.rootCanvas.sortingOrder << 32) + order));
+            foreach (Transform c in t) GraphicsAt(c, screen, hits, ref order);
+        }
+
+        // Whether the graphic's rect, seen on the screen (an overlay canvas is in screen units), holds the point.
+        static bool Contains(Graphic g, Vector2 screen)
+        {
+            var canvas = g.canvas.rootCanvas;
+            var cam = canvas.renderMode == RenderMode.ScreenSpaceOverlay ? null : canvas.worldCamera ?? Camera.main;
+            var corners = new Vector3[4];
+            g.rectTransform.GetWorldCorners(corners);
+            var p = new Vector2[4];
+            for (int i = 0; i < 4; i++)
+            {
+                var s = cam != null ? cam.WorldToScreenPoint(corners[i]) : corners[i];
+                p[i] = new Vector2(s.x, s.y);
+            }
+            float sign = 0;
+            for (int i = 0; i < 4; i++)
+            {
+                Vector2 a = p[i], b = p[(i + 1) % 4];
+                float cross = (b.x - a.x) * (screen.y - a.y) - (b.y - a.y) * (screen.x - a.x);
+                if (cross == 0) continue;
+                if (sign == 0) sign = Mathf.Sign(cross);
+                else if (Mathf.Sign(cross) != sign) return false;
+            }
+            return true;
         }
 
         // ---------------- the host side ----------------

@@ -1,11 +1,13 @@
 // Stand-in for UnityEngine.UI.Slider (headless), written from the scripts' calls: value clamped to min..max (whole
-// numbers rounded), onValueChanged sent when the value changes, the fill rect's anchors follow the value.
+// numbers rounded), onValueChanged sent when the value changes, the fill rect's anchors follow the value; a press or a
+// drag sets the value from the pointer's place along the slider.
 using System;
 using UnityEngine.Events;
+using UnityEngine.EventSystems;
 
 namespace UnityEngine.UI
 {
-    public class Slider : Selectable
+    public class Slider : Selectable, IDragHandler
     {
         [Serializable] public class SliderEvent : UnityEvent<float> { }
 
@@ -46,6 +48,37 @@ namespace UnityEngine.UI
             m_Value = v;
             UpdateVisuals();
             if (sendCallback) m_OnValueChanged.Invoke(v);
+        }
+
+        // As Unity's slider: a press and each drag step put the value where the pointer is along the
+        // fill's (or the handle's) parent rect, left to right.
+        public override void OnPointerDown(PointerEventData eventData)
+        {
+            base.OnPointerDown(eventData);
+            if (IsActive() && IsInteractable()) UpdateDrag(eventData);
+        }
+
+        public virtual void OnDrag(PointerEventData eventData)
+        {
+            if (IsActive() && IsInteractable()) UpdateDrag(eventData);
+        }
+
+        void UpdateDrag(PointerEventData eventData)
+        {
+            var area = (m_HandleRect != null ? m_HandleRect.parent : m_FillRect != null ? m_FillRect.parent : null) as RectTransform;
+            if (area == null || area.rect.width <= 0) return;
+            var canvas = GetComponentInParent<Canvas>();
+            var cam = canvas == null || canvas.rootCanvas.renderMode == RenderMode.ScreenSpaceOverlay ? null : canvas.rootCanvas.worldCamera;
+            Vector3 world = new Vector3(eventData.position.x, eventData.position.y, area.position.z);
+            if (cam != null)
+            {
+                var ray = cam.ScreenPointToRay(eventData.position);
+                float enter;
+                if (!new Plane(area.forward, area.position).Raycast(ray, out enter)) return;
+                world = ray.GetPoint(enter);
+            }
+            var r = area.rect;
+            normalizedValue = Mathf.Clamp01((area.InverseTransformPoint(world).x - r.xMin) / r.width);
         }
 
         // Left to right: the fill spans 0..value of its parent (or a filled image shows it), the handle sits at the value.

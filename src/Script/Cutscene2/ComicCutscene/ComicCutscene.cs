@@ -23,6 +23,7 @@ public class ComicCutscene : MonoBehaviour
     private float fadeOutTime = 0.5f;
     private float prevWaitTime;
     private string colorCode = "#008aff";
+    private bool finished;
 
     void Awake()
     {
@@ -76,6 +77,8 @@ public class ComicCutscene : MonoBehaviour
 
     public void fingerUp(FingerInput obj)
     {
+        if (finished) return;
+        finished = true;
         if (onTapDelegates != null)
         {
             onTapDelegates();

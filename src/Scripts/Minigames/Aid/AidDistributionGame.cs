@@ -640,7 +640,7 @@ public class AidDistributionGame : Minigame
         int max_rep = 2;
         int max_rep_count = max_rep;
 
-        for (int i = 0; i < needs.Count; ++i)
+        for (int i = 0; i < needs.FindAll(n => n.a > 0).Count; ++i)
         {
             // elemek megszámolása
             int maxdb = 0;
@@ -682,6 +682,7 @@ public class AidDistributionGame : Minigame
             for (int wk = 1; wk <= need_types; ++wk)
                 indices[wk].RemoveAll(x => x == present_element_index);
         }
+        shortened.AddRange(needs.FindAll(n => n.a == 0));
 
         needs = shortened;
     }

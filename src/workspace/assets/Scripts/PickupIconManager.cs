@@ -249,7 +249,7 @@ public class PickupIconManager : MonoBehaviour {
 
 			WRUtil.TryGetInt(root[i], "DYK Frequency", ref dykFrequency);
 			WRUtil.TryGetInt(root[i], "DYK Max", ref dykMax);
-			WRUtil.TryGetFloat(root[i], "Resource Chance", ref dykChance);
+			WRUtil.TryGetFloat(root[i], "DYK Chance", ref dykChance);
 	
 			levelData.Add(new PickupIconData( resourceFrequency, resourceMax, resourceChance,
 			                                  dykFrequency, dykMax, dykChance ));

@@ -1,0 +1,226 @@
+using System.IO;
+using System.Linq;
+using DarkTonic.MasterAudio;
+using UnityEngine;
+using UnityEngine.UI;
+using Xunit;
+
+// J09, J21 and J22: the map's cutscenes (chapter unlock, a tile's leave cutscene, the replay from the start dialog),
+// their story dialogs and the comic, played with the player's commands.
+public class CutsceneTests : World
+{
+    Host host;
+
+    void Map(float wait)
+    {
+        host = new Host("world_map_test", 0, PrefsFile);
+        host.Execute("wait " + wait);
+    }
+
+    // A save with chapter 1 open at the given level, its unlock cutscene seen.
+    static void Saved(int level)
+    {
+        PlayerPrefs.SetInt("Resource/Level", level);
+        PlayerPrefs.SetInt("Chapter 1/isactive", 1);
+        PlayerPrefs.SetInt("Chapter 1/cutsceneplayed", 1);
+        PlayerPrefs.SetInt("Chapter 1/Tile 1/locked", 0);
+    }
+
+    static string[] Bubbles() { return GameObject.Find("Story").GetComponentsInChildren<SpeechBubble_v2>().Where(b => !b.Killed).Select(b => b.text.text).ToArray(); }
+    static string[] Boxes() { return GameObject.Find("Story").GetComponentsInChildren<ComicCutsceneTextBox>().Select(b => b.GetComponentInChildren<Text>().text).ToArray(); }
+    static Chapter Chapter1 { get { return GameObject.Find("Map/Chapter 1").GetComponent<Chapter>(); } }
+    static GameObject Step(string name) { return GameObject.Find("Cutscenes/Chapter 1 Unlock/" + name); }
+
+    [Fact]
+    public void J21_ANewGameOpensWithTheChapterCutsceneAndItsStartDialogAfter()
+    {
+        Map(1);
+        var actor = GameObject.Find("Map/Chapter 1/Tile 1/Story Actor").GetComponent<StoryActor>();
+        Assert.Same(actor, Chapter1.minigame_list[0].story_actor);
+        Assert.True(actor.MC.gameObject.activeSelf);
+        Assert.Equal(new[] { "Professor! The river flooded our \nvillage." }, Bubbles());
+        Assert.Same(actor.MC.head, GameObject.Find("Story").GetComponentInChildren<SpeechBubble_v2>().descriptor.followObject);
+        host.Execute("wait 2");
+        Assert.Contains("We will bring food and water.", Bubbles());
+        host.Execute("wait 2");
+        Assert.Contains("Hurry, the aid station is this way!", Bubbles());
+        host.Execute("wait 2.5");
+        Assert.NotNull(Step("Walk"));
+        Assert.Equal(ChapterWalker.State.walk, Chapter1.walker.sTate);
+        host.Execute("wait 3");
+        Assert.NotNull(GameObject.Find("Story/Comic01(Clone)"));
+        Assert.Same(Chapter1.minigame_list[1], Chapter1.active_minigame);
+        Assert.False(actor.MC.gameObject.activeSelf);
+
+        host.Execute("wait 10");
+        Assert.False(Cutscene.cutscene_running);
+        Assert.Null(GameObject.Find("Story/Comic01(Clone)"));
+        Assert.Equal("1", GameEngine.instance.infoCounter.GetComponent<Text>().text);
+        Assert.Equal(1, PlayerPrefs.GetInt("CutsceneAlredyPlayed"));
+        Assert.Equal(1, PlayerPrefs.GetInt("Chapter 1/cutsceneplayed"));
+        host.Execute("tap Map/Chapter 1/Tile 1");
+        host.Execute("wait 1");
+        Assert.Equal("Food for the village", GameObject.Find("StartDialog(Clone)/Window/Title").GetComponent<Text>().text);
+        Assert.Empty(Engine.Exceptions);
+    }
+
+    [Fact]
+    public void J22_TheComicShowsItsBoxesOnTimeAndATapEndsItOnce()
+    {
+        Map(1);
+        host.Execute("tap 640,360");
+        host.Execute("tap 640,360");
+        Assert.NotNull(GameObject.Find("Story/Comic01(Clone)"));
+        Assert.Equal(new Vector3(-3, 3, -2), Camera.main.transform.position);
+        host.Execute("wait 1.2");
+        Assert.Equal(new[] { "That night the river rose." }, Boxes());
+        host.Execute("wait 3");
+        Assert.Empty(Boxes());
+        Assert.NotNull(GameObject.Find("Story/WideScreen/Tap to skip"));
+        host.Execute("wait 1");
+        Assert.Equal(new[] { "By morning the fields were under water." }, Boxes());
+        host.Execute("wait 2");
+        Assert.Equal(new[] { "By morning the fields were under water.", "Our <color=#008aff>harvest</color> is gone!" }, Boxes());
+        Assert.NotNull(GameObject.Find("Story/Comic01(Clone)/Background/Panel 2/Comic Text Box(Clone)/Leg"));
+
+        var console = System.Console.Out;
+        var sound = new StringWriter();
+        System.Console.SetOut(sound);
+        try { host.Execute("tap 640,360"); host.Execute("wait 3"); }
+        finally { System.Console.SetOut(console); }
+        Assert.Single(sound.ToString().Split('\n'), l => l.StartsWith("sound: fade out Comic/Flood"));
+        Assert.Null(GameObject.Find("Story/Comic01(Clone)"));
+        Assert.Null(GameObject.Find("Story/WideScreen/Tap to skip"));
+        Assert.False(Cutscene.cutscene_running);
+        Assert.NotEqual(new Vector3(-3, 3, -2), Camera.main.transform.position);
+        Assert.Empty(Engine.Exceptions);
+    }
+
+    [Fact]
+    public void J09_TheStartDialogReplaysThePreviousCutsceneAndComesBack()
+    {
+        Saved(1);
+        Map(3);
+        host.Execute("tap Map/Chapter 1/Tile 1");
+        host.Execute("wait 1");
+        host.Execute("click StartDialog(Clone)/Window/Cutscene");
+        host.Execute("wait 1");
+        Assert.Null(GameObject.Find("StartDialog(Clone)"));
+        Assert.Equal(new[] { "Professor! The river flooded our \nvillage." }, Bubbles());
+        host.Execute("tap 640,360");
+        Assert.NotNull(GameObject.Find("Story/Comic01(Clone)"));
+        Assert.Null(Step("Dialog"));
+        Assert.Null(GameObject.Find("Story/WideScreen/Polaroid"));
+        Assert.Same(Chapter1.minigame_list[0], Chapter1.active_minigame);
+        host.Execute("tap 640,360");
+        host.Execute("wait 3");
+        Assert.False(Cutscene.cutscene_running);
+        Assert.NotNull(GameObject.Find("StartDialog(Clone)/Window/Title"));
+        Assert.Equal("0", GameEngine.instance.infoCounter.GetComponent<Text>().text);
+        Assert.Empty(Engine.Exceptions);
+    }
+
+    // J21/J09: a finished tile's leave cutscene walks the walker on after the evaluation; its replay from the next tile's
+    // start dialog skips the walk and gives the music back.
+    [Fact]
+    public void AFinishedTileWalksOnAfterItsEvaluationAndItsReplayGivesTheMusicBack()
+    {
+        Saved(3);
+        PlayerPrefs.SetInt("Resource/Superpower", 1);
+        Map(3);
+        host.Execute("tap Map/Chapter 1/Tile 1");
+        host.Execute("wait 1");
+        host.Execute("click StartDialog(Clone)/Window/Superpower");
+        host.Execute("wait 1");
+        host.Execute("click AreYouSureDialog(Clone)/Window/Yes");
+        host.Execute("wait 2");
+        Assert.False(Cutscene.cutscene_running);
+        host.Execute("tap 640,360");
+        host.Execute("wait 1");
+        host.Execute("click EvalDialog(Clone)/Window/Done");
+        host.Execute("wait 1.5");
+        Assert.Equal("Chapter 1 Tile 1 Leave", Cutscene.act_cutscene.name);
+        Assert.Equal(ChapterWalker.State.walk, Chapter1.walker.sTate);
+        host.Execute("wait 3");
+        Assert.False(Cutscene.cutscene_running);
+        Assert.Same(Chapter1.minigame_list[1], Chapter1.active_minigame);
+
+        host.Execute("tap Map/Chapter 1/Tile 2");
+        host.Execute("wait 1");
+        host.Execute("click StartDialog(Clone)/Window/Cutscene");
+        host.Execute("wait 2");
+        Assert.False(Cutscene.cutscene_running);
+        Assert.NotNull(GameObject.Find("StartDialog(Clone)/Window/Title"));
+        Assert.Equal(1f, MasterAudio.OnlyPlaylistController._playlistVolume);
+        Assert.Empty(Engine.Exceptions);
+    }
+
+    // J21: a chapter whose cutscene has not played takes its first tap for the cutscene, not the start dialog; chapter 2's
+    // minigame walker step waits for a tap; a tap ends a story dialog at once and one on the walk puts the walker on.
+    [Fact]
+    public void TheFirstTapPlaysTheUnlockCutsceneAndTapsSkipItsSteps()
+    {
+        Saved(2);
+        PlayerPrefs.SetInt("Chapter 2/isactive", 1);
+        PlayerPrefs.SetInt("Chapter 2/Tile 1/locked", 0);
+        Map(3);
+        host.Execute("tap Map/Chapter 2/Tile 1");
+        host.Execute("wait 5");
+        Assert.Equal("Chapter 2 Unlock", Cutscene.act_cutscene.name);
+        Assert.NotNull(GameObject.Find("Cutscenes/Chapter 2 Unlock/Minigame Walker"));
+        Assert.Null(GameObject.Find("StartDialog(Clone)"));
+        Assert.Equal(1, PlayerPrefs.GetInt("Chapter 2/cutsceneplayed"));
+        host.Execute("tap 640,360");
+        host.Execute("wait 1");
+        Assert.False(Cutscene.cutscene_running);
+        host.Execute("tap Map/Chapter 2/Tile 1");
+        host.Execute("wait 1");
+        Assert.NotNull(GameObject.Find("StartDialog(Clone)"));
+
+        PlayerPrefs.DeleteKey("Chapter 1/cutsceneplayed");
+        Map(3);
+        host.Execute("tap Map/Chapter 1/Tile 1");
+        host.Execute("wait 1");
+        Assert.Equal("Chapter 1 Unlock", Cutscene.act_cutscene.name);
+        host.Execute("tap 640,360");
+        host.Execute("wait 0.3");
+        Assert.Empty(Bubbles());
+        Assert.Equal(ChapterWalker.State.walk, Chapter1.walker.sTate);
+        host.Execute("tap 640,360");
+        Assert.NotNull(GameObject.Find("Story/Comic01(Clone)"));
+        Assert.Same(Chapter1.minigame_list[1], Chapter1.active_minigame);
+        Assert.True(Vector3.Distance(Chapter1.walker.transform.position, Chapter1.minigame_list[1].transform.position) < 0.5f);
+        host.Execute("tap 640,360");
+        host.Execute("wait 3");
+        Assert.False(Cutscene.cutscene_running);
+        Assert.Empty(Engine.Exceptions);
+    }
+
+    // J21: the story dialog box and the legacy speech bubble (no caller in the game) show what they are given.
+    [Fact]
+    public void TheStoryDialogBoxAndTheLegacyBubbleShowWhatTheyAreGiven()
+    {
+        Saved(1);
+        Map(1);
+        StoryDialogCustom.startStoryWithManualTerms(new System.Collections.Generic.List<string> { "Intro/01l_Hello there", "Intro/02r_Hi!" });
+        host.Execute("wait 1");
+        Assert.Equal("Intro/01l_Hello there", GameObject.Find("StoryDialogCustom(Clone)/Left Bubble/Text").GetComponent<Text>().text);
+        Assert.Null(GameObject.Find("StoryDialogCustom(Clone)/Right Bubble"));
+        host.Execute("click StoryDialogCustom(Clone)/Close");
+        host.Execute("wait 1");
+        Assert.Equal("Intro/02r_Hi!", GameObject.Find("StoryDialogCustom(Clone)/Right Bubble/Text").GetComponent<Text>().text);
+        host.Execute("click StoryDialogCustom(Clone)/Close");
+        host.Execute("wait 0.1");
+        Assert.Null(GameObject.Find("StoryDialogCustom(Clone)"));
+
+        var canvas = GameObject.Find("Story");
+        var bubble = SpeechBubble.create("!Shopping Cart/No Meat", Vector3.zero, canvas);
+        host.Execute("wait 0.1");
+        Assert.Equal("!", bubble.text.text);
+        host.Execute("click Story/Speech Bubble(Clone)/Image");
+        Assert.Equal("No meat", bubble.text.text);
+        host.Execute("wait 4");
+        Assert.Null(GameObject.Find("Story/Speech Bubble(Clone)"));
+        Assert.Empty(Engine.Exceptions);
+    }
+}
