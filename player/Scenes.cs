@@ -7,7 +7,12 @@ public static partial class Scenes
         Map();
         Minigames();
         Aid();
+        AidB();
         Trivia();
         Cutscenes();
+        ShoppingCart();
+        Rescue();
+        Calendar();
+        RecycleB();
     }
 }

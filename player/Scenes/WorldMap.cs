@@ -15,7 +15,6 @@ public static partial class Scenes
     static void Map()
     {
         Engine.RegisterScene("world_map_test", WorldMap);
-        Resources.RegisterPrefab("Minigames/Rescuegame/Prefabs/RescueData", RescueData);
         Resources.RegisterPrefab("Prefabs/GUI/SpeechBubble_v2", SpeechBubble);
     }
 
@@ -47,6 +46,8 @@ public static partial class Scenes
         var managers = Make.Go("Managers");
         managers.AddComponent<DidYouKnowManager>();
         managers.AddComponent<TriviaDataHolder>();
+        managers.AddComponent<CalendarBHolder>();
+        managers.AddComponent<ShoppingCartHolder>();
         var sdg = managers.AddComponent<SDGManager>();
         sdg.sdgIcons = new[] { Resources.Load<Sprite>("Textures/SDG/sdg01"), Resources.Load<Sprite>("Textures/SDG/sdg02") };
         sdg.sdgColors = new[] { Color.red, Color.yellow };
@@ -174,7 +175,7 @@ public static partial class Scenes
         var ch1 = MakeChapter(map, "Chapter 1", new Vector3(0, 0, 0), "Chapter1", true, new[]
         {
             TileSpec("Tile 1", MinigameTest.Type.Aid, "s1", -3, 0, t => { t.locked = false; t.start_pillar_display = t.start_level_display = true; }),
-            TileSpec("Tile 2", MinigameTest.Type.Rescue, "s1", -1, 1, t => { t.start_superpower_display = true; t.rate_us_screen = true; }),
+            TileSpec("Tile 2", MinigameTest.Type.Rescue, "s1,s2", -1, 1, t => { t.start_superpower_display = true; t.rate_us_screen = true; }),
             TileSpec("Tile 3", MinigameTest.Type.Trivia, "s1", 1, 0, t => { t.start_resource_collect = true; t.facebook_offer_screen = true; }),
             TileSpec("Tile 4", MinigameTest.Type.Shopping, "s1", 3, 1, t => { t.start_sdg = true; t.shop_screen = true; }),
         });
@@ -424,22 +425,6 @@ public static partial class Scenes
     }
 
     // ---------------- Resources prefabs ----------------
-
-    static GameObject RescueData()
-    {
-        var root = Make.Go("RescueData");
-        foreach (var s in new[] { "s1", "s2" })
-            Make.Child<RescueGameLevelData>(s, root.transform, d =>
-            {
-                d.situation_id = s;
-                d.difficulty = s == "s1" ? 1 : 2;
-                d.description_term = "Rescue/" + s + "/Briefing";
-                d.start_title = "Rescue/" + s + "/Title";
-                d.did_you_know_terms = new List<string> { s == "s1" ? "Chapter1_01" : "Chapter1_02" };
-                d.character_data = new List<CharacterData>();
-            });
-        return root;
-    }
 
     static GameObject SpeechBubble()
     {

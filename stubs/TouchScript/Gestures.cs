@@ -1,5 +1,6 @@
 // Stand-ins for TouchScript's TapGesture, PressGesture, ReleaseGesture and TransformGesture (TouchScript 8 API), written from the scripts' calls.
 using System;
+using System.Linq;
 using UnityEngine;
 
 namespace TouchScript.Gestures
@@ -50,7 +51,8 @@ namespace TouchScript.Gestures
     // in which it moves, with DeltaPosition the movement of its world point on the plane through the object parallel to
     // the camera's view plane (the first one counts from where the touch began); TransformCompleted when the touches end
     // or on Cancel. The deltas keep their last values until the next transform starts. The device feeds one finger:
-    // DeltaScale stays 1.
+    // DeltaScale stays 1. A touch that a transform gesture on a child also follows is the child's: the parent's does
+    // not begin (TouchScript lets the gesture nearest the hit object begin, and fails its parents' that would compete).
     public class TransformGesture : Gesture
     {
         public const float ScreenThreshold = 5f;
@@ -77,13 +79,20 @@ namespace TouchScript.Gestures
             if (touch != ActiveTouches[0]) return;
             if (!transforming)
             {
-                if ((touch.Position - touch.StartPosition).magnitude <= ScreenThreshold) return;
+                if ((touch.Position - touch.StartPosition).magnitude <= ScreenThreshold || ChildTakes(touch)) return;
                 transforming = true;
                 deltaPosition = Delta(touch.StartPosition, touch.Position);
                 Raise(TransformStarted);
             }
             else deltaPosition = Delta(touch.PreviousPosition, touch.Position);
             Raise(Transformed);
+        }
+
+        bool ChildTakes(TouchPoint touch)
+        {
+            foreach (var g in GetComponentsInChildren<TransformGesture>())
+                if (g != this && g.ActiveTouches.Any(t => t.Id == touch.Id)) return true;
+            return false;
         }
 
         Vector3 Delta(Vector2 from, Vector2 to)

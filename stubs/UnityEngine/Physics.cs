@@ -83,7 +83,8 @@ namespace UnityEngine
 
     public enum ForceMode { Force = 0, Impulse = 1, VelocityChange = 2, Acceleration = 5 }
 
-    // A body that moves its object by its velocity each frame; gravity pulls it when useGravity is set.
+    // A body that moves its object by its velocity each frame; gravity pulls it when useGravity is set. A falling body
+    // that has colliders comes to rest on the top of the first (non-trigger) collider it reaches from above.
     public class Rigidbody : MonoBehaviour
     {
         public Vector3 velocity;
@@ -110,6 +111,29 @@ namespace UnityEngine
             if (isKinematic) return;
             if (useGravity) velocity += new Vector3(0, -9.81f, 0) * Time.fixedDeltaTime;
             transform.position += velocity * Time.fixedDeltaTime;
+            Land();
+        }
+
+        // Resting contact, without bounce or sliding: the body's boxes overlap the collider's across, and its bottom
+        // passed the collider's top in this step.
+        void Land()
+        {
+            var own = GetComponentsInChildren<Collider>();
+            if (velocity.y > 0 || own.Length == 0) return;
+            var body = own[0].bounds;
+            foreach (var c in own) body.Encapsulate(c.bounds);
+            float fall = -velocity.y * Time.fixedDeltaTime, top = float.NegativeInfinity;
+            foreach (var root in Engine.Roots())
+                foreach (var c in root.GetComponentsInChildren<Collider>())
+                {
+                    var b = c.bounds;
+                    if (c.isTrigger || !c.enabled || c.transform.IsChildOf(transform) || body.min.x >= b.max.x || body.max.x <= b.min.x
+                        || body.min.z >= b.max.z || body.max.z <= b.min.z || body.min.y > b.max.y || body.min.y + fall + 1e-4f < b.max.y) continue;
+                    top = Mathf.Max(top, b.max.y);
+                }
+            if (float.IsNegativeInfinity(top)) return;
+            transform.position += new Vector3(0, top - body.min.y, 0);
+            velocity = Vector3.zero;
         }
     }
 }

@@ -134,6 +134,7 @@ namespace UnityEngine
     {
         readonly Dictionary<string, object> props = new Dictionary<string, object>();
         public Shader shader { get; set; }
+        Material() { } // the blank placeholder that Resources.Load gives
         public Material(Shader shader) { this.shader = shader; }
         public Material(Material source)
         {

@@ -347,6 +347,7 @@ public class ShoppingCartGame : Minigame
 			}
 		}
 
+		if (start_cutscene)
 		start_cutscene.GetComponent<Cutscene>().onFinishDelegates += ()=>{
 			StartCoroutine(swapSwappables(3f, 0.1f));
 		};
@@ -462,9 +463,12 @@ public class ShoppingCartGame : Minigame
 			}
 		};
 
+		if (_luxuryBar.m_OnAboveDelegates == null)
+		{
 		_luxuryBar.m_OnAboveDelegates += (above)=>{ onSliderAboveSound(above); };
 		_energyBar.m_OnAboveDelegates += (above)=>{ onSliderAboveSound(above); };
 		_healthBar.m_OnAboveDelegates += (above)=>{ onSliderAboveSound(above); };
+		}
 
 		if (ShoppingCartElement._grabbedElement != null && ShoppingCartElement._grabbedElement._product != null)
 		{

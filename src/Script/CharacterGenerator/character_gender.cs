@@ -1,5 +1,5 @@
 public enum character_gender
 {
-	male,
-	female
+	female,
+	male
 }

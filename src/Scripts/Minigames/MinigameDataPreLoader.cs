@@ -62,7 +62,7 @@ public class MinigameDataPreLoader
     private static game_data get_calendar_data(string sitid)
     {
         var gdat = new game_data();
-        if (!ShoppingCartHolder.instance)
+        if (!CalendarBHolder.instance)
             return gdat;
         CalendarBSituation shopMissionData = null;
         var dict = CalendarBHolder.instance.Situations;

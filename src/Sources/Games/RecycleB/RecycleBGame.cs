@@ -444,7 +444,7 @@ public class RecycleBGame : QueueGame
         if (this.finishgamecalled)
             return true;
 
-        if (this.heroes.Count == 0 && character_index == character_data.Count)
+        if (this.heroes.Count == 0 && queue.heroCount == 0 && character_index == character_data.Count)
         {
             return true;
         }

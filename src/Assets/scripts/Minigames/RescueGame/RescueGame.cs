@@ -294,7 +294,7 @@ public class RescueGame : Minigame
 
         if (layoutPrefab)
         {
-            if (layoutobject) { Destroy(layoutobject); }
+            if (layoutobject) { DestroyImmediate(layoutobject); }
             layoutobject = GameObject.Instantiate(layoutPrefab);
             layoutobject.transform.SetParent(transform, true);
             layoutobject.SetActive(true);
@@ -790,6 +790,7 @@ public class RescueGame : Minigame
     float gameTimer;
 
     float sumgameTimer;
+    int sumsavedsoulcount;
     public bool blockUI;
     public void finishGame()
     {
@@ -799,6 +800,7 @@ public class RescueGame : Minigame
         }
         finishgamecalled = true;
         sumgameTimer += gameTimer;
+        sumsavedsoulcount += saved_soul_count;
         if (finishsuccess() && situationindex < situationlist.Count)
         {
             gameObject.SetActive(false);
@@ -816,7 +818,7 @@ public class RescueGame : Minigame
                 if (act_level_data.time_limit == -1 || act_level_data.time_limit > gameTimer)
                 {
                     // Positive ending, full score.
-                    int soulBonus = soul_base_score * saved_soul_count;
+                    int soulBonus = soul_base_score * sumsavedsoulcount;
                     int timeBonus = 0;
                     if (sumgameTimer > 2 * act_level_data.time_bonus_reference)
                     {

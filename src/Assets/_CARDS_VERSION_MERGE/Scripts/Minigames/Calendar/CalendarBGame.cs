@@ -386,7 +386,7 @@ public class CalendarBGame : Minigame {
             }
         }
 
-        start_cutscene.GetComponent<Cutscene>().onFinishDelegates += delegate () {
+        if (start_cutscene) start_cutscene.GetComponent<Cutscene>().onFinishDelegates += delegate () {
             StartCoroutine(swapSwappables(3f, 0.1f));
         };
     }
