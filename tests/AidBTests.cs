@@ -1,61 +1,22 @@
-using System;
-using System.Linq;
-using UnityEngine;
-using UnityEngine.SceneManagement;
-using UnityEngine.UI;
-using Xunit;
-
 // J26 (AidB distribution): the visitors of a situation, one at a time, from the queue through registration, an offer and
 // the exit, played with the player's commands from the map's tile (or loaded as GameEngine.startMission loads a mission).
-public class AidBTests : World
+public class AidBTests : MissionWorld
 {
-    Host host;
-    int mapExceptions;
-
     static AidBDistributionGame Game { get { return AidBDistributionGame.instance; } }
 
     // A save with chapter 2 open, the map past what it may open with.
-    void Map()
+    void SavedMap()
     {
-        PlayerPrefs.SetInt("Resource/Level", 2);
-        foreach (var chapter in new[] { "Chapter 1", "Chapter 2" })
-        {
-            PlayerPrefs.SetInt(chapter + "/isactive", 1);
-            PlayerPrefs.SetInt(chapter + "/cutsceneplayed", 1);
-        }
-        PlayerPrefs.SetInt("Chapter 2/Tile 1/locked", 0);
-        host = new Host("world_map_test", 0, PrefsFile);
-        host.Execute("wait 3");
-        for (int i = 0; i < 15 && (Cutscene.cutscene_running || GameEngine.instance._isDialogActive); i++)
-        {
-            host.Execute("tap 20,20");
-            host.Execute("wait 1");
-        }
-        mapExceptions = Engine.Exceptions.Count;
+        ChapterTwoOpen("Tile 1");
+        MinigameMap();
     }
 
     // The mission loaded as GameEngine.startMission loads it, past the tutorial overlay.
     void Mission(string situation)
     {
-        Map();
-        GameEngine.instance.setGenerator(GameEngine.instance.mapHolder.transform.Find("Chapter 2/Tile 1").GetComponent<MinigameTest>(), situation);
-        GameEngine.instance.MinigameSceneName = "aid_b_minigame";
-        SceneManager.LoadScene("aid_b_minigame", LoadSceneMode.Additive);
-        host.Execute("wait 0.1");
-        foreach (var go in GameEngine.instance._gameObjectsToHideDuringMinigame) go.SetActive(false);
-        PastTutorial();
-    }
-
-    void PastTutorial()
-    {
-        WaitFor(() => GameObject.Find("MINIGAME/AidB Tutorial(Clone)") != null);
-        host.Execute("tap 20,20");
-    }
-
-    void WaitFor(Func<bool> done, float seconds = 40, float step = 0.5f)
-    {
-        for (float t = 0; t < seconds && !done(); t += step) host.Execute(FormattableString.Invariant($"wait {step}"));
-        Assert.True(done());
+        SavedMap();
+        StartMission("aid_b_minigame", "Chapter 2/Tile 1", situation);
+        PastTutorial("AidB Tutorial");
     }
 
     // The visitor who came to the queue spot and is being served.
@@ -67,7 +28,7 @@ public class AidBTests : World
         return h;
     }
 
-    void Drag(AidBDistributionHero h, string spot) { host.Execute("drag " + h.mc.name + "/Model/Hip/Head " + spot); }
+    void Drag(AidBDistributionHero h, string spot) { Drag(h.mc, spot); }
 
     void On(AidBDistributionHero h, string spot)
     {
@@ -80,22 +41,12 @@ public class AidBTests : World
         return GameObject.Find("MINIGAME/Canvas").GetComponentsInChildren<SpeechBubble_v2>().Select(b => b.text.text.Replace("\n", "")).ToArray();
     }
 
-    static string TextAt(string path) { return GameObject.Find(path).GetComponent<Text>().text; }
-
-    string[] Evaluation()
-    {
-        WaitFor(() => GameObject.Find("EvalDialog(Clone)") != null, 60);
-        host.Execute("wait 8");
-        return GameObject.Find("EvalDialog(Clone)").GetComponentsInChildren<Text>().Select(t => t.gameObject.name + ": " + t.text).ToArray();
-    }
-
     [Fact]
     public void J26_EveryVisitorRegisteredGivenAnOfferAndSentOutReachesTheEvaluationWithTheBars()
     {
-        Map();
-        host.Execute("tap Map/Chapter 2/Tile 1");
-        host.Execute("click StartDialog(Clone)/Window/Start");
-        PastTutorial();
+        SavedMap();
+        StartFromTile("Chapter 2/Tile 1");
+        PastTutorial("AidB Tutorial");
         Assert.All(Game.koofa, k => Assert.True(Vector3.Distance(k.spline.m_Points.Last(), k.transform.position) < 0.01f));
 
         var boy = Playing();
@@ -135,12 +86,9 @@ public class AidBTests : World
         Assert.Contains("Score Text(Clone): Base Score: 60", eval);
         Assert.Contains(eval, t => t.StartsWith("Score Text(Clone): Time Bonus: ") && int.Parse(t.Split(' ').Last()) > 0);
         Assert.Equal(new[] { "4", "4", "4" }, new[] { "Planet", "Manpower", "Assets" }.Select(p => TextAt("EvalDialog(Clone)/Window/Rewards/" + p + "/Text")));
-        host.Execute("tap 640,360");
-        host.Execute("wait 1");
-        host.Execute("click EvalDialog(Clone)/Window/Done");
-        host.Execute("wait 3");
+        Claim();
         Assert.Equal(3, PlayerPrefs.GetInt("Chapter 2/Tile 1/rank"));
-        Assert.Empty(Engine.Exceptions.Skip(mapExceptions));
+        NoExceptionsInTheMinigame();
     }
 
     // A visitor goes only where the rules let them: not to an offer or the exit before registration, not to an offer whose
@@ -187,7 +135,7 @@ public class AidBTests : World
         Drag(grandma, "Medicine");
         On(grandma, "Registration");
         Assert.False(grandma.Satisfied);
-        Assert.Empty(Engine.Exceptions.Skip(mapExceptions));
+        NoExceptionsInTheMinigame();
     }
 
     // A time limit ends the game with whom it served; below the first rank the bars earn the pillars nothing.
@@ -209,6 +157,6 @@ public class AidBTests : World
         Assert.DoesNotContain(eval, t => t.Contains("Time Bonus"));
         Assert.Contains("Text: Try again!", eval);
         Assert.Null(GameObject.Find("EvalDialog(Clone)/Window/Rewards/Manpower"));
-        Assert.Empty(Engine.Exceptions.Skip(mapExceptions));
+        NoExceptionsInTheMinigame();
     }
 }

@@ -1,70 +1,22 @@
-using System;
-using System.Linq;
-using UnityEngine;
-using UnityEngine.SceneManagement;
-using UnityEngine.UI;
-using Xunit;
-
 // J23 (the parts every minigame shares), J24 (Aid distribution), J25 (Recycle) and J32 (the smog interlude), played with
 // the player's commands on the map: from the tile, or loaded as GameEngine.startMission loads a mission.
-public class AidTests : World
+public class AidTests : MissionWorld
 {
     static readonly string[] Goods = { "Food", "Water", "Medicine" };
     static readonly string[] Bins = { "Paper", "Glass", "Plastic", "Metal" };
-    Host host;
-    int mapExceptions;
 
     static AidDistributionGame Game { get { return AidDistributionGame.instance; } }
 
-    // The map, past what it may open with (a cutscene, a tutorial: a touch takes a step of them away, as a player does).
-    void Map()
-    {
-        host = new Host("world_map_test", 0, PrefsFile);
-        host.Execute("wait 3");
-        for (int i = 0; i < 15 && (Cutscene.cutscene_running || GameEngine.instance._isDialogActive); i++)
-        {
-            host.Execute("tap 20,20");
-            host.Execute("wait 1");
-        }
-        mapExceptions = Engine.Exceptions.Count;
-    }
-
-    void NoExceptionsInTheMinigame() { Assert.Empty(Engine.Exceptions.Skip(mapExceptions)); }
-
     void FromTile(string tile)
     {
-        Map();
-        host.Execute("tap Map/Chapter 1/" + tile);
-        host.Execute("click StartDialog(Clone)/Window/Start");
+        MinigameMap();
+        StartFromTile("Chapter 1/" + tile);
     }
 
     void Mission(string scene, string tile, string situation)
     {
-        Map();
-        Start(scene, tile, situation);
-    }
-
-    // A mission loaded the way GameEngine.startMission loads it: the tile and situation, the scene added, the map hidden.
-    void Start(string scene, string tile, string situation)
-    {
-        GameEngine.instance.setGenerator(GameEngine.instance.mapHolder.transform.Find(tile).GetComponent<MinigameTest>(), situation);
-        GameEngine.instance.MinigameSceneName = scene;
-        SceneManager.LoadScene(scene, LoadSceneMode.Additive);
-        host.Execute("wait 0.1");
-        foreach (var go in GameEngine.instance._gameObjectsToHideDuringMinigame) go.SetActive(false);
-    }
-
-    void WaitFor(Func<bool> done, float seconds = 40)
-    {
-        for (float t = 0; t < seconds && !done(); t += 0.5f) host.Execute("wait 0.5");
-        Assert.True(done());
-    }
-
-    // The tutorial overlay comes after the start (and its dialog); a touch takes it away.
-    void PastTutorial(string name)
-    {
-        WaitFor(() => GameObject.Find("MINIGAME/" + name + "(Clone)") != null);
-        host.Execute("tap 20,20");
+        MinigameMap();
+        StartMission(scene, tile, situation);
     }
 
     AidDistributionHero OnQueueSpot()
@@ -74,7 +26,7 @@ public class AidTests : World
         return h;
     }
 
-    void Drag(AidDistributionHero h, string spot) { host.Execute("drag " + h.mc.name + "/Model/Hip/Head " + spot); }
+    void Drag(AidDistributionHero h, string spot) { Drag(h.mc, spot); }
 
     void BackOn<T>(AidDistributionHero h) where T : AidSpot { WaitFor(() => h.ActSlot is T && h.State == AidDistributionHero.eState.onspot, 10); }
 
@@ -97,20 +49,13 @@ public class AidTests : World
         Drag(h, "Exit");
     }
 
-    string[] Evaluation()
-    {
-        WaitFor(() => GameObject.Find("EvalDialog(Clone)") != null, 60);
-        host.Execute("wait 8");
-        return GameObject.Find("EvalDialog(Clone)").GetComponentsInChildren<Text>().Select(t => t.gameObject.name + ": " + t.text).ToArray();
-    }
-
     [Fact]
     public void J23_StartDialogGoTutorialAndPauseWhoseAbortEndsWithAnEmptyResult()
     {
         FromTile("Tile 1");
         var bubble = "MINIGAME/Canvas/SpeechBubble_v2(Clone)/Body/Text";
-        WaitFor(() => GameObject.Find(bubble) != null && GameObject.Find(bubble).GetComponent<Text>().text.EndsWith("first."));
-        Assert.Equal("Welcome to the aid station! Register everyone first.", GameObject.Find(bubble).GetComponent<Text>().text.Replace("\n", ""));
+        WaitFor(() => GameObject.Find(bubble) != null && TextAt(bubble).EndsWith("first."));
+        Assert.Equal("Welcome to the aid station! Register everyone first.", TextAt(bubble).Replace("\n", ""));
         Assert.NotNull(Game.dialog_hero);
         Assert.False(Game.gotext.activeSelf);
         PastTutorial("Aid Tutorial");
@@ -142,14 +87,14 @@ public class AidTests : World
         PastTutorial("Recycle Tutorial");
         Game.AbortGame();
         host.Execute("wait 1");
-        Start("recycle_minigame", "Chapter 2/Tile 2", "s1");
+        StartMission("recycle_minigame", "Chapter 2/Tile 2", "s1");
         host.Execute("wait 5");
         Assert.True(Game.gotext.activeSelf);
         Assert.Null(GameObject.Find("MINIGAME/Recycle Tutorial(Clone)"));
         Game.AbortGame();
         host.Execute("wait 1");
         Minigame.last_tutorial_play_hours[(int)MinigameTest.Type.Recycle] -= 24;
-        Start("recycle_minigame", "Chapter 2/Tile 2", "s1");
+        StartMission("recycle_minigame", "Chapter 2/Tile 2", "s1");
         PastTutorial("Recycle Tutorial");
         NoExceptionsInTheMinigame();
     }
@@ -176,7 +121,7 @@ public class AidTests : World
         Assert.Contains("Score Text(Clone): Base Score: 400", eval);
         Assert.Contains("Score Text(Clone): Resource Bonus: 40", eval);
         Assert.Contains(eval, t => t.StartsWith("Score Text(Clone): Time Bonus: ") && int.Parse(t.Split(' ').Last()) > 200);
-        Assert.Equal(new[] { "Text: 6", "Text: 2", "Text: 2" }, new[] { "Planet", "Manpower", "Assets" }.Select(p => "Text: " + GameObject.Find("EvalDialog(Clone)/Window/Rewards/" + p + "/Text").GetComponent<Text>().text));
+        Assert.Equal(new[] { "Text: 6", "Text: 2", "Text: 2" }, new[] { "Planet", "Manpower", "Assets" }.Select(p => "Text: " + TextAt("EvalDialog(Clone)/Window/Rewards/" + p + "/Text")));
         Assert.NotNull(GameObject.Find("EvalDialog(Clone)/Window/Success Bar/Stars/Star 3/Gold"));
         NoExceptionsInTheMinigame();
     }

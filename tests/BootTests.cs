@@ -1,7 +1,3 @@
-using UnityEngine;
-using UnityEngine.UI;
-using Xunit;
-
 // J01 and J02: the two first scenes, each ending in the world map.
 public class BootTests : World
 {

@@ -1,58 +1,41 @@
-using System.Linq;
-using UnityEngine;
-using UnityEngine.SceneManagement;
-using UnityEngine.UI;
-using Xunit;
-
 // J30 (the Calendar minigame), played with the player's commands: from its tile on the map, or loaded as
 // GameEngine.startMission loads a mission (situation s2 has no start dialog).
-public class CalendarTests : World
+public class CalendarTests : MissionWorld
 {
-    Host host;
-
     static CalendarBGame Game { get { return CalendarBGame.instance; } }
-    static string TextAt(string path) { return GameObject.Find(path).GetComponent<Text>().text; }
     static string Left(string task) { var t = GameObject.Find("CalendarElement " + task + "/Left"); return t != null ? t.GetComponent<Text>().text : null; }
     static string Cell(int d, int s) { return "CalendarSlot d" + d + ",s" + s; }
     static string OnCell(int d, int s) { var e = GameObject.Find(Cell(d, s)).GetComponent<CalendarBSlot>()._elementOnMe; return e != null ? e._task._name : null; }
     static float[] Bars() { return new[] { Game.planetBar, Game.manpowerBar, Game.assetsBar }.Select(b => b.Value).ToArray(); }
 
     // The map with chapter 2 open (its unlock cutscene seen).
-    void Map()
+    void SavedMap()
     {
-        PlayerPrefs.SetInt("Resource/Level", 2);
-        foreach (var c in new[] { "Chapter 1", "Chapter 2" })
-        {
-            PlayerPrefs.SetInt(c + "/isactive", 1);
-            PlayerPrefs.SetInt(c + "/cutsceneplayed", 1);
-        }
-        PlayerPrefs.SetInt("Chapter 2/Tile 4/locked", 0);
-        host = new Host("world_map_test", 0, PrefsFile);
-        host.Execute("wait 3");
+        ChapterTwoOpen("Tile 4");
+        Map();
     }
 
     void Situation(string situation)
     {
-        Map();
-        GameEngine.instance.setGenerator(GameEngine.instance.mapHolder.transform.Find("Chapter 2/Tile 4").GetComponent<MinigameTest>(), situation);
-        GameEngine.instance.MinigameSceneName = "calendargame_b";
-        SceneManager.LoadScene("calendargame_b", LoadSceneMode.Additive);
+        SavedMap();
+        LoadMission("calendargame_b", "Chapter 2/Tile 4", situation);
         host.Execute("wait 1");
     }
 
     void Drag(string card, string to) { host.Execute("drag " + card + " " + to); }
 
-    string[] Evaluation()
+    // The evaluation's texts once it shows (looked for up to 10 seconds, without failing there) and has played for 8.
+    string[] Evaluated()
     {
         for (int i = 0; i < 20 && GameObject.Find("EvalDialog(Clone)") == null; i++) host.Execute("wait 0.5");
         host.Execute("wait 8");
-        return GameObject.Find("EvalDialog(Clone)").GetComponentsInChildren<Text>().Select(t => t.gameObject.name + ": " + t.text).ToArray();
+        return EvaluationTexts();
     }
 
     [Fact]
     public void J30_FromItsTileTheWeekIsPlannedAndScored()
     {
-        Map();
+        SavedMap();
         host.Execute("tap Map/Chapter 2/Tile 4");
         host.Execute("wait 1");
         Assert.Equal("A week to plan", TextAt("StartDialog(Clone)/Window/Title"));
@@ -79,15 +62,12 @@ public class CalendarTests : World
         Assert.Equal(new[] { 11f, 17f, 22f }, Bars());
         host.Execute("click MINIGAME/Canvas/Finish");
 
-        var eval = Evaluation();
+        var eval = Evaluated();
         Assert.Contains("Score Text(Clone): Base Score: 500", eval);
         Assert.Contains("Score Text(Clone): Bonus: 100", eval);
         Assert.NotNull(GameObject.Find("EvalDialog(Clone)/Window/Success Bar/Stars/Star 2/Gold"));
         Assert.Null(GameObject.Find("EvalDialog(Clone)/Window/Success Bar/Stars/Star 3/Gold"));
-        host.Execute("tap 640,360");
-        host.Execute("wait 1");
-        host.Execute("click EvalDialog(Clone)/Window/Done");
-        host.Execute("wait 3");
+        Claim();
         Assert.Equal(2, GameObject.Find("Map/Chapter 2/Tile 4").GetComponent<MinigameTest>().Rank);
         Assert.Empty(Engine.Exceptions);
     }
@@ -140,7 +120,7 @@ public class CalendarTests : World
         Assert.Equal("Hmm, you have not filled up the required pillar levels. Next time work more on yourDevelopment, Health, Social pillars!",
             TextAt("MINIGAME/Canvas/SpeechBubble_v2(Clone)/Body/Text").Replace("\n", ""));
         host.Execute("click MINIGAME/Canvas/Finish");
-        var eval = Evaluation();
+        var eval = Evaluated();
         Assert.DoesNotContain(eval, t => t.StartsWith("Score Text"));
         Assert.Contains("Text: Try again!", eval);
         Assert.All(new[] { "Planet", "Manpower", "Assets" }, p => Assert.Null(GameObject.Find("EvalDialog(Clone)/Window/Rewards/" + p)));

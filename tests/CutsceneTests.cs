@@ -1,24 +1,11 @@
-using System.IO;
-using System.Linq;
 using DarkTonic.MasterAudio;
-using UnityEngine;
-using UnityEngine.UI;
-using Xunit;
 
 // J09, J21 and J22: the map's cutscenes (chapter unlock, a tile's leave cutscene, the replay from the start dialog),
 // their story dialogs and the comic, played with the player's commands.
 public class CutsceneTests : World
 {
-    Host host;
-
-    void Map(float wait)
-    {
-        host = new Host("world_map_test", 0, PrefsFile);
-        host.Execute("wait " + wait);
-    }
-
     // A save with chapter 1 open at the given level, its unlock cutscene seen.
-    static void Saved(int level)
+    static void ChapterOneOpen(int level)
     {
         PlayerPrefs.SetInt("Resource/Level", level);
         PlayerPrefs.SetInt("Chapter 1/isactive", 1);
@@ -60,7 +47,7 @@ public class CutsceneTests : World
         Assert.Equal(1, PlayerPrefs.GetInt("Chapter 1/cutsceneplayed"));
         host.Execute("tap Map/Chapter 1/Tile 1");
         host.Execute("wait 1");
-        Assert.Equal("Food for the village", GameObject.Find("StartDialog(Clone)/Window/Title").GetComponent<Text>().text);
+        Assert.Equal("Food for the village", TextAt("StartDialog(Clone)/Window/Title"));
         Assert.Empty(Engine.Exceptions);
     }
 
@@ -83,12 +70,8 @@ public class CutsceneTests : World
         Assert.Equal(new[] { "By morning the fields were under water.", "Our <color=#008aff>harvest</color> is gone!" }, Boxes());
         Assert.NotNull(GameObject.Find("Story/Comic01(Clone)/Background/Panel 2/Comic Text Box(Clone)/Leg"));
 
-        var console = System.Console.Out;
-        var sound = new StringWriter();
-        System.Console.SetOut(sound);
-        try { host.Execute("tap 640,360"); host.Execute("wait 3"); }
-        finally { System.Console.SetOut(console); }
-        Assert.Single(sound.ToString().Split('\n'), l => l.StartsWith("sound: fade out Comic/Flood"));
+        var sound = Sounds("tap 640,360", "wait 3");
+        Assert.Single(sound.Split('\n'), l => l.StartsWith("sound: fade out Comic/Flood"));
         Assert.Null(GameObject.Find("Story/Comic01(Clone)"));
         Assert.Null(GameObject.Find("Story/WideScreen/Tap to skip"));
         Assert.False(Cutscene.cutscene_running);
@@ -99,7 +82,7 @@ public class CutsceneTests : World
     [Fact]
     public void J09_TheStartDialogReplaysThePreviousCutsceneAndComesBack()
     {
-        Saved(1);
+        ChapterOneOpen(1);
         Map(3);
         host.Execute("tap Map/Chapter 1/Tile 1");
         host.Execute("wait 1");
@@ -125,7 +108,7 @@ public class CutsceneTests : World
     [Fact]
     public void AFinishedTileWalksOnAfterItsEvaluationAndItsReplayGivesTheMusicBack()
     {
-        Saved(3);
+        ChapterOneOpen(3);
         PlayerPrefs.SetInt("Resource/Superpower", 1);
         Map(3);
         host.Execute("tap Map/Chapter 1/Tile 1");
@@ -160,7 +143,7 @@ public class CutsceneTests : World
     [Fact]
     public void TheFirstTapPlaysTheUnlockCutsceneAndTapsSkipItsSteps()
     {
-        Saved(2);
+        ChapterOneOpen(2);
         PlayerPrefs.SetInt("Chapter 2/isactive", 1);
         PlayerPrefs.SetInt("Chapter 2/Tile 1/locked", 0);
         Map(3);
@@ -200,15 +183,15 @@ public class CutsceneTests : World
     [Fact]
     public void TheStoryDialogBoxAndTheLegacyBubbleShowWhatTheyAreGiven()
     {
-        Saved(1);
+        ChapterOneOpen(1);
         Map(1);
         StoryDialogCustom.startStoryWithManualTerms(new System.Collections.Generic.List<string> { "Intro/01l_Hello there", "Intro/02r_Hi!" });
         host.Execute("wait 1");
-        Assert.Equal("Intro/01l_Hello there", GameObject.Find("StoryDialogCustom(Clone)/Left Bubble/Text").GetComponent<Text>().text);
+        Assert.Equal("Intro/01l_Hello there", TextAt("StoryDialogCustom(Clone)/Left Bubble/Text"));
         Assert.Null(GameObject.Find("StoryDialogCustom(Clone)/Right Bubble"));
         host.Execute("click StoryDialogCustom(Clone)/Close");
         host.Execute("wait 1");
-        Assert.Equal("Intro/02r_Hi!", GameObject.Find("StoryDialogCustom(Clone)/Right Bubble/Text").GetComponent<Text>().text);
+        Assert.Equal("Intro/02r_Hi!", TextAt("StoryDialogCustom(Clone)/Right Bubble/Text"));
         host.Execute("click StoryDialogCustom(Clone)/Close");
         host.Execute("wait 0.1");
         Assert.Null(GameObject.Find("StoryDialogCustom(Clone)"));

@@ -1,6 +1,4 @@
-using System.Collections.Generic;
 using LitJson;
-using Xunit;
 
 // J34: jh typed reads from a sheet that LitJson parsed and WRUtil turned into columns.
 public class DataTests : World

@@ -1,7 +1,4 @@
-using System.Collections.Generic;
 using System.IO;
-using UnityEngine;
-using Xunit;
 
 // J33: JSON / JSONValue parse and write JSON text; JSONFile loads a config with its preprocessor.
 public class JsonTests : World

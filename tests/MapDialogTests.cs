@@ -1,38 +1,10 @@
-using System.Linq;
 using DarkTonic.MasterAudio;
-using UnityEngine;
 using UnityEngine.Purchasing;
-using UnityEngine.UI;
-using Xunit;
 
 // J13, J14, J15, J18, J19 and J20: the map's pickups, SDG achievements, info button, settings, shop, rate-us and
 // Facebook dialogs, played on the map in the player.
 public class MapDialogTests : World
 {
-    // A save: level and chapter 1 open, its first tiles done with rank 3 (the next one open).
-    void Saved(int level, int won)
-    {
-        PlayerPrefs.SetInt("Resource/Level", level);
-        PlayerPrefs.SetInt("Chapter 1/isactive", 1);
-        PlayerPrefs.SetInt("Chapter 1/cutsceneplayed", 1);
-        PlayerPrefs.SetInt("Chapter 2/isactive", level > 1 ? 1 : 0);
-        PlayerPrefs.SetInt("Chapter 2/cutsceneplayed", 1);
-        for (int i = 1; i <= won + 1 && i <= 4; i++)
-        {
-            PlayerPrefs.SetInt("Chapter 1/Tile " + i + "/locked", 0);
-            PlayerPrefs.SetInt("Chapter 1/Tile " + i + "/rank", i <= won ? 3 : 0);
-        }
-    }
-
-    Host Map()
-    {
-        var host = new Host("world_map_test", 0, PrefsFile);
-        host.Execute("wait 3");
-        return host;
-    }
-
-    static string TextAt(string path) { return GameObject.Find(path).GetComponent<Text>().text; }
-    static int Resource(WRResource.Type t) { return ResourceManager.instance.getResourceValue(t); }
     static string[] Texts(string path) { return GameObject.Find(path).GetComponentsInChildren<Text>().Select(t => t.text).ToArray(); }
 
     static GameObject Pickup(string kind)
@@ -40,23 +12,8 @@ public class MapDialogTests : World
         return GameObject.Find("Map").GetComponentsInChildren<PickupIcon>().Select(p => p.gameObject).FirstOrDefault(g => g.name.StartsWith(kind));
     }
 
-    // Solves the tile with superpower and claims the result.
-    static void Solve(Host host, string tile)
-    {
-        host.Execute("tap " + tile);
-        host.Execute("wait 1");
-        host.Execute("click StartDialog(Clone)/Window/Superpower");
-        host.Execute("wait 1");
-        host.Execute("click AreYouSureDialog(Clone)/Window/Yes");
-        host.Execute("wait 2");
-        host.Execute("tap 640,360");
-        host.Execute("wait 1");
-        host.Execute("click EvalDialog(Clone)/Window/Done");
-        host.Execute("wait 3");
-    }
-
     // Answers every question right and drags the ordering rows into the given order, then claims.
-    static void WinTrivia(Host host, string[] right, string[] order)
+    void WinTrivia(string[] right, string[] order)
     {
         for (GameObject dialog; (dialog = GameObject.Find("OrderDialog(Clone)")) != null || GameObject.Find("TriviaDialog(Clone)") != null; host.Execute("wait 1.5"))
         {
@@ -78,17 +35,14 @@ public class MapDialogTests : World
             }
         }
         host.Execute("wait 3");
-        host.Execute("tap 640,360");
-        host.Execute("wait 1");
-        host.Execute("click EvalDialog(Clone)/Window/Done");
-        host.Execute("wait 3");
+        Claim();
     }
 
     [Fact]
     public void J13_PickupIconsAppearAreCollectedAndKeptAcrossRuns()
     {
-        Saved(1, 3);
-        var host = Map();
+        Saved(1, 3, 3, 3);
+        Map();
         host.Execute("wait 28");
         var dyk = Pickup("DYK Pickup");
         Assert.NotNull(dyk);
@@ -116,7 +70,7 @@ public class MapDialogTests : World
 
         for (int i = 0; i < 10 && Pickup("DYK Pickup") == null; i++) host.Execute("wait 5");
         var kept = Pickup("DYK Pickup").transform.position;
-        host = Map();
+        Map();
         var restored = GameObject.Find("Map/DYK Pickup(Clone)");
         Assert.NotNull(restored);
         Assert.Equal(new Vector2(kept.x, kept.z), new Vector2(restored.transform.position.x, restored.transform.position.z));
@@ -126,8 +80,8 @@ public class MapDialogTests : World
     [Fact]
     public void J14_AchievementsShowTheGoalsByStateAndTheChallengeCompletesOne()
     {
-        Saved(1, 3);
-        var host = Map();
+        Saved(1, 3, 3, 3);
+        Map();
         host.Execute("click HUD/Achievements");
         host.Execute("wait 1");
         var elements = GameObject.Find("AchievementDialog(Clone)").GetComponentsInChildren<AchievementElement>();
@@ -141,7 +95,7 @@ public class MapDialogTests : World
 
         PlayerPrefs.SetInt("SDG01", 100);
         PlayerPrefs.SetInt("SDG02", 1);
-        host = Map();
+        Map();
         host.Execute("click HUD/Achievements");
         host.Execute("wait 1");
         elements = GameObject.Find("AchievementDialog(Clone)").GetComponentsInChildren<AchievementElement>();
@@ -153,7 +107,7 @@ public class MapDialogTests : World
         Assert.Equal("Goal 1: No poverty", TextAt("StartDialog(Clone)/Window/Title"));
         host.Execute("click StartDialog(Clone)/Window/Start");
         host.Execute("wait 2");
-        WinTrivia(host, new[] { "In the countryside", "A steady income" }, new[] { "Go to school", "Learn a trade", "Find a job", "Save money" });
+        WinTrivia(new[] { "In the countryside", "A steady income" }, new[] { "Go to school", "Learn a trade", "Find a job", "Save money" });
         Assert.Equal(1000, PlayerPrefs.GetInt("SDG01"));
         Assert.Equal(sdg_state.completed, SDGManager.instance.list[0].state);
 
@@ -170,8 +124,8 @@ public class MapDialogTests : World
     [Fact]
     public void J15_InfoButtonPlaysThePendingTutorialsThenReplaysThePlayedOnesAcrossRuns()
     {
-        Saved(1, 0);
-        var host = Map();
+        Saved(1);
+        Map();
         Assert.Null(GameObject.Find("HUD/Info"));
         GameEngine.instance.add_tutorial(GameEngine.instance.tutorial_prefab_list[0]);
         GameEngine.instance.add_tutorial(GameEngine.instance.tutorial_prefab_list[1]);
@@ -185,7 +139,7 @@ public class MapDialogTests : World
         host.Execute("wait 0.5");
         Assert.Null(GameObject.Find("Tutorial Map(Clone)"));
 
-        host = Map();
+        Map();
         Assert.Equal("1", TextAt("HUD/Info/Counter"));
         foreach (var expected in new[] { "Tutorial Pillars", "Tutorial Map" })
         {
@@ -197,7 +151,7 @@ public class MapDialogTests : World
         }
         Assert.Null(GameObject.Find("HUD/Info/Counter"));
 
-        host = Map();
+        Map();
         host.Execute("click HUD/Info");
         host.Execute("wait 0.5");
         Assert.NotNull(GameObject.Find("Tutorial Pillars(Clone)"));
@@ -207,8 +161,8 @@ public class MapDialogTests : World
     [Fact]
     public void J18_SettingsSetTheVolumesTryFacebookRollTheCreditsAndOpenRateUs()
     {
-        Saved(1, 1);
-        var host = Map();
+        Saved(1, 3);
+        Map();
         host.Execute("click HUD/Settings");
         host.Execute("wait 1");
         Assert.Equal("v1.0", TextAt("SettingsDialog(Clone)/Window/Version"));
@@ -252,9 +206,9 @@ public class MapDialogTests : World
     [Fact]
     public void CheatsWorkWhileEnabledAndTheToggleHidesThem()
     {
-        Saved(1, 0);
+        Saved(1);
         PlayerPrefs.SetInt("LifeCount", 2);
-        var host = Map();
+        Map();
         host.Execute("click HUD/Settings");
         host.Execute("wait 1");
         host.Execute("click SettingsDialog(Clone)/Window/Life Cheat");
@@ -281,8 +235,8 @@ public class MapDialogTests : World
     [Fact]
     public void J19_ShopListsTheProductsAndAPurchaseAnswersUnpaid()
     {
-        Saved(1, 1);
-        var host = Map();
+        Saved(1, 3);
+        Map();
         host.Execute("click HUD/Shop");
         host.Execute("wait 1");
         var rows = GameObject.Find("PurchaseDialog(Clone)").GetComponentsInChildren<PurchaseElement>();
@@ -310,8 +264,8 @@ public class MapDialogTests : World
     [Fact]
     public void AnApprovedPurchaseWhoseReceiptCannotBeVerifiedIsRefused()
     {
-        Saved(1, 1);
-        var host = Map();
+        Saved(1, 3);
+        Map();
         host.Execute("click HUD/Shop");
         host.Execute("wait 1");
         IAPController.instance.hasNetwork = true;
@@ -327,10 +281,10 @@ public class MapDialogTests : World
     [Fact]
     public void J20_RateUsAfterTheFirstWinTakesTheRatingThenTheTileIsDone()
     {
-        Saved(1, 1);
+        Saved(1, 3);
         PlayerPrefs.SetInt("Resource/Superpower", 1);
-        var host = Map();
-        Solve(host, "Map/Chapter 1/Tile 2");
+        Map();
+        Solve("Map/Chapter 1/Tile 2");
         Assert.Equal("Do you like World Rescue?", TextAt("RateUsDialog(Clone)/Window/Title"));
         host.Execute("click RateUsDialog(Clone)/Window/Button 1");
         host.Execute("wait 1.5");
@@ -351,8 +305,8 @@ public class MapDialogTests : World
     [Fact]
     public void RateUsNoPathsFacebookLaterAndTheRecruiterSetTheirFlagsOrNone()
     {
-        Saved(1, 1);
-        var host = Map();
+        Saved(1, 3);
+        Map();
         foreach (var (button, rated) in new[] { ("Button 3", 0), ("Button 2", 1), ("Button 1", 1) })
         {
             PlayerPrefs.DeleteKey("GameRated");

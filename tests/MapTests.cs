@@ -1,20 +1,10 @@
-using System.Linq;
-using UnityEngine;
-using UnityEngine.UI;
-using Xunit;
-
 // J03, J04, J05, J16 and J17: the world map started in the player.
 public class MapTests : World
 {
-    Host Map() { return new Host("world_map_test", 0, PrefsFile); }
-
-    static string TextAt(string path) { return GameObject.Find(path).GetComponent<Text>().text; }
-
     [Fact]
     public void HubStartsWithItsCatalogueHintsAndGameSpeedKeys()
     {
-        var host = Map();
-        host.Execute("wait 1");
+        Map(1);
         Assert.NotNull(MinigameDataPreLoader.get_game_data(MinigameTest.Type.Aid, "s1"));
         Assert.NotNull(MinigameDataPreLoader.get_game_data(MinigameTest.Type.Recycleb, "s2"));
         Assert.Equal("Tap a tile on the map to start a mission.", GameEngine.instance.getpausehint());
@@ -29,8 +19,7 @@ public class MapTests : World
     [Fact]
     public void DragPansTheCameraWithinTheMapBounds()
     {
-        var host = Map();
-        host.Execute("wait 20");
+        Map(20);
         var before = Camera.main.transform.position;
         host.Execute("drag 640,300 400,300");
         host.Execute("wait 2");
@@ -46,8 +35,7 @@ public class MapTests : World
     [Fact]
     public void ChapterTilesAreInOrderAndTheWalkerStandsAtTheActiveOne()
     {
-        var host = Map();
-        host.Execute("wait 1");
+        Map(1);
         var chapter = GameObject.Find("Map/Chapter 1").GetComponent<Chapter>();
         Assert.Equal(Enumerable.Range(0, chapter.minigame_list.Count), chapter.minigame_list.Select(m => m.index));
         Assert.Equal("Tile 1", chapter.minigame_list[0].name);
@@ -61,8 +49,7 @@ public class MapTests : World
     [Fact]
     public void PauseShowsAHintAndEscapeOpensTheQuitMenu()
     {
-        var host = Map();
-        host.Execute("wait 4");
+        Map(4);
         PlayerPrefs.SetInt("CutsceneAlredyPlayed", 1);
         host.Execute("pause");
         Assert.Equal("Tap a tile on the map to start a mission.", TextAt("HUD/PauseScreen/Hint"));
@@ -85,15 +72,13 @@ public class MapTests : World
     [Fact]
     public void ASecondRunFindsWhatTheFirstSaved()
     {
-        var host = Map();
-        host.Execute("wait 2");
+        Map(2);
         host.Execute("click HUD/Unlock All");
         host.Execute("wait 1");
         int session = GameEngine.instance.SessionNumber;
         Assert.True(GameObject.Find("Map/Chapter 1").GetComponent<Chapter>().minigame_list.All(m => m.Rank == 3));
 
-        host = Map();
-        host.Execute("wait 2");
+        Map(2);
         Assert.Equal(session + 1, GameEngine.instance.SessionNumber);
         Assert.True(GameObject.Find("Map/Chapter 1").GetComponent<Chapter>().minigame_list.All(m => m.Rank == 3));
         Assert.NotNull(GameObject.Find("Map/Chapter 2"));

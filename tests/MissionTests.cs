@@ -1,44 +1,13 @@
-using System;
-using System.Linq;
-using UnityEngine;
-using UnityEngine.SceneManagement;
-using UnityEngine.UI;
-using Xunit;
-
 // J06, J07, J08, J10, J11, J12 and J31: a mission from its map tile through the Trivia minigame to the evaluation.
 public class MissionTests : World
 {
     static readonly string[] Right = { "About two billion", "Dry rice" };
     static readonly string[] Order = { "Queue up", "Register", "Receive the aid", "Go home" };
 
-    // A save: level and chapter 1 open, its first tiles done with the given ranks (the next one open).
-    void Saved(int level, params int[] ranks)
-    {
-        PlayerPrefs.SetInt("Resource/Level", level);
-        PlayerPrefs.SetInt("Chapter 1/isactive", 1);
-        PlayerPrefs.SetInt("Chapter 1/cutsceneplayed", 1);
-        PlayerPrefs.SetInt("Chapter 2/isactive", level > 1 ? 1 : 0);
-        PlayerPrefs.SetInt("Chapter 2/cutsceneplayed", 1);
-        for (int i = 0; i <= ranks.Length; i++)
-        {
-            PlayerPrefs.SetInt("Chapter 1/Tile " + (i + 1) + "/locked", 0);
-            PlayerPrefs.SetInt("Chapter 1/Tile " + (i + 1) + "/rank", i < ranks.Length ? ranks[i] : 0);
-        }
-    }
-
-    Host Map()
-    {
-        var host = new Host("world_map_test", 0, PrefsFile);
-        host.Execute("wait 3");
-        return host;
-    }
-
-    static string TextAt(string path) { return GameObject.Find(path).GetComponent<Text>().text; }
     static MinigameTest Tile(string name) { return GameObject.Find("Map/Chapter 1/" + name).GetComponent<MinigameTest>(); }
-    static int Resource(WRResource.Type t) { return ResourceManager.instance.getResourceValue(t); }
     static string Stone(string tile) { return Tile(tile).tokenStone.GetComponent<Renderer>().sharedMaterial.mainTexture?.name; }
 
-    static void StartTrivia(Host host)
+    void StartTrivia()
     {
         host.Execute("tap Map/Chapter 1/Tile 3");
         host.Execute("wait 1");
@@ -47,13 +16,13 @@ public class MissionTests : World
     }
 
     // Answers what is left of pack s1: the questions right but the first `wrong` of them, the rows dragged into order.
-    static void PlayTrivia(Host host, int wrong)
+    void PlayTrivia(int wrong)
     {
         for (GameObject order; (order = GameObject.Find("OrderDialog(Clone)")) != null || GameObject.Find("TriviaDialog(Clone)") != null; )
         {
             if (order != null)
             {
-                Sort(host);
+                Sort();
                 host.Execute("click OrderDialog(Clone)/Window/Done");
             }
             else
@@ -68,7 +37,7 @@ public class MissionTests : World
     }
 
     // Drags the rows of the ordering puzzle into the right order, top down.
-    static void Sort(Host host)
+    void Sort()
     {
         var dialog = GameObject.Find("OrderDialog(Clone)").GetComponent<OrderDialog>();
         for (int p = 0; p < Order.Length; p++)
@@ -80,20 +49,11 @@ public class MissionTests : World
         }
     }
 
-    // Skips the evaluation's animation and claims.
-    static void Claim(Host host)
-    {
-        host.Execute("tap 640,360");
-        host.Execute("wait 1");
-        host.Execute("click EvalDialog(Clone)/Window/Done");
-        host.Execute("wait 3");
-    }
-
     [Fact]
     public void J06_TileTapShowsTheStartDialogAndStartSpendsALifeAndLoadsTheMinigame()
     {
         Saved(1, 3, 3);
-        var host = Map();
+        Map();
         host.Execute("tap Map/Chapter 1/Tile 3");
         host.Execute("wait 1");
         Assert.Equal("Water and food quiz", TextAt("StartDialog(Clone)/Window/Title"));
@@ -117,9 +77,9 @@ public class MissionTests : World
     public void J07_TheResultIsEvaluatedAddedRankedSavedAndKept()
     {
         Saved(1, 3, 3);
-        var host = Map();
-        StartTrivia(host);
-        PlayTrivia(host, 1);
+        Map();
+        StartTrivia();
+        PlayTrivia(1);
         host.Execute("wait 3");
         Assert.Null(GameObject.Find("MINIGAME"));
         Assert.Equal("Result Percentage: 66", TextAt("EvalDialog(Clone)/Window/Score Text(Clone)"));
@@ -158,7 +118,7 @@ public class MissionTests : World
     {
         Saved(3);
         PlayerPrefs.SetInt("Resource/Superpower", 1);
-        var host = Map();
+        Map();
         int scenes = SceneManager.sceneCount;
         host.Execute("tap Map/Chapter 1/Tile 1");
         host.Execute("wait 1");
@@ -168,7 +128,7 @@ public class MissionTests : World
         host.Execute("click AreYouSureDialog(Clone)/Window/Yes");
         host.Execute("wait 2");
         Assert.Equal(scenes, SceneManager.sceneCount);
-        Claim(host);
+        Claim();
         Assert.Equal(3, Tile("Tile 1").Rank);
         Assert.Equal(20, Resource(WRResource.Type.Planet));
         Assert.Equal(0, Resource(WRResource.Type.SuperPower));
@@ -192,7 +152,7 @@ public class MissionTests : World
     {
         Saved(3, 2);
         PlayerPrefs.SetInt("Resource/Superpower", 5);
-        var host = Map();
+        Map();
         var grind = (RandomMinigameLauncher)Tile("Grind");
         Assert.True(grind.locked);
         Assert.Equal("2/3", TextAt("Map/Chapter 1/Grind/Lock/Text"));
@@ -201,7 +161,7 @@ public class MissionTests : World
         Assert.Null(GameObject.Find("StartDialog(Clone)"));
 
         PlayerPrefs.SetInt("Chapter 1/Tile 1/rank", 3);
-        host = Map();
+        Map();
         grind = (RandomMinigameLauncher)Tile("Grind");
         Assert.False(grind.locked);
         Assert.Null(GameObject.Find("Map/Chapter 1/Grind/Lock"));
@@ -209,13 +169,7 @@ public class MissionTests : World
         for (int i = 0; i < 3; i++)
         {
             played.Add(grind.type + " " + grind.situationID);
-            host.Execute("tap Map/Chapter 1/Grind");
-            host.Execute("wait 1");
-            host.Execute("click StartDialog(Clone)/Window/Superpower");
-            host.Execute("wait 1");
-            host.Execute("click AreYouSureDialog(Clone)/Window/Yes");
-            host.Execute("wait 2");
-            Claim(host);
+            Solve("Map/Chapter 1/Grind");
             if (GameObject.Find("LevelupDialog(Clone)")) { host.Execute("click LevelupDialog(Clone)/Window/OK"); host.Execute("wait 8"); }
         }
         Assert.Equal(2, played.Distinct().Count());
@@ -231,10 +185,10 @@ public class MissionTests : World
         PlayerPrefs.SetInt("Resource/Planet", 8);
         PlayerPrefs.SetInt("Resource/Manpower", 8);
         PlayerPrefs.SetInt("Resource/Assets", 8);
-        var host = Map();
-        StartTrivia(host);
-        PlayTrivia(host, 0);
-        Claim(host);
+        Map();
+        StartTrivia();
+        PlayTrivia(0);
+        Claim();
         Assert.Equal(2, LevelupSystem.instance.ActLevel);
         Assert.Equal("2", TextAt("LevelupDialog(Clone)/Window/New Level"));
         Assert.Equal(0, Resource(WRResource.Type.Planet));
@@ -256,7 +210,7 @@ public class MissionTests : World
         Saved(1);
         PlayerPrefs.SetInt("LifeCount", 0);
         PlayerPrefs.SetString("LastSaveDate", DateTime.Now.AddMinutes(-25).ToBinary().ToString());
-        var host = Map();
+        Map();
         Assert.Equal(2, LifeSystem.instance.Life);
         Assert.Equal(2, PlayerPrefs.GetInt("LifeCount"));
         var before = TimeSpan.ParseExact(TextAt("HUD/Lives/Timer"), @"m\:ss", null);
@@ -271,8 +225,8 @@ public class MissionTests : World
     public void J31_TriviaMarksTheAnswersCountsTheTimeAndScoresWhatIsLeftAsWrong()
     {
         Saved(1, 3, 3);
-        var host = Map();
-        StartTrivia(host);
+        Map();
+        StartTrivia();
         var timer = TextAt("TriviaDialog(Clone)/Window/Timer");
         var wrong = GameObject.Find("TriviaDialog(Clone)").GetComponent<TriviaDialog>().rows
             .First(b => !Right.Contains(b.GetComponentInChildren<Text>().text));
@@ -282,7 +236,7 @@ public class MissionTests : World
         Assert.Equal("2/3", TextAt("OrderDialog(Clone)/Window/Counter"));
         Assert.NotEqual(timer, TextAt("OrderDialog(Clone)/Window/Timer"));
         var rows = GameObject.Find("OrderDialog(Clone)").GetComponent<OrderDialog>().rows;
-        Sort(host);
+        Sort();
         host.Execute("click OrderDialog(Clone)/Window/Done");
         Assert.All(rows, r => Assert.Equal(Color.green, r.GetComponentInChildren<Text>().color));
         host.Execute("wait 1.5");
@@ -304,7 +258,7 @@ public class MissionTests : World
         Saved(1);
         PlayerPrefs.SetInt("LifeCount", 0);
         PlayerPrefs.SetInt("Resource/Superpower", 1);
-        var host = Map();
+        Map();
         Engine.RegisterScene("aiddistributionminigame", () => new GameObject("MINIGAME"));
         host.Execute("tap Map/Chapter 1/Tile 2");
         host.Execute("wait 0.2");
@@ -335,19 +289,19 @@ public class MissionTests : World
     public void FailedOrReplayedTriviaPaysNothing()
     {
         Saved(1, 3, 3);
-        var host = Map();
-        StartTrivia(host);
-        PlayTrivia(host, 2);
+        Map();
+        StartTrivia();
+        PlayTrivia(2);
         host.Execute("tap 640,360");
         Assert.Equal("Try again!", TextAt("EvalDialog(Clone)/Window/Failure/Text"));
-        Claim(host);
+        Claim();
         Assert.Equal(0, Tile("Tile 3").Rank);
         Assert.Equal(1, PlayerPrefs.GetInt("Chapter 1/Tile 3/tryharder"));
         Assert.True(Tile("Tile 4").locked);
         Assert.Equal(0, Resource(WRResource.Type.Planet));
 
         Saved(1, 3, 3, 3);
-        host = Map();
+        Map();
         host.Execute("tap Map/Chapter 1/Tile 3");
         host.Execute("wait 1");
         Assert.NotNull(GameObject.Find("StartDialog(Clone)/Window/No Reward"));
@@ -355,8 +309,8 @@ public class MissionTests : World
         int lives = LifeSystem.instance.Life;
         host.Execute("click StartDialog(Clone)/Window/Start");
         host.Execute("wait 2");
-        PlayTrivia(host, 0);
-        Claim(host);
+        PlayTrivia(0);
+        Claim();
         Assert.Equal(3, Tile("Tile 3").Rank);
         Assert.Equal(0, Resource(WRResource.Type.Planet));
         Assert.Equal(lives, LifeSystem.instance.Life);
@@ -369,14 +323,8 @@ public class MissionTests : World
     {
         Saved(3, 1);
         PlayerPrefs.SetInt("Resource/Superpower", 1);
-        var host = Map();
-        host.Execute("tap Map/Chapter 1/Tile 1");
-        host.Execute("wait 1");
-        host.Execute("click StartDialog(Clone)/Window/Superpower");
-        host.Execute("wait 1");
-        host.Execute("click AreYouSureDialog(Clone)/Window/Yes");
-        host.Execute("wait 2");
-        Claim(host);
+        Map();
+        Solve("Map/Chapter 1/Tile 1");
         Assert.Equal(3, Tile("Tile 1").Rank);
 
         Map();

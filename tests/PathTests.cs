@@ -1,7 +1,3 @@
-using System.Collections.Generic;
-using UnityEngine;
-using Xunit;
-
 // J35: splines, the spline mover, the rotator, and the path finder with its rectangle colliders and heap.
 public class PathTests : World
 {

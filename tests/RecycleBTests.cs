@@ -1,71 +1,31 @@
-using System;
-using System.Linq;
-using UnityEngine;
-using UnityEngine.SceneManagement;
-using UnityEngine.UI;
-using Xunit;
-
 // J27 (the RecycleB minigame), played with the player's commands on the map: from its tile, or loaded as
 // GameEngine.startMission loads a mission. s1: one farmer with a bottle, a newspaper and a jar; s2: three people.
-public class RecycleBTests : World
+public class RecycleBTests : MissionWorld
 {
-    Host host;
-    int mapExceptions;
-
     static RecycleBGame Game { get { return RecycleBGame.instance; } }
 
     // The map with chapter 2 open and its tiles unlocked, past what it may open with.
-    void Map()
+    void SavedMap()
     {
-        PlayerPrefs.SetInt("Resource/Level", 2);
-        foreach (var chapter in new[] { "Chapter 1", "Chapter 2" })
-        {
-            PlayerPrefs.SetInt(chapter + "/isactive", 1);
-            PlayerPrefs.SetInt(chapter + "/cutsceneplayed", 1);
-        }
-        PlayerPrefs.SetInt("Chapter 2/Tile 3/locked", 0);
-        host = new Host("world_map_test", 0, PrefsFile);
-        host.Execute("wait 3");
-        for (int i = 0; i < 15 && (Cutscene.cutscene_running || GameEngine.instance._isDialogActive); i++)
-        {
-            host.Execute("tap 20,20");
-            host.Execute("wait 1");
-        }
-        mapExceptions = Engine.Exceptions.Count;
+        ChapterTwoOpen("Tile 3");
+        MinigameMap();
     }
 
     // A mission loaded the way GameEngine.startMission loads it, with the given situation.
     void Mission(string situation)
     {
-        Map();
-        GameEngine.instance.setGenerator(GameEngine.instance.mapHolder.transform.Find("Chapter 2/Tile 3").GetComponent<MinigameTest>(), situation);
-        GameEngine.instance.MinigameSceneName = "recycle_b2_minigame";
-        SceneManager.LoadScene("recycle_b2_minigame", LoadSceneMode.Additive);
-        host.Execute("wait 0.1");
-        foreach (var go in GameEngine.instance._gameObjectsToHideDuringMinigame) go.SetActive(false);
-    }
-
-    void WaitFor(Func<bool> done, float seconds = 30)
-    {
-        for (float t = 0; t < seconds && !done(); t += 0.5f) host.Execute("wait 0.5");
-        Assert.True(done());
-    }
-
-    // The tutorial overlay comes after the "go" text; a touch takes it away.
-    void PastTutorial()
-    {
-        WaitFor(() => GameObject.Find("MINIGAME/RecycleB Tutorial(Clone)") != null);
-        host.Execute("tap 20,20");
+        SavedMap();
+        StartMission("recycle_b2_minigame", "Chapter 2/Tile 3", situation);
     }
 
     RecycleBHero OnQueueSpot()
     {
         RecycleBHero h = null;
-        WaitFor(() => (h = (RecycleBHero)Game.queue.queuespot.Occupier) != null && Game.playing_hero == h);
+        WaitFor(() => (h = (RecycleBHero)Game.queue.queuespot.Occupier) != null && Game.playing_hero == h, 30);
         return h;
     }
 
-    void Drag(RecycleBHero h, string slot) { host.Execute("drag " + h.mc.name + "/Model/Hip/Head " + slot); }
+    void Drag(RecycleBHero h, string slot) { Drag(h.mc, slot); }
 
     void Register(RecycleBHero h)
     {
@@ -97,20 +57,12 @@ public class RecycleBTests : World
 
     static string[] BarTexts() { return Game.bar_GUI.barTexts.Select(t => t.text).ToArray(); }
 
-    string[] Evaluation()
-    {
-        WaitFor(() => GameObject.Find("EvalDialog(Clone)") != null, 20);
-        host.Execute("wait 8");
-        return GameObject.Find("EvalDialog(Clone)").GetComponentsInChildren<Text>().Select(t => t.gameObject.name + ": " + t.text).ToArray();
-    }
-
     [Fact]
     public void J27_FromItsTileEveryItemSortedOneIntoAWrongBinReachesTheEvaluation()
     {
-        Map();
-        host.Execute("tap Map/Chapter 2/Tile 3");
-        host.Execute("click StartDialog(Clone)/Window/Start");
-        PastTutorial();
+        SavedMap();
+        StartFromTile("Chapter 2/Tile 3");
+        PastTutorial("RecycleB Tutorial", 30);
         var farmer = OnQueueSpot();
         WaitFor(() => Bubbles().Contains("Register here first!"), 3);
         Assert.Equal(new[] { "Where does all this go?", "Register here first!" }, Bubbles());
@@ -127,19 +79,19 @@ public class RecycleBTests : World
         Assert.Equal(new[] { "2", "1", "0" }, BarTexts());
         Drag(farmer, "Exit");
         WaitFor(() => Bubbles().Contains("Thank you!") && Bubbles().Contains("See you next week!"), 5);
-        var eval = Evaluation();
+        var eval = Evaluation(20);
         Assert.Contains("Score Text(Clone): Base Score: 30", eval);
         Assert.Contains("Text: Success!", eval);
         Assert.NotNull(GameObject.Find("EvalDialog(Clone)/Window/Success Bar/Stars/Star 1/Gold"));
         Assert.Null(GameObject.Find("EvalDialog(Clone)/Window/Success Bar/Stars/Star 2/Gold"));
-        Assert.Empty(Engine.Exceptions.Skip(mapExceptions));
+        NoExceptionsInTheMinigame();
     }
 
     [Fact]
     public void ARegisteredPersonWithItemsGoesOnlyToABinAndTheNextWaitsInTheQueue()
     {
         Mission("s2");
-        PastTutorial();
+        PastTutorial("RecycleB Tutorial", 30);
         var nurse = OnQueueSpot();
         Assert.Equal("nurse", nurse.CD.actor_name);
         Drag(nurse, "Bin 3");
@@ -156,14 +108,14 @@ public class RecycleBTests : World
         Drop(nurse, "Bin 3");
         Drag(nurse, "Exit");
         Assert.Same(boy, OnQueueSpot());
-        Assert.Empty(Engine.Exceptions.Skip(mapExceptions));
+        NoExceptionsInTheMinigame();
     }
 
     [Fact]
     public void AWrongBinLosesEveryItemLeftIntoItsPoolAndAScoreUnderRankOnePaysNoPillars()
     {
         Mission("s1");
-        PastTutorial();
+        PastTutorial("RecycleB Tutorial", 30);
         var farmer = OnQueueSpot();
         Register(farmer);
         Drop(farmer, "Bin 1");
@@ -173,10 +125,10 @@ public class RecycleBTests : World
         Assert.Equal(new[] { "Newspaper red", "Jar red" }, FlyingTexts().Where(t => t.EndsWith("red")));
         Assert.Equal(new[] { "2/2", "0/2", "0/2" }, Pools());
         Drag(farmer, "Exit");
-        var eval = Evaluation();
+        var eval = Evaluation(20);
         Assert.Contains("Score Text(Clone): Base Score: 20", eval);
         Assert.Contains("Text: Try again!", eval);
         Assert.All(new[] { "Planet", "Manpower", "Assets" }, p => Assert.Null(GameObject.Find("EvalDialog(Clone)/Window/Rewards/" + p)));
-        Assert.Empty(Engine.Exceptions.Skip(mapExceptions));
+        NoExceptionsInTheMinigame();
     }
 }

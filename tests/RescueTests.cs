@@ -1,21 +1,11 @@
-using System;
-using System.Linq;
-using UnityEngine;
-using UnityEngine.SceneManagement;
-using UnityEngine.UI;
-using Xunit;
-
 // J28 (Rescue), played with the player's commands on the map: from its tile (the situation list "s1,s2": two rounds),
 // or loaded the way GameEngine.startMission loads one situation. People are dragged by the slot they stand on.
-public class RescueTests : World
+public class RescueTests : MissionWorld
 {
-    Host host;
-    int mapExceptions;
-
     static RescueGame Game { get { return RescueGame.instance; } }
 
     // The map with chapter 1's first tile done, so that the Rescue tile (Tile 2) is open.
-    void Map()
+    void SavedMap()
     {
         PlayerPrefs.SetInt("Resource/Level", 1);
         foreach (var chapter in new[] { "Chapter 1", "Chapter 2" }) PlayerPrefs.SetInt(chapter + "/cutsceneplayed", 1);
@@ -23,36 +13,21 @@ public class RescueTests : World
         PlayerPrefs.SetInt("Chapter 1/Tile 1/locked", 0);
         PlayerPrefs.SetInt("Chapter 1/Tile 1/rank", 1);
         PlayerPrefs.SetInt("Chapter 1/Tile 2/locked", 0);
-        host = new Host("world_map_test", 0, PrefsFile);
-        host.Execute("wait 3");
-        mapExceptions = Engine.Exceptions.Count;
+        MinigameMap(tapPastItsOpening: false);
     }
 
     // A situation loaded the way GameEngine.startMission loads it, then past its start dialog.
     void Mission(string situation)
     {
-        Map();
-        GameEngine.instance.setGenerator(GameEngine.instance.mapHolder.transform.Find("Chapter 1/Tile 2").GetComponent<MinigameTest>(), situation);
-        GameEngine.instance.MinigameSceneName = "rescuegame";
-        SceneManager.LoadScene("rescuegame", LoadSceneMode.Additive);
-        host.Execute("wait 0.1");
-        foreach (var go in GameEngine.instance._gameObjectsToHideDuringMinigame) go.SetActive(false);
+        SavedMap();
+        StartMission("rescuegame", "Chapter 1/Tile 2", situation);
         Started();
     }
 
     void Started() { WaitFor(() => Game != null && Game.GameStarted && !Game.start_cutscene_running); }
 
-    void NoExceptionsInTheMinigame() { Assert.Empty(Engine.Exceptions.Skip(mapExceptions)); }
-
-    void WaitFor(Func<bool> done, float seconds = 40)
-    {
-        for (float t = 0; t < seconds && !done(); t += 0.5f) host.Execute("wait 0.5");
-        Assert.True(done());
-    }
-
     static RescueSlot Slot(string name) { return GameObject.Find("GAME_LAYOUT_1(Clone)/" + name).GetComponent<RescueSlot>(); }
     static bool Active(string path) { return GameObject.Find(path) != null; }
-    static string TextAt(string path) { return GameObject.Find(path).GetComponent<Text>().text; }
 
     // Who stands on the slot, once there.
     RescueHero On(string slot)
@@ -80,17 +55,10 @@ public class RescueTests : World
         WaitFor(() => h == null, 5);
     }
 
-    string[] Evaluation()
-    {
-        WaitFor(() => GameObject.Find("EvalDialog(Clone)") != null, 60);
-        host.Execute("wait 8");
-        return GameObject.Find("EvalDialog(Clone)").GetComponentsInChildren<Text>().Select(t => t.gameObject.name + ": " + t.text).ToArray();
-    }
-
     [Fact]
     public void J28_TwoRoundsFromTheTileSaveEveryoneAndReachTheEvaluation()
     {
-        Map();
+        SavedMap();
         host.Execute("tap Map/Chapter 1/Tile 2");
         host.Execute("wait 1");
         host.Execute("click StartDialog(Clone)/Window/Start");

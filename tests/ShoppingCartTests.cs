@@ -1,60 +1,34 @@
-using System;
-using System.IO;
-using System.Linq;
-using UnityEngine;
-using UnityEngine.SceneManagement;
-using UnityEngine.UI;
-using Xunit;
-
 // J29 (the Shopping cart): products dragged from the shelves into the cart and back, the bars against the needs,
 // the aisle scrolled, finish, reset; played with the player's commands from the map tile or loaded as
 // GameEngine.startMission loads a mission.
-public class ShoppingCartTests : World
+public class ShoppingCartTests : MissionWorld
 {
     const string Tray = "MINIGAME/Ground/Tray/ShoppingCartElement ", Cart = "MINIGAME/Cart";
-    Host host;
 
     static ShoppingCartGame Game { get { return ShoppingCartGame.instance; } }
-    static string TextAt(string path) { return GameObject.Find(path).GetComponent<Text>().text; }
     static string[] InCart() { return Game._cart.GetComponentsInChildren<ShoppingCartElement>().Select(e => e._product._name).ToArray(); }
 
     // The map with chapter 1's first three tiles done, so that the Shopping tile (the fourth) is open.
-    void Map()
+    void SavedMap()
     {
         PlayerPrefs.SetInt("Chapter 1/isactive", 1);
         PlayerPrefs.SetInt("Chapter 1/cutsceneplayed", 1);
-        for (int i = 1; i <= 4; i++)
-        {
-            PlayerPrefs.SetInt("Chapter 1/Tile " + i + "/locked", 0);
-            PlayerPrefs.SetInt("Chapter 1/Tile " + i + "/rank", i < 4 ? 3 : 0);
-        }
-        host = new Host("world_map_test", 0, PrefsFile);
-        host.Execute("wait 3");
+        Won(3, 3, 3);
+        Map();
     }
 
     // A situation loaded the way GameEngine.startMission loads it, past its start dialog and the tutorial.
     void Mission(string situation)
     {
-        Map();
-        GameEngine.instance.setGenerator(GameObject.Find("Map/Chapter 1/Tile 4").GetComponent<MinigameTest>(), situation);
-        GameEngine.instance.MinigameSceneName = "shoppingcartgame";
-        SceneManager.LoadScene("shoppingcartgame", LoadSceneMode.Additive);
-        host.Execute("wait 0.1");
-        foreach (var go in GameEngine.instance._gameObjectsToHideDuringMinigame) go.SetActive(false);
+        SavedMap();
+        StartMission("shoppingcartgame", "Chapter 1/Tile 4", situation);
         Play();
     }
 
     void Play()
     {
-        WaitFor(() => GameObject.Find("MINIGAME/Shopping Tutorial(Clone)") != null);
-        host.Execute("tap 20,20");
+        PastTutorial("Shopping Tutorial", 20);
         host.Execute("wait 0.5");
-    }
-
-    void WaitFor(Func<bool> done, float seconds = 20)
-    {
-        for (float t = 0; t < seconds && !done(); t += 0.5f) host.Execute("wait 0.5");
-        Assert.True(done());
     }
 
     void Buy(params string[] products)
@@ -73,25 +47,8 @@ public class ShoppingCartTests : World
         return TextAt("MINIGAME/Canvas/SpeechBubble_v2(Clone)/Body/Text").Replace("\n", " ");
     }
 
-    string Sounds(params string[] commands)
-    {
-        var console = Console.Out;
-        var sound = new StringWriter();
-        Console.SetOut(sound);
-        try { foreach (var c in commands) host.Execute(c); }
-        finally { Console.SetOut(console); }
-        return sound.ToString();
-    }
-
-    string[] Evaluation()
-    {
-        WaitFor(() => GameObject.Find("EvalDialog(Clone)") != null);
-        host.Execute("wait 12");
-        return GameObject.Find("EvalDialog(Clone)").GetComponentsInChildren<Text>().Select(t => t.gameObject.name + ": " + t.text).ToArray();
-    }
-
     static readonly WRResource.Type[] PillarTypes = { WRResource.Type.Planet, WRResource.Type.Manpower, WRResource.Type.Assets };
-    static int[] Pillars() { return PillarTypes.Select(t => ResourceManager.instance.getResourceValue(t)).ToArray(); }
+    static int[] Pillars() { return PillarTypes.Select(Resource).ToArray(); }
 
     // The evaluation taken: what it added to the pillars since `before`.
     int[] Done(int[] before)
@@ -104,10 +61,9 @@ public class ShoppingCartTests : World
     [Fact]
     public void J29_ACartThatMeetsTheNeedsFinishesWithScoreStarsAndPillars()
     {
-        Map();
-        host.Execute("tap Map/Chapter 1/Tile 4");
-        host.Execute("click StartDialog(Clone)/Window/Start");
-        WaitFor(() => GameObject.Find("MINIGAME/Canvas/SpeechBubble_v2(Clone)") != null);
+        SavedMap();
+        StartFromTile("Chapter 1/Tile 4");
+        WaitFor(() => GameObject.Find("MINIGAME/Canvas/SpeechBubble_v2(Clone)") != null, 20);
         Assert.Equal("We have a long list and little money.", Said());
         Assert.NotNull(GameObject.Find("MINIGAME/Canvas/Hint/Text"));
         Play();
@@ -122,7 +78,7 @@ public class ShoppingCartTests : World
 
         host.Execute("click MINIGAME/Canvas/Finish");
         Assert.Equal("Thank you", Said());
-        var eval = Evaluation();
+        var eval = Evaluation(20, 12);
         Assert.Contains("Score Text(Clone): Base Score: 100", eval);
         Assert.Contains("Score Text(Clone): Bonus: 120", eval);
         Assert.NotNull(GameObject.Find("EvalDialog(Clone)/Window/Success Bar/Stars/Star 2/Gold"));
@@ -141,7 +97,7 @@ public class ShoppingCartTests : World
         host.Execute("click MINIGAME/Canvas/Finish");
         Assert.Equal("Hmm, you have not filled up the required pillar levels. Next time work more on your Luxury pillars!", Said());
         host.Execute("click MINIGAME/Canvas/Finish");
-        var eval = Evaluation();
+        var eval = Evaluation(20, 12);
         Assert.DoesNotContain(eval, t => t.StartsWith("Score Text"));
         Assert.Contains("Text: Try again!", eval);
         Assert.Equal(new[] { 0, 0, 0 }, Done(pillars));

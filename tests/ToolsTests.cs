@@ -1,7 +1,4 @@
-using System.Collections.Generic;
 using CurveExtended;
-using UnityEngine;
-using Xunit;
 
 // J36: curve tangent tools, easing, tweens on the frame loop, deep child search.
 public class ToolsTests : World
