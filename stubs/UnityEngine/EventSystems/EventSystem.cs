@@ -196,15 +196,22 @@ namespace UnityEngine.EventSystems
             return handled;
         }
 
-        public static bool PointerMove(GameObject over, Vector2 screen)
+        // The pointer, still pressed, is now at `screen` over `over` (null when nothing there takes it).
+        static PointerEventData MoveTo(ref GameObject over, Vector2 screen)
         {
-            if (!pointerDown) return false;
             over = Hittable(over) ? over : null;
             target = over;
             var ed = pointer;
             ed.delta = screen - ed.position;
             ed.position = screen;
             ed.pointerCurrentRaycast = Raycast(over, screen);
+            return ed;
+        }
+
+        public static bool PointerMove(GameObject over, Vector2 screen)
+        {
+            if (!pointerDown) return false;
+            var ed = MoveTo(ref over, screen);
             bool handled = Hover(ed, over);
             if (ed.pointerDrag != null)
             {
@@ -230,12 +237,7 @@ namespace UnityEngine.EventSystems
         public static bool PointerUp(GameObject over, Vector2 screen)
         {
             if (!pointerDown) return false;
-            over = Hittable(over) ? over : null;
-            target = over;
-            var ed = pointer;
-            ed.delta = screen - ed.position;
-            ed.position = screen;
-            ed.pointerCurrentRaycast = Raycast(over, screen);
+            var ed = MoveTo(ref over, screen);
             try
             {
                 bool handled = Execute<IPointerUpHandler>(ed.pointerPress, h => h.OnPointerUp(ed));
