@@ -1,5 +1,5 @@
 // The start's host: builds the first scene through the registered scene builders, runs the fixed-step frame loop
-// and carries out the typed commands (wait, tap, drag, click, hold, key, pause, resume, show, quit).
+// and carries out the typed commands (wait, tap, drag, pinch, click, hold, key, pause, resume, show, quit).
 using System;
 using System.Globalization;
 using System.IO;
@@ -42,6 +42,7 @@ public class Host
             case "wait": Engine.Run(float.Parse(arg, CultureInfo.InvariantCulture)); break;
             case "tap": Tap(arg); break;
             case "drag": Drag(arg); break;
+            case "pinch": Pinch(arg); break;
             case "click": Click(arg); break;
             case "hold": int cut = arg.LastIndexOf(' '); Hold(arg.Substring(0, Math.Max(cut, 0)).Trim(), float.Parse(arg.Substring(cut + 1), CultureInfo.InvariantCulture)); break;
             case "key": Input.QueueKey((KeyCode)Enum.Parse(typeof(KeyCode), arg, true)); Flush(); break;
@@ -124,6 +125,24 @@ public class Host
         Input.QueuePointer(a, TouchPhase.Began);
         for (int i = 1; i <= 10; i++) Input.QueuePointer(Vector2.Lerp(a, b, i / 10f), TouchPhase.Moved);
         Input.QueuePointer(b, TouchPhase.Ended);
+        Flush();
+    }
+
+    // "X,Y FROM TO": two fingers side by side about the screen point, their distance going from FROM to TO pixels over ten frames.
+    void Pinch(string arg)
+    {
+        var a = arg.Split(' ', StringSplitOptions.RemoveEmptyEntries);
+        var c = Point(a[0]);
+        if (float.IsNaN(c.x)) return;
+        float from = float.Parse(a[1], CultureInfo.InvariantCulture), to = float.Parse(a[2], CultureInfo.InvariantCulture);
+        var half = new Vector2(from / 2, 0);
+        Input.QueuePointer(c - half, TouchPhase.Began, c + half);
+        for (int i = 1; i <= 10; i++)
+        {
+            half = new Vector2(Mathf.Lerp(from, to, i / 10f) / 2, 0);
+            Input.QueuePointer(c - half, TouchPhase.Moved, c + half);
+        }
+        Input.QueuePointer(c - half, TouchPhase.Ended, c + half);
         Flush();
     }
 

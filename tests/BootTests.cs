@@ -11,6 +11,13 @@ public class BootTests : World
         host.Execute("tap Globe/Gifts/Gift 1");
         host.Execute("wait 0.1");
         Assert.False(gift);
+        var globe = GameObject.Find("Globe").transform;
+        host.Execute("pinch 640,360 100 140");
+        Assert.Equal(1.9f, globe.localScale.x, 2);
+        host.Execute("pinch 640,360 100 600");
+        Assert.InRange(globe.localScale.x, 3.9f, 4f);
+        host.Execute("pinch 640,360 600 100");
+        Assert.InRange(globe.localScale.x, 1f, 1.1f);
         host.Execute("wait 10");
         Assert.True(GameObject.Find("HUD/ExitScreen"));
         host.Execute("click HUD/ExitScreen/Continue");

@@ -17,7 +17,7 @@ public class MapTests : World
     }
 
     [Fact]
-    public void DragPansTheCameraWithinTheMapBounds()
+    public void DragPansTheCameraWithinTheMapBoundsAndAPinchZooms()
     {
         Map(20);
         var before = Camera.main.transform.position;
@@ -29,6 +29,20 @@ public class MapTests : World
         host.Execute("wait 3");
         var box = GameObject.Find("Map").GetComponent<BoxCollider>().bounds;
         Assert.True(Camera.main.transform.position.z >= box.min.z - 5f);
+
+        host.Execute("pinch 640,360 100 400");
+        host.Execute("wait 2");
+        Assert.Equal(0, WorldMapCamera.instance.ZoomLevel);
+        var near = Camera.main.transform.position;
+        host.Execute("pinch 640,360 400 100");
+        host.Execute("wait 2");
+        Assert.Equal(1, WorldMapCamera.instance.ZoomLevel);
+        Assert.True(Camera.main.transform.position.y > near.y + 3f);
+        Assert.Equal(near.x, Camera.main.transform.position.x, 1);
+        host.Execute("click HUD/Settings");
+        host.Execute("pinch 640,360 100 400");
+        host.Execute("wait 2");
+        Assert.Equal(1, WorldMapCamera.instance.ZoomLevel);
         Assert.Empty(Engine.Exceptions);
     }
 

@@ -39,6 +39,8 @@ public static partial class Scenes
         });
 
         var globe = Make.Go("Globe");
+        globe.transform.localScale = new Vector3(1.5f, 1.5f, 1.5f);
+        globe.AddComponent<Zoom>();
         globe.AddComponent<BoxCollider>().size = new Vector3(3, 3, 3);
         var spinner = globe.AddComponent<GlobeSpinner>();
         spinner.earthBase = Make.Go("EarthBase", globe.transform);

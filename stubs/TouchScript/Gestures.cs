@@ -47,12 +47,13 @@ namespace TouchScript.Gestures
         protected override void touchEnded(TouchPoint touch) { if (ActiveTouches.Count == 0) Raise(Released); }
     }
 
-    // Once the first touch has moved more than ScreenThreshold pixels: TransformStarted, then Transformed in every frame
-    // in which it moves, with DeltaPosition the movement of its world point on the plane through the object parallel to
-    // the camera's view plane (the first one counts from where the touch began); TransformCompleted when the touches end
-    // or on Cancel. The deltas keep their last values until the next transform starts. The device feeds one finger:
-    // DeltaScale stays 1. A touch that a transform gesture on a child also follows is the child's: the parent's does
-    // not begin (TouchScript lets the gesture nearest the hit object begin, and fails its parents' that would compete).
+    // Once one of the first two touches has moved more than ScreenThreshold pixels: TransformStarted, then Transformed
+    // whenever one of them moves, with DeltaPosition the movement of its world point (with two touches, of their centre)
+    // on the plane through the object parallel to the camera's view plane (the first one counts from where the touch
+    // began) and DeltaScale the ratio of the new to the old distance between the two touches (1 with one touch);
+    // TransformCompleted when the touches end or on Cancel. The deltas keep their last values until the next transform
+    // starts. A touch that a transform gesture on a child also follows is the child's: the parent's does not begin
+    // (TouchScript lets the gesture nearest the hit object begin, and fails its parents' that would compete).
     public class TransformGesture : Gesture
     {
         public const float ScreenThreshold = 5f;
@@ -63,6 +64,7 @@ namespace TouchScript.Gestures
 
         [NonSerialized] bool transforming;
         [NonSerialized] Vector3 deltaPosition;
+        [NonSerialized] float deltaScale = 1f;
 
         public Vector3 DeltaPosition { get { return deltaPosition; } }
         // The same movement in the parent's space (what localPosition would move by).
@@ -70,22 +72,36 @@ namespace TouchScript.Gestures
         {
             get { return transform.parent == null ? deltaPosition : transform.parent.InverseTransformVector(deltaPosition); }
         }
-        public float DeltaScale { get { return 1f; } }
+        public float DeltaScale { get { return deltaScale; } }
 
         protected override void touchBegan(TouchPoint touch) { if (ActiveTouches.Count == 1) transforming = false; }
 
         protected override void touchMoved(TouchPoint touch)
         {
-            if (touch != ActiveTouches[0]) return;
+            if (ActiveTouches.IndexOf(touch) > 1) return;
             if (!transforming)
             {
                 if ((touch.Position - touch.StartPosition).magnitude <= ScreenThreshold || ChildTakes(touch)) return;
                 transforming = true;
-                deltaPosition = Delta(touch.StartPosition, touch.Position);
+                Measure(touch, touch.StartPosition);
                 Raise(TransformStarted);
             }
-            else deltaPosition = Delta(touch.PreviousPosition, touch.Position);
+            else Measure(touch, touch.PreviousPosition);
             Raise(Transformed);
+        }
+
+        // The touch went from `from` to where it is; a second touch stays where it is meanwhile.
+        void Measure(TouchPoint touch, Vector2 from)
+        {
+            if (ActiveTouches.Count == 1)
+            {
+                deltaPosition = Delta(from, touch.Position);
+                deltaScale = 1f;
+                return;
+            }
+            var other = ActiveTouches[touch == ActiveTouches[0] ? 1 : 0].Position;
+            deltaPosition = Delta((from + other) / 2, (touch.Position + other) / 2);
+            deltaScale = (touch.Position - other).magnitude / (from - other).magnitude;
         }
 
         bool ChildTakes(TouchPoint touch)

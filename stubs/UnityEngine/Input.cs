@@ -18,13 +18,13 @@ namespace UnityEngine
 
     public static class Input
     {
-        class FrameInput { public bool HasPointer; public Vector2 Position; public TouchPhase Phase; public KeyCode[] Keys; }
+        class FrameInput { public bool HasPointer; public Vector2 Position; public Vector2? Second; public TouchPhase Phase; public KeyCode[] Keys; }
 
         static readonly Queue<FrameInput> queue = new Queue<FrameInput>();
         static readonly HashSet<KeyCode> held = new HashSet<KeyCode>(), down = new HashSet<KeyCode>(), up = new HashSet<KeyCode>();
         static Touch[] current = new Touch[0];
         internal static int PressFrame = -1; // the last frame in which a finger (or the mouse button) went down
-        static Vector2 lastPosition;
+        static Vector2 lastPosition, lastSecond;
         static bool mouseHeld, mouseDown, mouseUp;
 
         public static bool multiTouchEnabled { get; set; } = true;
@@ -57,10 +57,10 @@ namespace UnityEngine
         // ---- the device side, used by the start and the tests ----
         public static bool Pending { get { return queue.Count > 0; } }
 
-        // One frame with one finger (also the left mouse button) at a screen position in the given phase.
-        public static void QueuePointer(Vector2 screenPosition, TouchPhase phase)
+        // One frame with one finger (also the left mouse button) at a screen position in the given phase, and a second finger in the same phase if given.
+        public static void QueuePointer(Vector2 screenPosition, TouchPhase phase, Vector2? second = null)
         {
-            queue.Enqueue(new FrameInput { HasPointer = true, Position = screenPosition, Phase = phase });
+            queue.Enqueue(new FrameInput { HasPointer = true, Position = screenPosition, Second = second, Phase = phase });
         }
 
         // A key pressed for one frame, released in the next.
@@ -89,9 +89,10 @@ namespace UnityEngine
             if (f.Keys != null) foreach (var k in f.Keys) if (held.Add(k)) down.Add(k);
             if (f.HasPointer)
             {
-                var delta = f.Phase == TouchPhase.Began ? Vector2.zero : f.Position - lastPosition;
-                current = new[] { new Touch { fingerId = 0, position = f.Position, deltaPosition = delta, deltaTime = Time.deltaTime, tapCount = 1, phase = f.Phase } };
+                current = new[] { Finger(0, f.Position, lastPosition, f.Phase) };
+                if (f.Second.HasValue) current = new[] { current[0], Finger(1, f.Second.Value, lastSecond, f.Phase) };
                 lastPosition = f.Position;
+                lastSecond = f.Second ?? lastSecond;
                 bool pressed = f.Phase != TouchPhase.Ended && f.Phase != TouchPhase.Canceled;
                 mouseDown = pressed && !mouseHeld;
                 mouseUp = !pressed && mouseHeld;
@@ -103,6 +104,12 @@ namespace UnityEngine
                 current = new Touch[0];
                 if (mouseHeld) { mouseUp = true; mouseHeld = false; }
             }
+        }
+
+        static Touch Finger(int id, Vector2 position, Vector2 last, TouchPhase phase)
+        {
+            var delta = phase == TouchPhase.Began ? Vector2.zero : position - last;
+            return new Touch { fingerId = id, position = position, deltaPosition = delta, deltaTime = Time.deltaTime, tapCount = 1, phase = phase };
         }
     }
 
