@@ -161,7 +161,8 @@ public class MapDialogTests : World
     [Fact]
     public void J18_SettingsSetTheVolumesTryFacebookRollTheCreditsAndOpenRateUs()
     {
-        Saved(1, 3);
+        Saved(2, 3);
+        PlayerPrefs.SetInt("LifeCount", 2);
         Map();
         host.Execute("click HUD/Settings");
         host.Execute("wait 1");
@@ -190,14 +191,41 @@ public class MapDialogTests : World
         host.Execute("click SettingsDialog(Clone)/Window/Reset Progress");
         host.Execute("wait 1");
         Assert.Null(GameObject.Find("AreYouSureDialog(Clone)/Window/Description"));
-        host.Execute("click AreYouSureDialog(Clone)/Window/Yes");
+        host.Execute("click AreYouSureDialog(Clone)/Window/No");
         host.Execute("wait 1");
         Assert.Null(GameObject.Find("AreYouSureDialog(Clone)"));
+        Assert.Equal(3, PlayerPrefs.GetInt("Chapter 1/Tile 1/rank"));
 
         host.Execute("click SettingsDialog(Clone)/Window/Rate Us");
         host.Execute("wait 1");
         Assert.Null(GameObject.Find("SettingsDialog(Clone)"));
         Assert.Equal("Yes", TextAt("RateUsDialog(Clone)/Window/Button 1/Text"));
+        host.Execute("click RateUsDialog(Clone)/Window/Button 1");
+        host.Execute("wait 1.5");
+        host.Execute("click RateUsDialog(Clone)/Window/Button 1");
+        host.Execute("wait 1");
+        Assert.Equal(1, PlayerPrefs.GetInt("GameRated"));
+
+        // Reset progress, Yes: the map starts again as a new game, and a second run finds it so.
+        host.Execute("click HUD/Settings");
+        host.Execute("wait 1");
+        host.Execute("click SettingsDialog(Clone)/Window/Reset Progress");
+        host.Execute("wait 1");
+        host.Execute("click AreYouSureDialog(Clone)/Window/Yes");
+        host.Execute("wait 3");
+        Assert.True(Cutscene.cutscene_running);
+        Assert.Equal(5, LifeSystem.instance.Life);
+        Assert.Equal(0, PlayerPrefs.GetInt("GameRated"));
+        Assert.Null(ResourceManager.instance.SuperPowerGUI.GetComponentInChildren<Button>(true));
+        foreach (var restart in new[] { false, true })
+        {
+            if (restart) Map();
+            var tiles = GameObject.Find("Map/Chapter 1").GetComponent<Chapter>().minigame_list;
+            Assert.Equal(new[] { false, true, true, true }, tiles.Take(4).Select(m => m.locked));
+            Assert.True(tiles.All(m => m.Rank == 0));
+            Assert.Equal(1, LevelupSystem.instance.ActLevel);
+            Assert.Null(GameObject.Find("Map/Chapter 2"));
+        }
         Assert.Empty(Engine.Exceptions);
     }
 

@@ -74,7 +74,6 @@ public static partial class Scenes
         resources.ManpowerBar = engine.manpowerBar = bar("Manpower Bar");
         resources.AssetsBar = engine.assetsBar = bar("Assets Bar");
         resources.SuperPowerGUI = engine.superPowerBar = bar("Superpower");
-        Make.Button("Add", resources.SuperPowerGUI.transform, resources, "onsuperpowerbuttonclicked", "+");
         engine.levelGlobe = Make.Panel("Level", hud.transform).gameObject;
         resources.LevelBar = Make.Text("Text", engine.levelGlobe.transform, "0").gameObject;
         engine.levelGlobe.SetActive(false);

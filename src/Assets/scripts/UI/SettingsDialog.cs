@@ -175,6 +175,11 @@ public class SettingsDialog : AbstractDialog
         GameObject go = Instantiate(m_AreYouSureDialog);
         go.GetComponent<AreYouSureDialog>().init("Yes", "No", result =>
         {
+            if (result)
+            {
+                PlayerPrefs.DeleteAll();
+                UnityEngine.SceneManagement.SceneManager.LoadScene("world_map_test");
+            }
         });
 
     }
