@@ -32,11 +32,8 @@ public class CutsceneTests : World
         host.Execute("wait 2");
         Assert.Contains("Hurry, the aid station is this way!", Bubbles());
         host.Execute("wait 2.5");
-        Assert.NotNull(Step("Walk"));
-        Assert.Equal(ChapterWalker.State.walk, Chapter1.walker.sTate);
-        host.Execute("wait 3");
         Assert.NotNull(GameObject.Find("Story/Comic01(Clone)"));
-        Assert.Same(Chapter1.minigame_list[1], Chapter1.active_minigame);
+        Assert.Same(Chapter1.minigame_list[0], Chapter1.active_minigame);
         Assert.False(actor.MC.gameObject.activeSelf);
 
         host.Execute("wait 10");
@@ -45,7 +42,7 @@ public class CutsceneTests : World
         Assert.Equal("1", GameEngine.instance.infoCounter.GetComponent<Text>().text);
         Assert.Equal(1, PlayerPrefs.GetInt("CutsceneAlredyPlayed"));
         Assert.Equal(1, PlayerPrefs.GetInt("Chapter 1/cutsceneplayed"));
-        host.Execute("tap Map/Chapter 1/Tile 1");
+        host.Execute("tap Map/Chapter 1/Walker");
         host.Execute("wait 1");
         Assert.Equal("Food for the village", TextAt("StartDialog(Clone)/Window/Title"));
         Assert.Empty(Engine.Exceptions);
@@ -55,7 +52,6 @@ public class CutsceneTests : World
     public void J22_TheComicShowsItsBoxesOnTimeAndATapEndsItOnce()
     {
         Map(1);
-        host.Execute("tap 640,360");
         host.Execute("tap 640,360");
         Assert.NotNull(GameObject.Find("Story/Comic01(Clone)"));
         Assert.Equal(new Vector3(-3, 3, -2), Camera.main.transform.position);
@@ -139,13 +135,12 @@ public class CutsceneTests : World
     }
 
     // J21: a chapter whose cutscene has not played takes its first tap for the cutscene, not the start dialog; chapter 2's
-    // minigame walker step waits for a tap; a tap ends a story dialog at once and one on the walk puts the walker on.
+    // first tile is open from the start; its minigame walker step waits for a tap; a tap ends a story dialog at once.
     [Fact]
     public void TheFirstTapPlaysTheUnlockCutsceneAndTapsSkipItsSteps()
     {
         ChapterOneOpen(2);
         PlayerPrefs.SetInt("Chapter 2/isactive", 1);
-        PlayerPrefs.SetInt("Chapter 2/Tile 1/locked", 0);
         Map(3);
         host.Execute("tap Map/Chapter 2/Tile 1");
         host.Execute("wait 5");
@@ -168,11 +163,8 @@ public class CutsceneTests : World
         host.Execute("tap 640,360");
         host.Execute("wait 0.3");
         Assert.Empty(Bubbles());
-        Assert.Equal(ChapterWalker.State.walk, Chapter1.walker.sTate);
-        host.Execute("tap 640,360");
         Assert.NotNull(GameObject.Find("Story/Comic01(Clone)"));
-        Assert.Same(Chapter1.minigame_list[1], Chapter1.active_minigame);
-        Assert.True(Vector3.Distance(Chapter1.walker.transform.position, Chapter1.minigame_list[1].transform.position) < 0.5f);
+        Assert.True(Vector3.Distance(Chapter1.walker.transform.position, Chapter1.minigame_list[0].transform.position) < 0.5f);
         host.Execute("tap 640,360");
         host.Execute("wait 3");
         Assert.False(Cutscene.cutscene_running);

@@ -120,13 +120,19 @@ public class MapDialogTests : World
         Assert.Empty(Engine.Exceptions);
     }
 
-    // The tutorials are queued with the call a cutscene's tutorial step makes (TutorialCutsceneComponent).
+    // The tutorials are queued with the call a cutscene's tutorial step makes (TutorialCutsceneComponent); a tap on a
+    // pillar bar shows the pillar tutorial.
     [Fact]
     public void J15_InfoButtonPlaysThePendingTutorialsThenReplaysThePlayedOnesAcrossRuns()
     {
         Saved(1);
         Map();
         Assert.Null(GameObject.Find("HUD/Info"));
+        host.Execute("click HUD/Planet Bar");
+        host.Execute("wait 0.5");
+        Assert.Equal("Fill the three pillars to reach the next level.", TextAt("Tutorial Pillars(Clone)/Tutorial Pillars Content(Clone)"));
+        host.Execute("click Tutorial Pillars(Clone)/Tap");
+        host.Execute("wait 0.5");
         GameEngine.instance.add_tutorial(GameEngine.instance.tutorial_prefab_list[0]);
         GameEngine.instance.add_tutorial(GameEngine.instance.tutorial_prefab_list[1]);
         host.Execute("wait 3");
@@ -301,11 +307,13 @@ public class MapDialogTests : World
 
     // J20 branches: No leads to E-mail / Survey / Later (the first two mark the game rated, Later does not); the Facebook
     // offer (not logged in: the invite offer) marks the player invited on its action, not on Later; the recruiter window
-    // invites or closes, sets no flag, and lets the tile finish either way.
+    // invites or closes, sets no flag, and lets the tile finish either way. It shows after the first win of chapter 2's
+    // first tile, which is open from the start.
     [Fact]
     public void RateUsNoPathsFacebookLaterAndTheRecruiterSetTheirFlagsOrNone()
     {
-        Saved(1, 3);
+        Saved(3, 3);
+        PlayerPrefs.SetInt("Resource/Superpower", 1);
         Map();
         foreach (var (button, rated) in new[] { ("Button 3", 0), ("Button 2", 1), ("Button 1", 1) })
         {
@@ -345,6 +353,9 @@ public class MapDialogTests : World
             Assert.Null(GameObject.Find("RecruiterWindow(Clone)"));
         }
         Assert.False(PlayerPrefs.HasKey("FacebookInvited"));
+
+        Solve("Map/Chapter 2/Tile 1");
+        Assert.Equal("Invite your friends to help you save the world!", TextAt("RecruiterWindow(Clone)/Window/Text"));
         Assert.Empty(Engine.Exceptions);
     }
 }

@@ -1,5 +1,5 @@
 // The map's story (J21, J22): the chapters' unlock cutscenes with their steps (the story dialog of the walker and the
-// tile's StoryActor from Config/Chapter01Dialogs, the walker's spline walk, the comic from Config/Cutscenes, the
+// tile's StoryActor from Config/Chapter01Dialogs, the comic from Config/Cutscenes, the
 // tutorials, the minigame walker step), the comic holder that reads the comic data, and the Resources prefabs of the
 // story dialog box and the legacy speech bubble.
 using DarkTonic.MasterAudio;
@@ -16,7 +16,7 @@ public static partial class Scenes
     }
 
     // The chapters' unlock cutscenes. Chapter 1's plays when the chapter opens (a new game's first level): the walker and
-    // the story actor standing at its first tile talk, the walker walks on, the comic, the map tutorial. Chapter 2's plays
+    // the story actor standing at its first tile talk, the comic, the map tutorial. Chapter 2's plays
     // at the first tap on one of its tiles: the pillar tutorial, then the minigame walker step until a tap.
     static void UnlockCutscenes(Transform parent, Chapter ch1, Chapter ch2, Story story, GameObject tutorial1, GameObject tutorial2)
     {
@@ -27,7 +27,6 @@ public static partial class Scenes
 
         var go = TappableCutscene(parent, "Chapter 1 Unlock");
         Step<DialogCutsceneComponent>(go, "Dialog", d => { d.chapter_index = 1; d.dialog_index = 1; });
-        Step<SplineWalkerCutsceneComponent>(go, "Walk");
         Step<ComicCutsceneComponent>(go, "Comic", c => c.comicPrefab = ComicPrefab());
         Step<TutorialCutsceneComponent>(go, "Tutorial", t => t.tutorialPrefab = tutorial1);
         ch1.unlock_cutscene = go;

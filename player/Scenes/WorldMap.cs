@@ -73,6 +73,8 @@ public static partial class Scenes
         resources.PlanetBar = engine.planetBar = bar("Planet Bar");
         resources.ManpowerBar = engine.manpowerBar = bar("Manpower Bar");
         resources.AssetsBar = engine.assetsBar = bar("Assets Bar");
+        foreach (var pillar in new[] { engine.planetBar, engine.manpowerBar, engine.assetsBar })
+            pillar.AddComponent<Button>().onClick.AddPersistentListener(engine, "onPillarTapped");
         resources.SuperPowerGUI = engine.superPowerBar = bar("Superpower");
         Make.Button("Add", resources.SuperPowerGUI.transform, resources, "onsuperpowerbuttonclicked", "+");
         engine.levelGlobe = Make.Panel("Level", hud.transform).gameObject;
@@ -181,7 +183,7 @@ public static partial class Scenes
         });
         var ch2 = MakeChapter(map, "Chapter 2", new Vector3(12, 0, 0), "Chapter2", false, new[]
         {
-            TileSpec("Tile 1", MinigameTest.Type.Aidb, "s1", -3, 0, t => t.recruit_window = true),
+            TileSpec("Tile 1", MinigameTest.Type.Aidb, "s1", -3, 0, t => { t.locked = false; t.recruit_window = true; }),
             TileSpec("Tile 2", MinigameTest.Type.Recycle, "s1", -1, 1, null),
             TileSpec("Tile 3", MinigameTest.Type.Recycleb, "s1", 1, 0, null),
             TileSpec("Tile 4", MinigameTest.Type.Calendar, "s1", 3, 1, null),
