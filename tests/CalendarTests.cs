@@ -43,6 +43,9 @@ public class CalendarTests : MissionWorld
         host.Execute("click StartDialog(Clone)/Window/Start");
         host.Execute("wait 2");
         Assert.Equal("This week is packed. Let us plan it together!", TextAt("MINIGAME/Canvas/SpeechBubble_v2(Clone)/Body/Text").Replace("\n", ""));
+        var panels = new[] { "Left Character", "Right Character" }.Select(p => GameObject.Find("MINIGAME/Canvas/" + p)).ToArray();
+        Assert.Equal(new[] { "Prof Character Camera", "Player Character Camera" }, panels.Select(p => p.GetComponent<CameraViewPanel>().RenderCamera.name));
+        Assert.All(panels, p => Assert.IsType<RenderTexture>(p.GetComponent<RawImage>().texture));
         host.Execute("wait 9");
         Assert.False(Game.start_cutscene_running);
 

@@ -166,12 +166,17 @@ public class MissionTests : World
         Assert.False(grind.locked);
         Assert.Null(GameObject.Find("Map/Chapter 1/Grind/Lock"));
         var played = new System.Collections.Generic.List<string>();
+        var console = Console.Out;
+        var printed = new System.IO.StringWriter();
+        Console.SetOut(printed);
         for (int i = 0; i < 3; i++)
         {
             played.Add(grind.type + " " + grind.situationID);
             Solve("Map/Chapter 1/Grind");
             if (GameObject.Find("LevelupDialog(Clone)")) { host.Execute("click LevelupDialog(Clone)/Window/OK"); host.Execute("wait 8"); }
         }
+        Console.SetOut(console);
+        Assert.Equal(played, printed.ToString().Split('\n').Where(l => l.StartsWith("Tracking: mission_completed Grind ")).Select(l => string.Join(" ", l.Split(' ').Skip(3).Take(2))));
         Assert.Equal(2, played.Distinct().Count());
         Assert.True(played[0] != played[1] && played[1] != played[2]);
         Assert.Equal(3, GameEngine.instance.PlayedGrindMission);

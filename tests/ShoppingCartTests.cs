@@ -65,11 +65,16 @@ public class ShoppingCartTests : MissionWorld
         StartFromTile("Chapter 1/Tile 4");
         WaitFor(() => GameObject.Find("MINIGAME/Canvas/SpeechBubble_v2(Clone)") != null, 20);
         Assert.Equal("We have a long list and little money.", Said());
+        var panels = new[] { "Professor", "Customer" }.Select(p => GameObject.Find("MINIGAME/Canvas/" + p)).ToArray();
+        Assert.Equal(new[] { Game._leftCharacterCamera, Game._rightCharacterCamera }, panels.Select(p => p.GetComponent<CameraViewPanel>().RenderCamera.gameObject));
+        Assert.All(panels, p => Assert.IsType<RenderTexture>(p.GetComponent<RawImage>().texture));
         Assert.NotNull(GameObject.Find("MINIGAME/Canvas/Hint/Text"));
         Play();
         Assert.Null(GameObject.Find("MINIGAME/Canvas/Hint/Text"));
         var pillars = Pillars();
-        Buy("Bread", "Apples", "Chocolate");
+        Buy("Bread", "Apples");
+        Assert.Equal(2f, Game._productEnvironmentBar.value);
+        Buy("Chocolate");
         Assert.Equal("18", TextAt("MINIGAME/Canvas/Money"));
         Assert.Equal(new float[] { -10, 20, 12 }, new[] { Game._healthBar, Game._energyBar, Game._luxuryBar }.Select(b => b.Value));
         Buy("Birthday Cake");

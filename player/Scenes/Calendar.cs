@@ -31,8 +31,8 @@ public static partial class Scenes
         paper.AddComponent<MeshRenderer>().material.mainTexture = new Texture2D(512, 256) { name = "Calendar Paper" };
         game.leftCharacterSpeechPoint = Make.Go("Left Speech Point", game.transform, new Vector3(-4, 1, 2)).transform;
         game.rightCharacterSpeechPoint = Make.Go("Right Speech Point", game.transform, new Vector3(4, 1, 2)).transform;
-        foreach (var name in new[] { "Player Character Camera", "Prof Character Camera" })
-            Make.Go(name, game.transform).AddComponent<Camera>();
+        var playerCamera = Make.Child<Camera>("Player Character Camera", game.transform);
+        var profCamera = Make.Child<Camera>("Prof Character Camera", game.transform);
 
         var canvas = MinigameCanvas(game);
         game.overlayGUICanvas = canvas;
@@ -50,8 +50,8 @@ public static partial class Scenes
         (game.assetsRewardElement, game.assetsBar) = CalendarPillar("Assets", pillars);
         Make.Button("Reset", canvas.transform, game, "onResetButtonClicked", "Reset");
         Make.Button("Finish", canvas.transform, game, "onFinishButtonClicked", "Finish");
-        game.leftCharacterPanel = Make.Panel("Left Character", canvas.transform).gameObject;
-        game.rightCharacterPanel = Make.Panel("Right Character", canvas.transform).gameObject;
+        game.leftCharacterPanel = CharacterPanel("Left Character", canvas.transform, profCamera);
+        game.rightCharacterPanel = CharacterPanel("Right Character", canvas.transform, playerCamera);
         game._dragParent = Make.Panel("Drag Layer", canvas.transform);
 
         // The start cutscene: its one step is the start dialog, whose speakers stand at the speech points.

@@ -81,6 +81,15 @@ public static partial class Scenes
         return bars;
     }
 
+    // A character panel: its CameraViewPanel renders the portrait camera (kept inactive by the game) into its RawImage.
+    static GameObject CharacterPanel(string name, Transform parent, Camera camera)
+    {
+        var panel = Make.Panel(name, parent).gameObject;
+        panel.AddComponent<RawImage>();
+        Make.Set(panel.AddComponent<CameraViewPanel>(), "renderCamera", camera);
+        return panel;
+    }
+
     // The start cutscene: a minigame cutscene whose one step is the start dialog, with its talker (a QueueActor that the
     // game names from the situation data; inactive until the dialog finds it acting). The game removes the cutscene when
     // the situation has no start dialog. Actor 1 of the dialog is the minigame's dialog hero, actor 2 the talker.

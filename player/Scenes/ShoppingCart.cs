@@ -59,7 +59,7 @@ public static partial class Scenes
         (game._energyReward, game._energyBar) = CartBar("Energy", bars, "manpower");
         (game._luxuryReward, game._luxuryBar) = CartBar("Luxury", bars, "assets");
 
-        // What the dragged product brings.
+        // What the dragged product brings. The game ranges the first three bars; Environment gets Luxury's (0..50).
         var info = Make.Panel("Product Info", canvas.transform);
         game._productInfoPanel = info.gameObject;
         game._productNameText = Make.Text("Name", info);
@@ -68,7 +68,7 @@ public static partial class Scenes
         (game._productLuxuryBar, game._productLuxuryText) = InfoBar("Luxury", info);
         (game._productEnergyBar, game._productEnergyText) = InfoBar("Energy", info);
         (game._productHealthBar, game._productHealthText) = InfoBar("Health", info);
-        (game._productEnvironmentBar, game._productEnvironmentText) = InfoBar("Environment", info);
+        (game._productEnvironmentBar, game._productEnvironmentText) = InfoBar("Environment", info, 50);
 
         game._dietIncompatiblePanel = Make.Panel("Diet Incompatible", canvas.transform).gameObject;
         game._dietIncompatibleText = Make.Text("Text", game._dietIncompatiblePanel.transform, "{0} does not fit our diet!");
@@ -79,9 +79,10 @@ public static partial class Scenes
         var customers = Make.Panel("Customers", canvas.transform);
         for (int i = 1; i <= 2; i++) Make.Image("Customer " + i, customers).gameObject.AddComponent<LayoutElement>();
         game._actorImageHolder = customers;
-        game.leftCharacterPanel = Make.Panel("Professor", canvas.transform).gameObject;
         game._leftCharacterCamera = Make.Child<Camera>("Professor Camera", game.transform).gameObject;
         game._rightCharacterCamera = Make.Child<Camera>("Customer Camera", game.transform).gameObject;
+        game.leftCharacterPanel = CharacterPanel("Professor", canvas.transform, game._leftCharacterCamera.GetComponent<Camera>());
+        CharacterPanel("Customer", canvas.transform, game._rightCharacterCamera.GetComponent<Camera>());
         game.leftCharacterSpeechPoint = Make.Go("Professor Speech Point", game.transform, new Vector3(-30, 20, 30)).transform;
         game.rightCharacterSpeechPoint = Make.Go("Customer Speech Point", game.transform, new Vector3(35, 20, 30)).transform;
 
@@ -129,9 +130,9 @@ public static partial class Scenes
         return (p, bar);
     }
 
-    static (Slider, Text) InfoBar(string name, Transform parent)
+    static (Slider, Text) InfoBar(string name, Transform parent, float max = 1)
     {
         var p = Make.Panel(name, parent);
-        return (Make.Slider("Slider", p), Make.Text("Text", p));
+        return (Make.Slider("Slider", p, 0, max), Make.Text("Text", p));
     }
 }

@@ -18,7 +18,6 @@ public class RandomMinigameLauncher : MinigameTest {
 
     public override void SetRank(int r, ResourceBundle score) {
         play_count++;
-        set_next_minigame();
         LoadSave.resource_changed();
         GameEngine.instance.MissionPlayed();
         GameEngine.instance.PlayedGrindMission++;
@@ -27,6 +26,7 @@ public class RandomMinigameLauncher : MinigameTest {
             GameEngine.instance.SucceededGrindMission++;
         }
         TrackingController.instance.mission_completed(this, r, score);
+        set_next_minigame();
     }
 
     void check_chapter(bool forced = false) {
