@@ -1,4 +1,4 @@
-// The start: `dotnet run --project player -- [first-scene] [--script FILE] [--seed N] [--prefs FILE] [--deny-permission]`.
+// The start: `dotnet run --project player -- [first-scene] [--script FILE] [--seed N] [--prefs FILE] [--deny-permission N]`.
 using System;
 using System.IO;
 
@@ -15,7 +15,7 @@ public static class Program
                 case "--script": script = args[++i]; break;
                 case "--seed": seed = int.Parse(args[++i]); break;
                 case "--prefs": prefs = args[++i]; break;
-                case "--deny-permission": UniAndroidPermission.Allow = false; break;
+                case "--deny-permission": UniAndroidPermission.Refusals = int.Parse(args[++i]); break;
                 default: scene = args[i]; break;
             }
         }

@@ -4,7 +4,11 @@ public class BootTests : World
     [Fact]
     public void GlobeSpinsGiftsAreCollectedAndTheMapLoads()
     {
-        var host = new Host("LuckyGlobe", 0, PrefsFile);
+        string hint() => TextAt("App/LoadingScreen/Hint");
+        new Host("LuckyGlobe", 1, PrefsFile);
+        var otherHint = hint();
+        host = new Host("LuckyGlobe", 0, PrefsFile);
+        Assert.NotEqual(otherHint, hint());
         host.Execute("drag Globe 1270,360");
         var gift = GameObject.Find("Globe/Gifts/Gift 1");
         Assert.NotNull(gift);
@@ -13,10 +17,13 @@ public class BootTests : World
         Assert.False(gift);
         host.Execute("wait 10");
         Assert.True(GameObject.Find("HUD/ExitScreen"));
-        host.Execute("click HUD/ExitScreen/Continue");
-        host.Execute("wait 4");
+        Assert.Matches("Loading finished\\s+music: playlist Map playlist", Sounds("click HUD/ExitScreen/Continue", "wait 4"));
         Assert.NotNull(GameEngine.instance);
         Assert.Null(GameObject.Find("Globe"));
+        Assert.Null(GameObject.Find("App/LoadingScreen"));
+        Assert.DoesNotContain("Application.Quit", Sounds("key Escape"));
+        Assert.True(GameObject.Find("QuitMenu(Clone)"));
+        host.Execute("click QuitMenu(Clone)/Window/No");
         Assert.Equal(-25.8064f, PlayerPrefs.GetFloat("Last Map Position x"), 3);
         Assert.Empty(Engine.Exceptions);
     }
@@ -24,7 +31,7 @@ public class BootTests : World
     [Fact]
     public void LoaderAsksAgainWithTheLongerTextAndLoadsOnceAllowed()
     {
-        UniAndroidPermission.Allow = false;
+        UniAndroidPermission.Refusals = 3;
         try
         {
             var host = new Host("Loader", 0, PrefsFile);
@@ -36,7 +43,6 @@ public class BootTests : World
                 host.Execute("wait 1");
             }
             Assert.StartsWith("The game can not run without accepting the permissions.", text().text);
-            UniAndroidPermission.Allow = true;
             host.Execute("click PermissionsDialog(Clone)/Window/OK");
             host.Execute("wait 0.6");
             Assert.StartsWith("Loading", GameObject.Find("Canvas/LoadingScreen/LoadingText").GetComponent<Text>().text);
@@ -44,6 +50,6 @@ public class BootTests : World
             host.Execute("wait 2");
             Assert.NotNull(GameEngine.instance);
         }
-        finally { UniAndroidPermission.Allow = true; }
+        finally { UniAndroidPermission.Refusals = 0; }
     }
 }

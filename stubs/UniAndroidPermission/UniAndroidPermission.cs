@@ -5,14 +5,17 @@ public enum AndroidPermission { WRITE_EXTERNAL_STORAGE }
 
 public static class UniAndroidPermission
 {
-    // The host's permission setting, set by the start (default: permitted).
-    public static bool Allow { get; set; } = true;
+    static int refusals;
+    static bool permitted = true;
 
-    public static bool IsPermitted(AndroidPermission permission) => Allow;
+    // The host's permission setting, set by the start: how many asks are refused before one is granted (default: none, permitted).
+    public static int Refusals { get { return refusals; } set { refusals = value; permitted = value == 0; } }
+
+    public static bool IsPermitted(AndroidPermission permission) => permitted;
 
     public static void RequestPremission(AndroidPermission permission, Action onAllow = null, Action onDeny = null, Action onDenyAndNeverAskAgain = null)
     {
-        if (Allow) onAllow?.Invoke();
-        else onDeny?.Invoke();
+        if (refusals > 0) { refusals--; onDeny?.Invoke(); }
+        else { permitted = true; onAllow?.Invoke(); }
     }
 }

@@ -43,10 +43,13 @@ namespace UnityEngine
         }
         public static void DestroyImmediate(Object obj) { if (IsAlive(obj)) Engine.DestroyNow(obj); }
         public static void DestroyImmediate(Object obj, bool allowDestroyingAssets) { DestroyImmediate(obj); }
+        // As Unity documents it: only a root object (with its children) is kept; it moves to the "DontDestroyOnLoad" scene.
         public static void DontDestroyOnLoad(Object target)
         {
             var go = target as GameObject ?? (target as Component)?.gameObject;
-            if (go != null) go.transform.root.gameObject.dontDestroy = true;
+            if (go == null || go.transform.parent != null) return;
+            go.dontDestroy = true;
+            Engine.SetScene(go, 1);
         }
 
         public static T FindObjectOfType<T>() where T : Object { return (T)FindObjectOfType(typeof(T)); }

@@ -10,17 +10,12 @@ public class TargetFpsAndQuit : MonoBehaviour {
 	private void Awake () {
 		instance = this;
 		Application.targetFrameRate = targetFps;
+		DontDestroyOnLoad (gameObject);
 	}
 
 	private void OnDestroy () {
 		if (instance == this) {
 			instance = null;
-		}
-	}
-
-	void Update () {
-		if (Input.GetKeyDown (KeyCode.Escape)) {
-			Application.Quit ();
 		}
 	}
 
