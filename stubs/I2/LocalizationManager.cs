@@ -19,8 +19,6 @@ namespace I2.Loc
             return Term != null && terms.TryGetValue(Term, out var text) && !string.IsNullOrEmpty(text) ? text : null;
         }
 
-        public static string GetTranslation(string Term, bool FixForRTL = true) => GetTermTranslation(Term, FixForRTL);
-
         // The term's English text, or the term itself when it has none.
         public static string GetTranslationOrTerm(string Term, bool FixForRTL = true) => GetTermTranslation(Term, FixForRTL) ?? Term;
 

@@ -11,18 +11,12 @@ namespace LitJson
     public interface IJsonWrapper : IList, IOrderedDictionary
     {
         bool IsArray { get; }
-        bool IsBoolean { get; }
         bool IsDouble { get; }
         bool IsInt { get; }
-        bool IsLong { get; }
-        bool IsObject { get; }
         bool IsString { get; }
-        bool GetBoolean();
         double GetDouble();
         int GetInt();
-        long GetLong();
         string GetString();
-        JsonType GetJsonType();
     }
 
     public class JsonException : Exception
@@ -49,13 +43,6 @@ namespace LitJson
         public JsonData(int v) { type = JsonType.Int; i = v; }
         public JsonData(long v) { type = JsonType.Long; l = v; }
         public JsonData(string v) { type = JsonType.String; s = v; }
-
-        public static implicit operator JsonData(bool v) => new JsonData(v);
-        public static implicit operator JsonData(double v) => new JsonData(v);
-        public static implicit operator JsonData(int v) => new JsonData(v);
-        public static implicit operator JsonData(long v) => new JsonData(v);
-        public static implicit operator JsonData(string v) => new JsonData(v);
-        public static explicit operator bool(JsonData j) => j.Expect(JsonType.Boolean, "a boolean").b;
         public static explicit operator double(JsonData j) => j.Expect(JsonType.Double, "a double").d;
         public static explicit operator int(JsonData j) => j.Expect(JsonType.Int, "an int").i;
         public static explicit operator long(JsonData j) => j.Expect(JsonType.Long, "a long").l;
@@ -74,12 +61,10 @@ namespace LitJson
         public bool IsLong => type == JsonType.Long;
         public bool IsObject => type == JsonType.Object;
         public bool IsString => type == JsonType.String;
-        public bool GetBoolean() => (bool)this;
         public double GetDouble() => (double)this;
         public int GetInt() => (int)this;
         public long GetLong() => (long)this;
         public string GetString() => (string)this;
-        public JsonType GetJsonType() => type;
 
         private List<JsonData> EnsureList()
         {

@@ -5,7 +5,6 @@ namespace UnityEngine.Purchasing.Security
 {
     public class IAPSecurityException : Exception
     {
-        public IAPSecurityException() { }
         public IAPSecurityException(string message) : base(message) { }
     }
 
@@ -22,7 +21,6 @@ namespace UnityEngine.Purchasing.Security
     {
         public string productID { get; set; }
         public string transactionID { get; set; }
-        public string packageName { get; set; }
         public string purchaseToken { get; set; }
         public DateTime purchaseDate { get; set; }
         public GooglePurchaseState purchaseState { get; set; }
@@ -35,7 +33,6 @@ namespace UnityEngine.Purchasing.Security
         public string transactionID { get; set; }
         public string originalTransactionIdentifier { get; set; }
         public DateTime purchaseDate { get; set; }
-        public DateTime originalPurchaseDate { get; set; }
         public DateTime subscriptionExpirationDate { get; set; }
         public DateTime cancellationDate { get; set; }
     }

@@ -6,16 +6,6 @@ using System.Linq;
 
 namespace UnityEngine
 {
-    public class RuntimeAnimatorController : Object { }
-
-    public struct AnimatorStateInfo
-    {
-        internal string state;
-        public float normalizedTime { get; internal set; }
-        public float length { get; internal set; }
-        public bool IsName(string name) { return state == name; }
-    }
-
     public class Animator : MonoBehaviour
     {
         class AnimEvent { public string State; public float Time; public string Message; }
@@ -23,15 +13,9 @@ namespace UnityEngine
         readonly Dictionary<string, object> parameters = new Dictionary<string, object>();
         List<AnimEvent> events = new List<AnimEvent>(); // not readonly: an instance of a prefab keeps its clips' events
         string state;
-        float stateStart;
 
         public float speed = 1f;
-        public RuntimeAnimatorController runtimeAnimatorController;
-        public bool applyRootMotion;
         public string defaultState;
-        public AnimatorUpdateMode updateMode;
-
-        public static int StringToHash(string name) { return name.GetHashCode(); }
 
         // Scene builders: send `message` to this object `time` seconds after `state` (a state or trigger name) starts.
         public void AddEvent(string stateOrTrigger, float time, string message)
@@ -44,7 +28,6 @@ namespace UnityEngine
         void Enter(string name)
         {
             state = name;
-            stateStart = Time.time;
             foreach (var e in events.Where(e => e.State == name).ToArray())
             {
                 var msg = e.Message;
@@ -53,40 +36,20 @@ namespace UnityEngine
         }
 
         public void SetTrigger(string name) { parameters[name] = true; Enter(name); }
-        public void SetTrigger(int id) { SetTrigger(id.ToString()); }
         public void ResetTrigger(string name) { parameters[name] = false; }
-        public void ResetTrigger(int id) { ResetTrigger(id.ToString()); }
         public void SetBool(string name, bool value) { parameters[name] = value; }
         public bool GetBool(string name) { object v; return parameters.TryGetValue(name, out v) && v is bool b && b; }
-        public void SetFloat(string name, float value) { parameters[name] = value; }
-        public void SetFloat(int id, float value) { parameters[id.ToString()] = value; }
-        public float GetFloat(string name) { object v; return parameters.TryGetValue(name, out v) && v is float f ? f : 0f; }
-        public void SetInteger(string name, int value) { parameters[name] = value; }
-        public int GetInteger(string name) { object v; return parameters.TryGetValue(name, out v) && v is int i ? i : 0; }
-        public void Play(string stateName) { Enter(stateName); }
-        public void Play(string stateName, int layer) { Enter(stateName); }
-        public void Play(string stateName, int layer, float normalizedTime) { Enter(stateName); }
-        public void CrossFade(string stateName, float transitionDuration) { Enter(stateName); }
-        public void Rebind() { parameters.Clear(); }
         public void StopPlayback() { }
-        public AnimatorStateInfo GetCurrentAnimatorStateInfo(int layer)
-        {
-            return new AnimatorStateInfo { state = state, normalizedTime = Time.time - stateStart, length = 1f };
-        }
     }
 
-    public enum AnimatorUpdateMode { Normal, AnimatePhysics, UnscaledTime }
     public enum WrapMode { Once = 1, Loop = 2, PingPong = 4, Default = 0, ClampForever = 8, Clamp = 1 }
     public enum AnimationCullingType { AlwaysAnimate, BasedOnRenderers }
     public enum PlayMode { StopSameLayer = 0, StopAll = 4 }
-    public enum QueueMode { CompleteOthers = 0, PlayNow = 2 }
 
     public class AnimationClip : Object
     {
         public float length { get; set; } = 1f;
-        public float frameRate { get; set; } = 30f;
         public WrapMode wrapMode { get; set; }
-        public bool legacy { get; set; } = true;
     }
 
     public class AnimationState
@@ -96,11 +59,8 @@ namespace UnityEngine
         public float speed { get; set; } = 1f;
         public float time { get; set; }
         public float length { get { return clip != null ? clip.length : 0f; } }
-        public float normalizedTime { get { return length > 0 ? time / length : 0f; } set { time = value * length; } }
         public WrapMode wrapMode { get; set; }
         public bool enabled { get; set; }
-        public float weight { get; set; }
-        public int layer { get; set; }
     }
 
     // Legacy Animation: plays one clip at a time by name, with a queue; clips end after their length.
@@ -109,30 +69,23 @@ namespace UnityEngine
         readonly List<AnimationState> states = new List<AnimationState>();
         AnimationState playing;
         string queued;
-
-        public AnimationClip clip;
         public WrapMode wrapMode;
         public bool playAutomatically = true;
         public bool animatePhysics;
         public AnimationCullingType cullingType;
 
         public AnimationState this[string name] { get { return states.FirstOrDefault(s => s.name == name); } }
-        public int GetClipCount() { return states.Count; }
-        public AnimationClip GetClip(string name) { return this[name]?.clip; }
         public void AddClip(AnimationClip c, string name)
         {
             states.RemoveAll(s => s.name == name);
             states.Add(new AnimationState { name = name, clip = c, wrapMode = c != null ? c.wrapMode : WrapMode.Default });
         }
-        public void RemoveClip(string name) { states.RemoveAll(s => s.name == name); }
 
         WrapMode Mode(AnimationState s) { return s.wrapMode != WrapMode.Default ? s.wrapMode : wrapMode; }
         bool Ended(AnimationState s) { return Mode(s) != WrapMode.Loop && Mode(s) != WrapMode.PingPong && Mode(s) != WrapMode.ClampForever && s.time >= s.length; }
 
         public bool isPlaying { get { return playing != null && !Ended(playing); } }
         public bool IsPlaying(string name) { return isPlaying && playing.name == name; }
-
-        public bool Play() { return clip != null ? Play(clip.name) : playing != null && Play(playing.name); }
         public bool Play(string name) { return Play(name, PlayMode.StopSameLayer); }
         public bool Play(string name, PlayMode mode)
         {
@@ -144,17 +97,12 @@ namespace UnityEngine
             queued = null;
             return true;
         }
-        public void CrossFade(string name) { Play(name); }
         public void CrossFade(string name, float fadeLength) { Play(name); }
-        public void CrossFade(string name, float fadeLength, PlayMode mode) { Play(name); }
         public AnimationState CrossFadeQueued(string name, float fadeLength)
         {
             if (isPlaying) queued = name; else Play(name);
             return this[name];
         }
-        public AnimationState PlayQueued(string name) { return CrossFadeQueued(name, 0f); }
-        public void Stop() { if (playing != null) playing.enabled = false; playing = null; queued = null; }
-        public void Stop(string name) { if (playing != null && playing.name == name) Stop(); }
 
         void Update()
         {

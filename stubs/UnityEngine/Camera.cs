@@ -3,8 +3,6 @@ using System.Linq;
 
 namespace UnityEngine
 {
-    public enum CameraClearFlags { Skybox = 1, SolidColor = 2, Depth = 3, Nothing = 4 }
-
     public class Camera : Behaviour
     {
         public float fieldOfView = 60f;
@@ -12,12 +10,8 @@ namespace UnityEngine
         public float orthographicSize = 5f;
         public float nearClipPlane = 0.3f;
         public float farClipPlane = 1000f;
-        public float depth;
         public Rect rect = new Rect(0, 0, 1, 1);
         public RenderTexture targetTexture;
-        public Color backgroundColor;
-        public CameraClearFlags clearFlags = CameraClearFlags.Skybox;
-        public int cullingMask = -1;
         float? aspectOverride;
 
         // The enabled camera tagged "MainCamera" that was created first.
@@ -35,7 +29,6 @@ namespace UnityEngine
             get { return aspectOverride ?? (float)pixelWidth / pixelHeight; }
             set { aspectOverride = value; }
         }
-        public void ResetAspect() { aspectOverride = null; }
         public Rect pixelRect { get { return new Rect(rect.x * Screen.width, rect.y * Screen.height, rect.width * Screen.width, rect.height * Screen.height); } }
         public int pixelWidth { get { return (int)pixelRect.width; } }
         public int pixelHeight { get { return (int)pixelRect.height; } }
@@ -75,7 +68,6 @@ namespace UnityEngine
 
     public class RenderTexture : Texture
     {
-        public RenderTexture() { }
         public RenderTexture(int width, int height, int depth) { this.width = width; this.height = height; }
         public RenderTexture(int width, int height, int depth, RenderTextureFormat format) : this(width, height, depth) { }
         public bool Create() { return true; }

@@ -72,7 +72,6 @@ namespace UnityEngine
         static int NewScene(string name) { scenes[++nextScene] = name; return nextScene; }
         internal static string SceneName(int handle) { string n; return scenes.TryGetValue(handle, out n) ? n : null; }
         internal static bool SceneLoaded(int handle) { return scenes.ContainsKey(handle); }
-        internal static int ActiveScene { get { return activeScene; } }
         internal static IEnumerable<int> LoadedScenes() { return scenes.Keys.Where(k => k != 1); }
         internal static GameObject[] RootsOf(int handle)
         {
@@ -80,7 +79,6 @@ namespace UnityEngine
         }
 
         public static void RegisterScene(string name, Action builder) { sceneBuilders[name] = builder; }
-        public static bool HasScene(string name) { return sceneBuilders.ContainsKey(name); }
 
         // Runs the builder of a scene now: its objects wake after the builder, in the order it created them.
         public static Scene BuildScene(string name, bool additive)
@@ -110,7 +108,6 @@ namespace UnityEngine
                 deferred = outer;
                 foreach (var mb in toWake) if (mb.go.activeInHierarchy && !mb.destroyed) Wake(mb);
             }
-            Time.timeSinceLevelLoadStart = Time.time;
             return new Scene(handle);
         }
 
@@ -294,7 +291,7 @@ namespace UnityEngine
             try
             {
                 var r = m.Invoke(mb, args);
-                if (r is IEnumerator e) StartCoroutine(mb, e, m.Name);
+                if (r is IEnumerator e) StartCoroutine(mb, e);
             }
             catch (TargetInvocationException ex) { Report(ex.InnerException); }
         }
@@ -306,9 +303,9 @@ namespace UnityEngine
         }
 
         // ---- coroutines ----
-        internal static Coroutine StartCoroutine(MonoBehaviour owner, IEnumerator routine, string name)
+        internal static Coroutine StartCoroutine(MonoBehaviour owner, IEnumerator routine)
         {
-            var co = new Coroutine(owner, routine, name);
+            var co = new Coroutine(owner, routine);
             if (!owner.go.activeInHierarchy)
             {
                 Debug.LogError("Coroutine couldn't be started because the the game object '" + owner.name + "' is inactive!");
@@ -404,10 +401,6 @@ namespace UnityEngine
         internal static void CancelInvoke(MonoBehaviour mb, string method)
         {
             invokes.RemoveAll(i => i.Target == mb && (method == null || i.Method == method));
-        }
-        internal static bool IsInvoking(MonoBehaviour mb, string method)
-        {
-            return invokes.Any(i => i.Target == mb && (method == null || i.Method == method));
         }
 
         static void RunInvokes()

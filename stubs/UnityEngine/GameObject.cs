@@ -17,8 +17,6 @@ namespace UnityEngine
 
         public string tag = "Untagged";
         public int layer;
-
-        public GameObject() : this("New Game Object") { }
         public GameObject(string name) : this(name, (Type[])null) { }
         public GameObject(string name, params Type[] components) : this(name, false)
         {
@@ -41,10 +39,6 @@ namespace UnityEngine
         {
             get { return activeSelfFlag && !isAsset && (tr.parent == null || tr.parent.gameObject.activeInHierarchy); }
         }
-        public bool isStatic { get; set; }
-        public SceneManagement.Scene scene { get { return new SceneManagement.Scene(sceneHandle); } }
-
-        public bool CompareTag(string t) { return tag == t; }
 
         public void SetActive(bool value)
         {
@@ -91,12 +85,6 @@ namespace UnityEngine
             return null;
         }
         public T GetComponent<T>() { return (T)(object)GetComponent(typeof(T)); }
-        public Component GetComponent(string type)
-        {
-            foreach (var c in components) if (!c.destroyed && c.GetType().Name == type) return c;
-            return null;
-        }
-        public Component[] GetComponents(Type type) { return components.Where(c => !c.destroyed && type.IsInstanceOfType(c)).ToArray(); }
         public T[] GetComponents<T>() { return components.Where(c => !c.destroyed && c is T).Cast<T>().ToArray(); }
 
         internal IEnumerable<GameObject> SelfAndDescendants(bool includeInactive)
@@ -124,7 +112,6 @@ namespace UnityEngine
             }
             return null;
         }
-        public Component GetComponentInChildren(Type type) { return GetComponentInChildren(type, false); }
         public T GetComponentInChildren<T>() { return GetComponentInChildren<T>(false); }
         public T GetComponentInChildren<T>(bool includeInactive) { return (T)(object)GetComponentInChildren(typeof(T), includeInactive); }
         public T[] GetComponentsInChildren<T>() { return GetComponentsInChildren<T>(false); }
@@ -142,13 +129,6 @@ namespace UnityEngine
             }
             return default(T);
         }
-        public T[] GetComponentsInParent<T>(bool includeInactive = false)
-        {
-            var list = new List<T>();
-            for (var t = tr; t != null; t = t.parent)
-                if (includeInactive || t.gameObject.activeInHierarchy) list.AddRange(t.gameObject.GetComponents<T>());
-            return list.ToArray();
-        }
 
         internal Component GetComponentAt(GameObject original, Component originalComponent)
         {
@@ -159,9 +139,6 @@ namespace UnityEngine
             int index = originalComponent.gameObject.components.IndexOf(originalComponent);
             return target.gameObject.components[index];
         }
-
-        public void SendMessage(string methodName) { SendMessage(methodName, null, SendMessageOptions.RequireReceiver); }
-        public void SendMessage(string methodName, object value) { SendMessage(methodName, value, SendMessageOptions.RequireReceiver); }
         public void SendMessage(string methodName, SendMessageOptions options) { SendMessage(methodName, null, options); }
         public void SendMessage(string methodName, object value, SendMessageOptions options)
         {
@@ -190,15 +167,6 @@ namespace UnityEngine
                 if (ok && (!name.StartsWith("/") || t.parent == null)) return go;
             }
             return null;
-        }
-        public static GameObject FindWithTag(string tag) { return FindGameObjectWithTag(tag); }
-        public static GameObject FindGameObjectWithTag(string tag)
-        {
-            return Engine.LiveObjects().FirstOrDefault(g => g.activeInHierarchy && g.tag == tag);
-        }
-        public static GameObject[] FindGameObjectsWithTag(string tag)
-        {
-            return Engine.LiveObjects().Where(g => g.activeInHierarchy && g.tag == tag).ToArray();
         }
     }
 }

@@ -9,7 +9,6 @@ namespace UnityEngine
     {
         public int fingerId { get; set; }
         public Vector2 position { get; set; }
-        public Vector2 rawPosition { get { return position; } }
         public Vector2 deltaPosition { get; set; }
         public float deltaTime { get; set; }
         public int tapCount { get; set; }
@@ -26,10 +25,6 @@ namespace UnityEngine
         internal static int PressFrame = -1; // the last frame in which a finger (or the mouse button) went down
         static Vector2 lastPosition, lastSecond;
         static bool mouseHeld, mouseDown, mouseUp;
-
-        public static bool multiTouchEnabled { get; set; } = true;
-        public static bool simulateMouseWithTouches { get; set; } = true;
-        public static bool touchSupported { get { return true; } }
         public static Touch[] touches { get { return (Touch[])current.Clone(); } }
         public static int touchCount { get { return current.Length; } }
         public static Touch GetTouch(int index) { return current[index]; }
@@ -37,11 +32,8 @@ namespace UnityEngine
         public static bool GetMouseButton(int button) { return button == 0 && mouseHeld; }
         public static bool GetMouseButtonDown(int button) { return button == 0 && mouseDown; }
         public static bool GetMouseButtonUp(int button) { return button == 0 && mouseUp; }
-        public static bool GetKey(KeyCode key) { return held.Contains(key); }
         public static bool GetKeyDown(KeyCode key) { return down.Contains(key); }
         public static bool GetKeyUp(KeyCode key) { return up.Contains(key); }
-        public static bool GetKey(string name) { return GetKey(KeyOf(name)); }
-        public static bool GetKeyDown(string name) { return GetKeyDown(KeyOf(name)); }
         public static bool GetKeyUp(string name) { return GetKeyUp(KeyOf(name)); }
 
         // Unity's key names: "a".."z", "0".."9", "escape", "space", "return", ...
@@ -52,7 +44,6 @@ namespace UnityEngine
             if (!System.Enum.TryParse(name, true, out k)) throw new System.ArgumentException("Input Key named: " + name + " is unknown");
             return k;
         }
-        public static bool anyKeyDown { get { return down.Count > 0 || mouseDown; } }
 
         // ---- the device side, used by the start and the tests ----
         public static bool Pending { get { return queue.Count > 0; } }

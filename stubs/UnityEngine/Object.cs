@@ -1,7 +1,4 @@
 // Stand-in for UnityEngine.Object (headless): destroyed objects compare equal to null; Instantiate clones like a prefab.
-using System;
-using System.Collections.Generic;
-
 namespace UnityEngine
 {
     public class Object
@@ -16,10 +13,6 @@ namespace UnityEngine
             get { return this is Component c && c.gameObject is GameObject g ? g.name : objName; }
             set { if (this is Component c && c.gameObject is GameObject g) g.name = value; else objName = value; }
         }
-
-        public HideFlags hideFlags { get; set; }
-
-        public int GetInstanceID() { return id; }
 
         public override string ToString() { return name + " (" + GetType().Name + ")"; }
         public override int GetHashCode() { return id; }
@@ -42,7 +35,6 @@ namespace UnityEngine
             Engine.ScheduleDestroy(obj, t);
         }
         public static void DestroyImmediate(Object obj) { if (IsAlive(obj)) Engine.DestroyNow(obj); }
-        public static void DestroyImmediate(Object obj, bool allowDestroyingAssets) { DestroyImmediate(obj); }
         // As Unity documents it: only a root object (with its children) is kept; it moves to the "DontDestroyOnLoad" scene.
         public static void DontDestroyOnLoad(Object target)
         {
@@ -50,16 +42,6 @@ namespace UnityEngine
             if (go == null || go.transform.parent != null) return;
             go.dontDestroy = true;
             Engine.SetScene(go, 1);
-        }
-
-        public static T FindObjectOfType<T>() where T : Object { return (T)FindObjectOfType(typeof(T)); }
-        public static Object FindObjectOfType(Type type)
-        {
-            foreach (var go in Engine.LiveObjects())
-                if (go.activeInHierarchy)
-                    foreach (var c in go.components)
-                        if (type.IsInstanceOfType(c) && !c.destroyed) return c;
-            return null;
         }
 
         // Instantiate: copies the original's hierarchy, its components and their serialized field values, and points
@@ -95,9 +77,6 @@ namespace UnityEngine
         public static T Instantiate<T>(T original, Vector3 position, Quaternion rotation) where T : Object { return (T)Instantiate((Object)original, position, rotation); }
         public static T Instantiate<T>(T original, Vector3 position, Quaternion rotation, Transform parent) where T : Object { return (T)Instantiate((Object)original, position, rotation, parent); }
     }
-
-    [Flags]
-    public enum HideFlags { None = 0, HideInHierarchy = 1, HideInInspector = 2, DontSaveInEditor = 4, NotEditable = 8, DontSaveInBuild = 16, DontUnloadUnusedAsset = 32, DontSave = 52, HideAndDontSave = 61 }
 
     public enum SendMessageOptions { RequireReceiver, DontRequireReceiver }
 }

@@ -6,7 +6,6 @@ namespace UnityEngine
         public bool enabled = true;
         public bool isTrigger;
         public PhysicMaterial material;
-        public PhysicMaterial sharedMaterial;
 
         public virtual Bounds bounds { get { return new Bounds(transform.position, Vector3.zero); } }
 
@@ -76,8 +75,6 @@ namespace UnityEngine
             return true;
         }
     }
-
-    public class MeshCollider : BoxCollider { public Mesh sharedMesh; }
 
     public class PhysicMaterial : Object { }
 

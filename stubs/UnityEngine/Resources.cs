@@ -77,8 +77,6 @@ namespace UnityEngine
     public class TextAsset : Object
     {
         readonly byte[] data;
-        public TextAsset() : this(new byte[0]) { }
-        public TextAsset(string text) : this(System.Text.Encoding.UTF8.GetBytes(text)) { }
         internal TextAsset(byte[] data) { this.data = data; }
         public string text
         {
@@ -88,15 +86,12 @@ namespace UnityEngine
                 return s.Length > 0 && s[0] == '\uFEFF' ? s.Substring(1) : s;
             }
         }
-        public byte[] bytes { get { return data; } }
     }
 
     public class AsyncOperation : YieldInstruction
     {
         public bool isDone { get; private set; }
         public float progress { get; internal set; }
-        public bool allowSceneActivation { get; set; } = true;
-        public int priority { get; set; }
         internal void Finish() { isDone = true; progress = 1f; }
     }
 }

@@ -9,13 +9,8 @@ namespace UnityEngine.SceneManagement
     {
         readonly int handle;
         internal Scene(int handle) { this.handle = handle; }
-        public string name { get { return Engine.SceneName(handle); } }
         public bool isLoaded { get { return handle != 0 && Engine.SceneLoaded(handle); } }
-        public bool IsValid() { return isLoaded; }
         public int handleValue { get { return handle; } }
-        public GameObject[] GetRootGameObjects() { return Engine.RootsOf(handle); }
-        public static bool operator ==(Scene a, Scene b) { return a.handle == b.handle; }
-        public static bool operator !=(Scene a, Scene b) { return a.handle != b.handle; }
         public override bool Equals(object o) { return o is Scene s && s.handle == handle; }
         public override int GetHashCode() { return handle; }
     }
@@ -43,8 +38,6 @@ namespace UnityEngine.SceneManagement
             Engine.UnloadScene(s.handleValue);
             return true;
         }
-
-        public static Scene GetActiveScene() { return new Scene(Engine.ActiveScene); }
         public static Scene GetSceneByName(string name)
         {
             foreach (var h in Engine.LoadedScenes()) if (Engine.SceneName(h) == name) return new Scene(h);

@@ -8,28 +8,18 @@ namespace UnityEngine.EventSystems
 
     public class BaseEventData
     {
-        readonly EventSystem system;
-        public BaseEventData(EventSystem eventSystem) { system = eventSystem; }
-        public GameObject selectedObject
-        {
-            get { return system != null ? system.currentSelectedGameObject : null; }
-            set { if (system != null) system.SetSelectedGameObject(value, this); }
-        }
+        public BaseEventData(EventSystem eventSystem) { }
     }
 
     public struct RaycastResult
     {
         public GameObject gameObject;
-        public float distance;
         public Vector3 worldPosition;
         public Vector2 screenPosition;
-        public bool isValid { get { return gameObject != null; } }
     }
 
     public class PointerEventData : BaseEventData
     {
-        public enum InputButton { Left = 0, Right = 1, Middle = 2 }
-
         public PointerEventData(EventSystem eventSystem) : base(eventSystem) { }
 
         public GameObject pointerEnter { get; set; }
@@ -37,13 +27,11 @@ namespace UnityEngine.EventSystems
         public GameObject pointerDrag { get; set; }
         public RaycastResult pointerCurrentRaycast { get; set; }
         public bool eligibleForClick { get; set; }
-        public int pointerId { get; set; }
         public Vector2 position { get; set; }
         public Vector2 delta { get; set; }
         public Vector2 pressPosition { get; set; }
         public int clickCount { get; set; }
         public bool dragging { get; set; }
-        public InputButton button { get; set; }
     }
 
     public interface IEventSystemHandler { }

@@ -54,8 +54,6 @@ namespace UnityEngine.EventSystems
                 return selected;
             }
         }
-
-        public void SetSelectedGameObject(GameObject selected) { SetSelectedGameObject(selected, null); }
         public void SetSelectedGameObject(GameObject selected, BaseEventData pointer)
         {
             this.selected = selected;

@@ -7,7 +7,6 @@ namespace UnityEngine.Events
 {
     public delegate void UnityAction();
     public delegate void UnityAction<T0>(T0 arg0);
-    public delegate void UnityAction<T0, T1>(T0 arg0, T1 arg1);
 
     // A call set up in the scene (the inspector's list): a method on an object, found by name, called with the event's
     // arguments or with a fixed argument. Instantiate points its target at the clone's own object, as Unity does.
@@ -31,9 +30,6 @@ namespace UnityEngine.Events
         protected void AddCall(Delegate d) { if (d != null) calls.Add(d); }
         protected void RemoveCall(Delegate d) { int i = calls.LastIndexOf(d); if (i >= 0) calls.RemoveAt(i); }
         public void RemoveAllListeners() { calls.Clear(); }
-        public int GetPersistentEventCount() { return m_PersistentCalls.Count; }
-        public string GetPersistentMethodName(int index) { return m_PersistentCalls[index].methodName; }
-        public Object GetPersistentTarget(int index) { return m_PersistentCalls[index].target; }
 
         // The scene side: what the inspector would hold.
         public void AddPersistentListener(Object target, string methodName)
@@ -91,15 +87,6 @@ namespace UnityEngine.Events
     public class UnityEvent<T0> : UnityEventBase
     {
         public void AddListener(UnityAction<T0> call) { AddCall(call); }
-        public void RemoveListener(UnityAction<T0> call) { RemoveCall(call); }
         public void Invoke(T0 arg0) { InvokeAll(new object[] { arg0 }); }
-    }
-
-    [Serializable]
-    public class UnityEvent<T0, T1> : UnityEventBase
-    {
-        public void AddListener(UnityAction<T0, T1> call) { AddCall(call); }
-        public void RemoveListener(UnityAction<T0, T1> call) { RemoveCall(call); }
-        public void Invoke(T0 arg0, T1 arg1) { InvokeAll(new object[] { arg0, arg1 }); }
     }
 }

@@ -13,16 +13,10 @@ namespace UnityEngine
             m_Time = time; m_Value = value; m_InTangent = 0f; m_OutTangent = 0f; m_TangentMode = 0;
         }
 
-        public Keyframe(float time, float value, float inTangent, float outTangent)
-        {
-            m_Time = time; m_Value = value; m_InTangent = inTangent; m_OutTangent = outTangent; m_TangentMode = 0;
-        }
-
         public float time { get { return m_Time; } set { m_Time = value; } }
         public float value { get { return m_Value; } set { m_Value = value; } }
         public float inTangent { get { return m_InTangent; } set { m_InTangent = value; } }
         public float outTangent { get { return m_OutTangent; } set { m_OutTangent = value; } }
-        public int tangentMode { get { return m_TangentMode; } set { m_TangentMode = value; } }
     }
 
     public class AnimationCurve
@@ -30,7 +24,6 @@ namespace UnityEngine
         readonly List<Keyframe> m_Keys = new List<Keyframe>();
 
         public AnimationCurve() { }
-        public AnimationCurve(params Keyframe[] keys) { this.keys = keys; }
 
         public Keyframe[] keys
         {
@@ -57,8 +50,6 @@ namespace UnityEngine
             return i;
         }
 
-        public int AddKey(float time, float value) { return AddKey(new Keyframe(time, value)); }
-
         // Replaces the key at index; when another key already sits at key.time, the old time is kept.
         public int MoveKey(int index, Keyframe key)
         {
@@ -68,8 +59,6 @@ namespace UnityEngine
             if (at < 0) { key.time = old.time; at = AddKey(key); }
             return at;
         }
-
-        public void RemoveKey(int index) { m_Keys.RemoveAt(index); }
 
         // Sets in and out tangent of the key to a blend of the slopes to its neighbours; weight 0 averages them.
         public void SmoothTangents(int index, float weight)

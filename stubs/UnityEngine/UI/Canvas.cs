@@ -13,13 +13,6 @@ namespace UnityEngine
         public int sortingOrder;
         public bool overrideSorting;
         public float planeDistance = 100f;
-        public float scaleFactor = 1f;
-        public float referencePixelsPerUnit = 100f;
-        public bool pixelPerfect;
-        public string sortingLayerName = "Default";
-        public int sortingLayerID;
-
-        public bool isRootCanvas { get { return transform.parent == null || transform.parent.GetComponentInParent<Canvas>() == null; } }
         public Canvas rootCanvas
         {
             get
@@ -27,14 +20,6 @@ namespace UnityEngine
                 Canvas root = this;
                 for (var t = transform.parent; t != null; t = t.parent) { var c = t.GetComponent<Canvas>(); if (c != null) root = c; }
                 return root;
-            }
-        }
-        public Rect pixelRect
-        {
-            get
-            {
-                if (renderMode != RenderMode.ScreenSpaceOverlay && worldCamera != null) return worldCamera.pixelRect;
-                return new Rect(0, 0, Screen.width, Screen.height);
             }
         }
 
@@ -70,25 +55,14 @@ namespace UnityEngine
 
     public sealed class CanvasRenderer : Component
     {
-        Color color = Color.white;
-        float alpha = 1f;
         readonly List<Material> materials = new List<Material>();
-
-        public bool cull { get; set; }
         public Mesh mesh { get; private set; }
         public int materialCount
         {
             get { return materials.Count; }
             set { while (materials.Count < value) materials.Add(null); if (materials.Count > value) materials.RemoveRange(value, materials.Count - value); }
         }
-
-        public void SetAlpha(float a) { alpha = a; }
-        public float GetAlpha() { return alpha; }
-        public void SetColor(Color c) { color = c; }
-        public Color GetColor() { return color; }
         public void SetMesh(Mesh m) { mesh = m; }
         public void SetMaterial(Material m, int index) { if (index >= materials.Count) materialCount = index + 1; materials[index] = m; }
-        public Material GetMaterial(int index) { return index < materials.Count ? materials[index] : null; }
-        public void Clear() { mesh = null; }
     }
 }

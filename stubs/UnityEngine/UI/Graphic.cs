@@ -4,14 +4,10 @@ using UnityEngine.EventSystems;
 namespace UnityEngine
 {
     public enum TextAnchor { UpperLeft, UpperCenter, UpperRight, MiddleLeft, MiddleCenter, MiddleRight, LowerLeft, LowerCenter, LowerRight }
-    public enum FontStyle { Normal, Bold, Italic, BoldAndItalic }
 }
 
 namespace UnityEngine.UI
 {
-    public enum HorizontalWrapMode { Wrap, Overflow }
-    public enum VerticalWrapMode { Truncate, Overflow }
-
     [RequireComponent(typeof(RectTransform), typeof(CanvasRenderer))]
     public abstract class Graphic : UIBehaviour
     {
@@ -23,16 +19,13 @@ namespace UnityEngine.UI
         public virtual bool raycastTarget { get { return m_RaycastTarget; } set { m_RaycastTarget = value; } }
         public virtual Material material { get { return m_Material != null ? m_Material : defaultMaterial; } set { m_Material = value; } }
         public virtual Material defaultMaterial { get { return defaultGraphicMaterial; } }
-        public virtual Texture mainTexture { get { return null; } }
         public static Material defaultGraphicMaterial { get; } = new Material((Shader)null) { name = "Default UI Material" };
-        public CanvasRenderer canvasRenderer { get { return GetComponent<CanvasRenderer>(); } }
         public RectTransform rectTransform { get { return transform as RectTransform; } }
         public Canvas canvas { get { return GetComponentInParent<Canvas>(); } }
     }
 
     public abstract class MaskableGraphic : Graphic
     {
-        public bool maskable { get; set; } = true;
     }
 
     public class Text : MaskableGraphic
@@ -40,14 +33,7 @@ namespace UnityEngine.UI
         [SerializeField] protected string m_Text = "";
         public Font font;
         public int fontSize = 14;
-        public FontStyle fontStyle;
         public TextAnchor alignment;
-        public bool resizeTextForBestFit;
-        public int resizeTextMinSize = 10, resizeTextMaxSize = 40;
-        public HorizontalWrapMode horizontalOverflow;
-        public VerticalWrapMode verticalOverflow;
-        public float lineSpacing = 1f;
-        public bool supportRichText = true;
 
         public virtual string text { get { return m_Text; } set { m_Text = value ?? ""; } }
     }
@@ -55,28 +41,19 @@ namespace UnityEngine.UI
     public class Image : MaskableGraphic
     {
         public enum Type { Simple, Sliced, Tiled, Filled }
-        public enum FillMethod { Horizontal, Vertical, Radial90, Radial180, Radial360 }
 
         [SerializeField] Sprite m_Sprite;
         [SerializeField] float m_FillAmount = 1f;
         Sprite m_OverrideSprite;
         public Type type;
-        public FillMethod fillMethod = FillMethod.Radial360;
-        public bool preserveAspect;
 
         public Sprite sprite { get { return m_Sprite; } set { m_Sprite = value; } }
         public Sprite overrideSprite { get { return m_OverrideSprite != null ? m_OverrideSprite : m_Sprite; } set { m_OverrideSprite = value; } }
         public float fillAmount { get { return m_FillAmount; } set { m_FillAmount = Mathf.Clamp01(value); } }
-        public override Texture mainTexture
-        {
-            get { var s = overrideSprite; return s != null ? s.texture : null; }
-        }
     }
 
     public class RawImage : MaskableGraphic
     {
         public Texture texture;
-        public Rect uvRect = new Rect(0f, 0f, 1f, 1f);
-        public override Texture mainTexture { get { return texture; } }
     }
 }

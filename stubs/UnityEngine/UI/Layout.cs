@@ -7,10 +7,6 @@ namespace UnityEngine.UI
     [RequireComponent(typeof(Canvas))]
     public class CanvasScaler : UIBehaviour
     {
-        public enum ScaleMode { ConstantPixelSize, ScaleWithScreenSize, ConstantPhysicalSize }
-
-        public ScaleMode uiScaleMode;
-        public Vector2 referenceResolution = new Vector2(800, 600);
         public float matchWidthOrHeight;
     }
 

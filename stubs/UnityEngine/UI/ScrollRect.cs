@@ -13,15 +13,10 @@ namespace UnityEngine.UI
 
         public RectTransform content;
         public RectTransform viewport;
-        public bool horizontal = true;
-        public bool vertical = true;
         public ScrollRectEvent onValueChanged = new ScrollRectEvent();
         Vector2 m_Velocity;
 
         public Vector2 velocity { get { return m_Velocity; } set { m_Velocity = value; } }
-        public void StopMovement() { m_Velocity = Vector2.zero; }
-
-        public float horizontalNormalizedPosition { get { return GetNormalized(0); } set { SetNormalized(value, 0); } }
         public float verticalNormalizedPosition { get { return GetNormalized(1); } set { SetNormalized(value, 1); } }
         public Vector2 normalizedPosition
         {
