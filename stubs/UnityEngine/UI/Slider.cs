@@ -1,6 +1,6 @@
-// Stand-in for UnityEngine.UI.Slider (headless), written from the scripts' calls: value clamped to min..max (whole
-// numbers rounded), onValueChanged sent when the value changes, the fill rect's anchors follow the value; a press or a
-// drag sets the value from the pointer's place along the slider.
+// Stand-in for UnityEngine.UI.Slider (headless), written from the scripts' calls: value clamped to min..max,
+// onValueChanged sent when the value changes, the fill rect's anchors follow the value; a press or a drag sets the
+// value from the pointer's place along the slider.
 using System;
 using UnityEngine.Events;
 using UnityEngine.EventSystems;
@@ -12,10 +12,8 @@ namespace UnityEngine.UI
         [Serializable] public class SliderEvent : UnityEvent<float> { }
 
         [SerializeField] RectTransform m_FillRect;
-        [SerializeField] RectTransform m_HandleRect;
         [SerializeField] float m_MinValue;
         [SerializeField] float m_MaxValue = 1f;
-        [SerializeField] bool m_WholeNumbers;
         [SerializeField] protected float m_Value;
         [SerializeField] SliderEvent m_OnValueChanged = new SliderEvent();
 
@@ -26,7 +24,7 @@ namespace UnityEngine.UI
 
         public virtual float value
         {
-            get { return m_WholeNumbers ? (float)Math.Round(m_Value) : m_Value; }
+            get { return m_Value; }
             set { Set(value); }
         }
         public float normalizedValue
@@ -41,7 +39,6 @@ namespace UnityEngine.UI
         protected virtual void Set(float input, bool sendCallback)
         {
             float v = Mathf.Clamp(input, minValue, maxValue);
-            if (m_WholeNumbers) v = (float)Math.Round(v);
             if (m_Value == v) return;
             m_Value = v;
             UpdateVisuals();
@@ -49,7 +46,7 @@ namespace UnityEngine.UI
         }
 
         // As Unity's slider: a press and each drag step put the value where the pointer is along the
-        // fill's (or the handle's) parent rect, left to right.
+        // fill's parent rect, left to right.
         public override void OnPointerDown(PointerEventData eventData)
         {
             base.OnPointerDown(eventData);
@@ -63,7 +60,7 @@ namespace UnityEngine.UI
 
         void UpdateDrag(PointerEventData eventData)
         {
-            var area = (m_HandleRect != null ? m_HandleRect.parent : m_FillRect != null ? m_FillRect.parent : null) as RectTransform;
+            var area = (m_FillRect != null ? m_FillRect.parent : null) as RectTransform;
             if (area == null || area.rect.width <= 0) return;
             var canvas = GetComponentInParent<Canvas>();
             var cam = canvas == null || canvas.rootCanvas.renderMode == RenderMode.ScreenSpaceOverlay ? null : canvas.rootCanvas.worldCamera;
@@ -79,7 +76,7 @@ namespace UnityEngine.UI
             normalizedValue = Mathf.Clamp01((area.InverseTransformPoint(world).x - r.xMin) / r.width);
         }
 
-        // Left to right: the fill spans 0..value of its parent (or a filled image shows it), the handle sits at the value.
+        // Left to right: the fill spans 0..value of its parent (or a filled image shows it).
         void UpdateVisuals()
         {
             float n = normalizedValue;
@@ -88,11 +85,6 @@ namespace UnityEngine.UI
                 var img = m_FillRect.GetComponent<Image>();
                 if (img != null && img.type == Image.Type.Filled) img.fillAmount = n;
                 else { m_FillRect.anchorMin = new Vector2(0f, 0f); m_FillRect.anchorMax = new Vector2(n, 1f); }
-            }
-            if (m_HandleRect != null)
-            {
-                m_HandleRect.anchorMin = new Vector2(n, 0f);
-                m_HandleRect.anchorMax = new Vector2(n, 1f);
             }
         }
     }
