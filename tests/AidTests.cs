@@ -213,6 +213,10 @@ public class AidTests : MissionWorld
         var h = OnQueueSpot();
         Drag(h, "Registration");
         Assert.Same(Game.queue[0].queuespot, h.ActSlot);
+        // A wipe of more than a tenth fades the title out slowly (0.15 a second), once.
+        host.Execute("drag Smog Piece(Clone) 640,360");
+        host.Execute("wait 1");
+        Assert.InRange(SmogGame.instance.title_text.GetComponent<CanvasGroup>().alpha, 0.7f, 0.9f);
         for (int i = 0; i < 20 && SmogGame.instance != null && SmogGame.instance._elements.Count > 0; i++)
             host.Execute("drag Smog Piece(Clone) 640,360");
         WaitFor(() => SmogGame.instance == null, 3);

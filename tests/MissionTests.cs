@@ -255,6 +255,23 @@ public class MissionTests : World
         Assert.Empty(Engine.Exceptions);
     }
 
+    // J07 with a pack whose limit is none (0: all its questions) or more than its questions: each is asked once and scored.
+    [Fact]
+    public void APackLimitOfNoneOrOverItsQuestionsAsksThemAllAndScoresThem()
+    {
+        foreach (int limit in new[] { 0, 5 })
+        {
+            Saved(1, 3, 3);
+            Map();
+            TriviaDataHolder.instance.get_pack("s1").puzzle_max = limit;
+            StartTrivia();
+            PlayTrivia(1);
+            host.Execute("wait 3");
+            Assert.Equal("Result Percentage: 66", TextAt("EvalDialog(Clone)/Window/Score Text(Clone)"));
+        }
+        Assert.Empty(Engine.Exceptions);
+    }
+
     // J06 branches: a locked tile angers the walker; too few lives open BuyLifeDialog (a life bought there lets the mission
     // start); another minigame than Trivia hides the map while it runs.
     [Fact]

@@ -121,6 +121,10 @@ public class RescueTests : MissionWorld
         Assert.Null(Game.GrabbedHero);
         host.Execute("wait 1.1");
         Assert.Equal(1, Game._act_level_data.act_life);
+        // Without its timer image it strikes all the same.
+        GameObject.Find("EVENT_Flood(Clone)").GetComponent<RescueLightning>().timer_gui = null;
+        WaitFor(() => !Active("EVENT_Flood(Clone)/Lightning(Clone)"), 2, 0.1f);
+        WaitFor(() => Active("EVENT_Flood(Clone)/Lightning(Clone)"), 7, 0.1f);
         NoExceptionsInTheMinigame();
     }
 

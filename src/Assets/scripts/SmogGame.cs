@@ -19,6 +19,7 @@ public class SmogGame : MonoBehaviour {
 	public RawImage background;
 
 	bool smog_started;
+	bool text_fading;
 
 	public float fade_in_time = 1.0f;
 
@@ -99,7 +100,8 @@ public class SmogGame : MonoBehaviour {
 		text.color = tc;
 
 		if (timer > fade_in_time) {
-			if (numElements / numInitialElements < 0.9f) {
+			if (numElements / numInitialElements < 0.9f && !text_fading) {
+				text_fading = true;
 				StartCoroutine (text_fade_out ());
 			}
 

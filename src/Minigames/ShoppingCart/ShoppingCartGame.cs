@@ -833,7 +833,7 @@ public class ShoppingCartGame : Minigame
 		}
 		else
 		{
-			go = instantiateProductObject(product._prefabName);
+			go = Resources.Load<GameObject>(_objectPath + product._prefabName);
 		}
 
 		if (go == null)

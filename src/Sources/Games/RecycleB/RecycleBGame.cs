@@ -259,7 +259,7 @@ public class RecycleBGame : QueueGame
                 go.transform.SetParent(container_position[i].transform, true);
                 go.transform.localPosition = Vector3.zero;
                 colorizer.Add(go.AddComponent<AidResourceColorizer>());
-                colorizer[i].obj = go.GetComponent<Renderer>();
+                colorizer[colorizer.Count - 1].obj = go.GetComponent<Renderer>();
             }
         }
 
@@ -408,8 +408,8 @@ public class RecycleBGame : QueueGame
         
         instance = this;
 
-        load_character_data();
         load_game_data();
+        load_character_data();
     }  
 
     private void create_hero()

@@ -13,7 +13,7 @@ public class SmogElement : MonoBehaviour
     float max_alpha = 1f - 0.25f;
 	void Start()
 	{
-		_selectedRotationSpeed=Random.Range(-15,15);
+		_selectedRotationSpeed=Random.Range(-_maxRotationSpeed,_maxRotationSpeed);
 		i = GetComponent<Image>();
     }
 

@@ -71,7 +71,7 @@ public class RescueLightning : MonoBehaviour {
 				lightning = null;
 			}
 
-			Color color = timer_gui.color;
+			Color color = timer_gui ? timer_gui.color : Color.white;
 			if (timer <= 0)
 			{
 				lightning = GameObject.Instantiate(lightning_prefab);
@@ -111,7 +111,8 @@ public class RescueLightning : MonoBehaviour {
                 alertImage.SetActive(false);
                 color.a = 1;
 			}
-			timer_gui.color = color;
+			if (timer_gui)
+				timer_gui.color = color;
 		}
 		break;
 		case 1: //LIGHTNING

@@ -54,7 +54,7 @@ public class TriviaMinigame : Minigame
         base.Start();
         packdata = TriviaDataHolder.instance.get_pack(this.situationID);
 
-        trivia_count = packdata.puzzle_max > 0 ? packdata.puzzle_max : packdata.trivialist.Count;
+        trivia_count = packdata.puzzle_max > 0 ? Mathf.Min(packdata.puzzle_max, packdata.trivialist.Count) : packdata.trivialist.Count;
         
         for (int i = 0; i < packdata.trivialist.Count; ++i)
         {
@@ -95,10 +95,10 @@ public class TriviaMinigame : Minigame
 
         failcount += trivia_count - indexe;
 
-        int threestar = (int)((float)resBundle.maxScore * (float)(packdata.puzzle_max - packdata.tolerance) / (float)packdata.puzzle_max);
+        int threestar = (int)((float)resBundle.maxScore * (float)(trivia_count - packdata.tolerance) / (float)trivia_count);
         resBundle.ranks = new int[] { threestar };
 
-        int perc = (int)((float)resBundle.maxScore * (float)(packdata.puzzle_max - failcount) / (float)packdata.puzzle_max);
+        int perc = (int)((float)resBundle.maxScore * (float)(trivia_count - failcount) / (float)trivia_count);
 
         list.Add(new KeyValuePair<string, int>("Result Percentage", perc));
 
@@ -218,7 +218,7 @@ public class TriviaMinigame : Minigame
 
         resBundle.maxScore = 100;
 
-        int threestar = (int)((float)resBundle.maxScore * (float)(packdata.puzzle_max - packdata.tolerance) / (float)packdata.puzzle_max);
+        int threestar = (int)((float)resBundle.maxScore * (float)(trivia_count - packdata.tolerance) / (float)trivia_count);
         resBundle.ranks = new int[] { threestar };
 
         resBundle.pillarScores[WRResource.Type.Planet] = 0;

@@ -198,7 +198,7 @@ public class CalendarBGame : Minigame {
 
         // Write the vertical lines.
         Color[] testColors = new Color[gridLineWidth * paperTexture.height];
-        for (int i = 0; i < paperTexture.height; i++) {
+        for (int i = 0; i < testColors.Length; i++) {
             testColors[i] = Color.black;
         }
         for (int x = 1; x < days; x++) {
@@ -208,7 +208,7 @@ public class CalendarBGame : Minigame {
 
         // Write the horizontal lines.
         testColors = new Color[gridLineWidth * paperTexture.width];
-        for (int i = 0; i < paperTexture.width; i++) {
+        for (int i = 0; i < testColors.Length; i++) {
             testColors[i] = Color.black;
         }
         for (int y = 1; y < slots; y++) {
@@ -252,6 +252,7 @@ public class CalendarBGame : Minigame {
 
             if (availableTask.Key._type == CalendarBTask.TaskType.INVALID) {
                 Debug.LogErrorFormat("Invalid Calendar Element Type With '{0}'!", _prefabPath + availableTask.Key._prefabName);
+                GameObject.Destroy(element);
                 continue;
             }
 

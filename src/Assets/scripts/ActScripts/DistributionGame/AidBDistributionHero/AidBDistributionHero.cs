@@ -438,7 +438,7 @@ public class AidBDistributionHero : MonoBehaviour {
 
                 if( splineTime >= t )
                 {
-                    t = splineTime;
+                    splineTime = t;
                     this.State = eState.standinginqueue;
                 }
 

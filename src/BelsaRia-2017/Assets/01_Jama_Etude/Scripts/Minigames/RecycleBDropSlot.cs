@@ -21,7 +21,7 @@ public class RecycleBDropSlot : MinigameSlot {
 
 		string particle_prefab_path = "Minigames/AidBgame/Prefabs/FILLUP_Package1";
 		GameObject prefab = Resources.Load<GameObject>(particle_prefab_path);
-		if (prefab!=null) {
+		if (prefab!=null && !particle) {
 			particle = (GameObject)GameObject.Instantiate(prefab);
 			particle.transform.SetParent(game.container_position[garbage_index-1].transform.parent, true);
 			particle.transform.position = transform.position+transform.up;

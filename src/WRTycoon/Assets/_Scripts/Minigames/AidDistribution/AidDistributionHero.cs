@@ -324,7 +324,7 @@ public class AidDistributionHero : MonoBehaviour
         float max_splineTime = queue.Queue.m_Spline.t_at(queueindex);
         if (splineTime >= max_splineTime)
         {
-          max_splineTime = splineTime;
+          splineTime = max_splineTime;
           State = eState.standinginqueue;
         }
         this.transform.position = queue.Queue.get_pos(splineTime);

@@ -328,7 +328,7 @@ public class RecycleBHero : QueueHero
 				float tt = queue.Queue.m_Spline.t_at(queueindex);
 				if (splineTime >= tt)
 				{
-					tt = splineTime;
+					splineTime = tt;
 					State = eState.standinginqueue;
 				}
 				transform.position = queue.Queue.get_pos(splineTime);
