@@ -334,9 +334,9 @@ public class MapDialogTests : World
     }
 
     // J20 branches: No leads to E-mail / Survey / Later (the first two mark the game rated, Later does not); the Facebook
-    // offer (not logged in: the invite offer) marks the player invited on its action, not on Later; the recruiter window
-    // invites or closes, sets no flag, and lets the tile finish either way. It shows after the first win of chapter 2's
-    // first tile, which is open from the start.
+    // offer (not logged in: the log-in offer, whose action tries the log-in) marks the player invited on its action, not
+    // on Later; the recruiter window invites or closes, sets no flag, and lets the tile finish either way. It shows after
+    // the first win of chapter 2's first tile, which is open from the start.
     [Fact]
     public void RateUsNoPathsFacebookLaterAndTheRecruiterSetTheirFlagsOrNone()
     {
@@ -362,10 +362,11 @@ public class MapDialogTests : World
         {
             GameEngine.instance.offerFacebook();
             host.Execute("wait 1");
-            Assert.Equal("Invite", TextAt("FacebookOfferingDialog(Clone)/Window/Title"));
-            host.Execute("click FacebookOfferingDialog(Clone)/Window/" + button);
-            host.Execute("wait 1");
+            Assert.Equal("Log in", TextAt("FacebookOfferingDialog(Clone)/Window/Title"));
+            var said = Sounds("click FacebookOfferingDialog(Clone)/Window/" + button, "wait 3");
+            Assert.Equal(invited == 1, said.Contains("User cancelled login"));
             Assert.Null(GameObject.Find("FacebookOfferingDialog(Clone)"));
+            Assert.Null(GameObject.Find("LoadingWindow(Clone)"));
             Assert.Equal(invited, PlayerPrefs.GetInt("FacebookInvited"));
         }
         PlayerPrefs.DeleteKey("FacebookInvited");

@@ -164,11 +164,11 @@ public class GameEngine : MonoBehaviour
     {
         var dlg = Instantiate(facebookOfferingDialogPrefab).GetComponent<FacebookOfferingDialog>();
 
-        if (FB.IsLoggedIn)
+        if (!FB.IsLoggedIn)
         {
             dlg.init(offerFacebookLoginDialogData.title, offerFacebookLoginDialogData.description, () =>
             {
-                if (!FB.IsInitialized)
+                if (FB.IsInitialized)
                 {
                     var loadingWindow = GameObject.Instantiate(loadingWindowPrefab);
 

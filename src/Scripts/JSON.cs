@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using System.IO;
+using System.Globalization;
 using UnityEngine;
 
 public class JSON
@@ -55,7 +56,7 @@ public class JSON
 
             if (wc == '\\')
             {
-                ++pointer;
+                if (++pointer >= data.Length) return false;
                 switch (data[pointer])
                 {
                     case '\"':
@@ -234,9 +235,9 @@ class JSONFile
     {
         return file_name;
     }
-    static public void JSON_GETPARAM_FLOAT2_FIELD(Dictionary<string, JSONValue> objname, string fieldname, ref Vector2 varname) { if (objname != null) { if (objname.ContainsKey(fieldname) && objname[fieldname].IsString()) { string[] strparmvals = objname[fieldname].string_value.Split(','); if (strparmvals.Length >= 1) { varname.x = float.Parse(strparmvals[0]); } if (strparmvals.Length >= 2) { varname.y = float.Parse(strparmvals[1]); } } } }
-    static public void JSON_GETPARAM_FLOAT3_FIELD(Dictionary<string, JSONValue> objname, string fieldname, ref Vector3 varname) { if (objname != null) { if (objname.ContainsKey(fieldname) && objname[fieldname].IsString()) { string[] strparmvals = objname[fieldname].string_value.Split(','); if (strparmvals.Length >= 1) { varname.x = float.Parse(strparmvals[0]); } if (strparmvals.Length >= 2) { varname.y = float.Parse(strparmvals[1]); } if (strparmvals.Length >= 3) { varname.z = float.Parse(strparmvals[2]); } } } }
-    static public void JSON_GETPARAM_FLOAT4_FIELD(Dictionary<string, JSONValue> objname, string fieldname, ref Vector4 varname) { if (objname != null) { if (objname.ContainsKey(fieldname) && objname[fieldname].IsString()) { string[] strparmvals = objname[fieldname].string_value.Split(','); if (strparmvals.Length >= 1) { varname.x = float.Parse(strparmvals[0]); } if (strparmvals.Length >= 2) { varname.y = float.Parse(strparmvals[1]); } if (strparmvals.Length >= 3) { varname.z = float.Parse(strparmvals[2]); } if (strparmvals.Length >= 4) { varname.w = float.Parse(strparmvals[3]); } } } }
+    static public void JSON_GETPARAM_FLOAT2_FIELD(Dictionary<string, JSONValue> objname, string fieldname, ref Vector2 varname) { if (objname != null) { if (objname.ContainsKey(fieldname) && objname[fieldname].IsString()) { string[] strparmvals = objname[fieldname].string_value.Split(','); if (strparmvals.Length >= 1) { varname.x = float.Parse(strparmvals[0], CultureInfo.InvariantCulture); } if (strparmvals.Length >= 2) { varname.y = float.Parse(strparmvals[1], CultureInfo.InvariantCulture); } } } }
+    static public void JSON_GETPARAM_FLOAT3_FIELD(Dictionary<string, JSONValue> objname, string fieldname, ref Vector3 varname) { if (objname != null) { if (objname.ContainsKey(fieldname) && objname[fieldname].IsString()) { string[] strparmvals = objname[fieldname].string_value.Split(','); if (strparmvals.Length >= 1) { varname.x = float.Parse(strparmvals[0], CultureInfo.InvariantCulture); } if (strparmvals.Length >= 2) { varname.y = float.Parse(strparmvals[1], CultureInfo.InvariantCulture); } if (strparmvals.Length >= 3) { varname.z = float.Parse(strparmvals[2], CultureInfo.InvariantCulture); } } } }
+    static public void JSON_GETPARAM_FLOAT4_FIELD(Dictionary<string, JSONValue> objname, string fieldname, ref Vector4 varname) { if (objname != null) { if (objname.ContainsKey(fieldname) && objname[fieldname].IsString()) { string[] strparmvals = objname[fieldname].string_value.Split(','); if (strparmvals.Length >= 1) { varname.x = float.Parse(strparmvals[0], CultureInfo.InvariantCulture); } if (strparmvals.Length >= 2) { varname.y = float.Parse(strparmvals[1], CultureInfo.InvariantCulture); } if (strparmvals.Length >= 3) { varname.z = float.Parse(strparmvals[2], CultureInfo.InvariantCulture); } if (strparmvals.Length >= 4) { varname.w = float.Parse(strparmvals[3], CultureInfo.InvariantCulture); } } } }
     static public void JSON_GETPARAM_NUM_FIELD(Dictionary<string, JSONValue> objname, string fieldname, ref bool varname) { if (objname != null) { if (objname.ContainsKey(fieldname) && objname[fieldname].IsNumber()) { varname = (objname[fieldname].number_value != 0); } } }
     static public void JSON_GETPARAM_NUM_FIELD(Dictionary<string, JSONValue> objname, string fieldname, ref float varname) { if (objname != null) { if (objname.ContainsKey(fieldname) && objname[fieldname].IsNumber()) { varname = (float)objname[fieldname].number_value; } } }
     static public void JSON_GETPARAM_NUM_FIELD(Dictionary<string, JSONValue> objname, string fieldname, ref int varname) { if (objname != null) { if (objname.ContainsKey(fieldname) && objname[fieldname].IsNumber()) { varname = (int)objname[fieldname].number_value; } } }
@@ -325,9 +326,9 @@ class JSONFile
                     {
                         if (define)
                         {
-                            definePreprocessVar(preproc_sym[1], 1U);
+                            definePreprocessVar(preproc_sym[1].ToLower(), 1U);
                         }
-                        else undefPreprocessVar(preproc_sym[1]);
+                        else undefPreprocessVar(preproc_sym[1].ToLower());
                     }
                     continue;
                 }
@@ -361,8 +362,8 @@ class JSONFile
             watchFile(filename);
             int x = txtasset.text.Length;
             buff = txtasset.text;
-            if (buff.Length >= 3 && buff[0] == 0xef && buff[1] == 0xbb && buff[2] == 0xbf)
-                buff = buff.Substring(3);
+            if (buff.Length >= 1 && buff[0] == '\uFEFF')
+                buff = buff.Substring(1);
             string tmpbuff = decompress(buff, x);
             if (tmpbuff.Length != 0) buff = tmpbuff;
 
@@ -376,7 +377,7 @@ class JSONFile
             }
             if (buff.IndexOf("#if") != -1 || buff.IndexOf("#def") != -1 || buff.IndexOf(undefkey) != -1)
             {
-                List<String> lines = new List<String>(buff.Split('\n'));
+                List<String> lines = new List<String>(buff.Split(new[] { "\r\n", "\n" }, StringSplitOptions.None));
                 buff = string.Empty;
                 preprocess(lines, 0, true, ref buff);
             }

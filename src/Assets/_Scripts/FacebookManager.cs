@@ -64,7 +64,9 @@ public class FacebookManager : MonoBehaviour {
 				loginCallback(success);
 			};
 			FB.LogInWithReadPermissions (perms, AuthCallback);
-        }
+        } else {
+			loginCallback(false);
+		}
 	}
 	
 	public void logOut ()

@@ -1,4 +1,5 @@
 using System.Collections.Generic;
+using System.Globalization;
 using LitJson;
 public class jh
 {
@@ -34,7 +35,7 @@ public class jh
 		for (int i = 0; i < items.Length; i++)
 		{
 			float val = 0;
-			if (!float.TryParse(items[i], out val))
+			if (!float.TryParse(items[i], NumberStyles.Float, CultureInfo.InvariantCulture, out val))
 			{
 				break;
 			}
@@ -111,7 +112,7 @@ public class jh
 		if (w.IsString)
 		{
 			float ret;
-			if (!float.TryParse(w.GetString(), out ret))
+			if (!float.TryParse(w.GetString(), NumberStyles.Float, CultureInfo.InvariantCulture, out ret))
 			{
 				return default(float);
 			}

@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Globalization;
 
 public class JSONValue
 {
@@ -425,7 +426,7 @@ public class JSONValue
             if(double.IsInfinity(number_value) || double.IsNaN(number_value))
                 stringified = "null";
             else
-                stringified = number_value.ToString();
+                stringified = number_value.ToString(CultureInfo.InvariantCulture);
             break;
         case JSONType.JSONType_Array:
             stringified = "[";
