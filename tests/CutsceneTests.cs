@@ -1,4 +1,5 @@
 using DarkTonic.MasterAudio;
+using TouchScript.Gestures;
 
 // J09, J21 and J22: the map's cutscenes (chapter unlock, a tile's leave cutscene, the replay from the start dialog),
 // their story dialogs and the comic, played with the player's commands.
@@ -75,6 +76,21 @@ public class CutsceneTests : World
         Assert.Empty(Engine.Exceptions);
     }
 
+    // J22: each panel times its boxes from its own start, not from another panel's: the flood panel's first box comes in
+    // while the first panel's box goes out, and its second box still comes 2.8 s after the first.
+    [Fact]
+    public void EachComicPanelTimesItsBoxesFromItsOwn()
+    {
+        Map(1);
+        ComicCutsceneHolder.instance.getData("Comic01").byImages[1].inTimes[0] = 3.2f;
+        host.Execute("tap 640,360");
+        host.Execute("wait 6.1");
+        Assert.Equal(new[] { "By morning the fields were under water." }, Boxes());
+        host.Execute("wait 0.8");
+        Assert.Equal(new[] { "By morning the fields were under water.", "Our <color=#008aff>harvest</color> is gone!" }, Boxes());
+        Assert.Empty(Engine.Exceptions);
+    }
+
     [Fact]
     public void J09_TheStartDialogReplaysThePreviousCutsceneAndComesBack()
     {
@@ -131,6 +147,17 @@ public class CutsceneTests : World
         Assert.False(Cutscene.cutscene_running);
         Assert.NotNull(GameObject.Find("StartDialog(Clone)/Window/Title"));
         Assert.Equal(1f, MasterAudio.OnlyPlaylistController._playlistVolume);
+
+        // The chapter's last tile has no next tile: its leave cutscene plays, with no title on the polaroid.
+        Won(3, 3, 3);
+        PlayerPrefs.SetInt("Resource/Superpower", 1);
+        Map(3);
+        Chapter1.minigame_list[3].CutsceneOnLeave = Chapter1.unlock_cutscene;
+        Solve("Map/Chapter 1/Tile 4");
+        host.Execute("click PurchaseDialog(Clone)/Window/Close");
+        host.Execute("wait 1");
+        Assert.Equal("Chapter 1 Unlock", Cutscene.act_cutscene?.name);
+        Assert.Equal("", TextAt("Story/WideScreen/Polaroid/Text"));
         Assert.Empty(Engine.Exceptions);
     }
 
@@ -167,6 +194,18 @@ public class CutsceneTests : World
         Assert.True(Vector3.Distance(Chapter1.walker.transform.position, Chapter1.minigame_list[0].transform.position) < 0.5f);
         host.Execute("tap 640,360");
         host.Execute("wait 3");
+        Assert.False(Cutscene.cutscene_running);
+
+        // A cutscene that starts by itself (no chapter) with a story dialog step: a tap ends the step and the cutscene.
+        var reveal = new GameObject("Reveal");
+        reveal.SetActive(false);
+        reveal.AddComponent<TapGesture>();
+        reveal.AddComponent<Cutscene>().autostart = true;
+        Make<DialogCutsceneComponent>("Dialog", reveal.transform).gameObject.SetActive(false);
+        reveal.SetActive(true);
+        host.Execute("wait 1");
+        host.Execute("tap 640,360");
+        host.Execute("wait 1");
         Assert.False(Cutscene.cutscene_running);
         Assert.Empty(Engine.Exceptions);
     }

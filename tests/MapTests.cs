@@ -13,6 +13,14 @@ public class MapTests : World
         host.Execute("key O");
         Assert.Equal(1f, GameEngine.GameSpeed);
         Assert.Equal(1f, Time.timeScale);
+
+        // A lamp switched on each second and off half a second later, the on-steps listed first: the schedule keeps time order.
+        var lamp = new GameObject("Lamp");
+        var on = Enumerable.Range(1, 10).Select(i => new EventScheduler.EventStruct { game_object = lamp, event_type = EventScheduler.EventStruct.EventType.Activate, time = i });
+        var off = Enumerable.Range(1, 10).Select(i => new EventScheduler.EventStruct { game_object = lamp, event_type = EventScheduler.EventStruct.EventType.Deactivate, time = i + 0.5f });
+        Make<EventScheduler>("Lamp Schedule").eventlist = on.Concat(off).ToList();
+        host.Execute("wait 11");
+        Assert.False(lamp.activeSelf);
         Assert.Empty(Engine.Exceptions);
     }
 
@@ -57,6 +65,14 @@ public class MapTests : World
         Assert.NotNull(GameObject.Find("Map/Chapter 1/Tile 1/Aid Icon(Clone)"));
         var walker = GameObject.Find("Map/Chapter 1/Walker");
         Assert.True(Vector3.Distance(walker.transform.position, chapter.active_minigame.transform.position) < 3f);
+
+        // The last tile, its next-tile entry left empty: the list fills whole and the active last tile has no next one.
+        var last = chapter.minigame_list[3];
+        last.next_minigames.Add(null);
+        chapter.fill_minigame_list();
+        Assert.Equal(5, chapter.minigame_list.Count);
+        chapter.active_minigame = last;
+        Assert.Null(chapter.next_minigame);
         Assert.Empty(Engine.Exceptions);
     }
 

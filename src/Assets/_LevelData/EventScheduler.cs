@@ -17,10 +17,7 @@ public class EventScheduler : MonoBehaviour
 	int actindex;
 	int compare_events(EventStruct e1, EventStruct e2)
 	{
-		if (e1.time <= e2.time)
-			return -1;
-		else
-			return 1;
+		return e1.time.CompareTo(e2.time);
 	}
 	void OnEnable()
 	{

@@ -47,7 +47,10 @@ public class ComicCutsceneHolder : MonoBehaviour
             if (ids.Length != 3)
             {
                 if (ids.Length != 2 || ids[1] != "sound")
+                {
                     Debug.LogErrorFormat("Wrong cutscene id format: {0}\nThe right format is f.e.: cutscene_id/image1/text1 or \nThe right format is f.e.: cutscene_id/sound", ID);
+                    continue;
+                }
             }
             if (!comicCutsceneDataList.ContainsKey(ids[0]))
                 comicCutsceneDataList.Add(ids[0], new ComicCutsceneData());
@@ -68,6 +71,7 @@ public class ComicCutsceneHolder : MonoBehaviour
                 if (!int.TryParse(ids[1].Remove(0, 5), out imageIndex))
                 {
                     Debug.LogErrorFormat("Wrong cutscene image id format: {0}\nThe right format is f.e.: cutscene_id/image1/text1 or \nThe right format is f.e.: cutscene_id/sound", ID);
+                    continue;
                 }
                 while (comicCutsceneDataList[ids[0]].byImages.Count < imageIndex)
                     comicCutsceneDataList[ids[0]].byImages.Add(new ComicCutsceneData.ByImage());

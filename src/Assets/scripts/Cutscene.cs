@@ -158,7 +158,7 @@ public class Cutscene : MonoBehaviour
 		_replay = _is_replay;
 		Story.instance.WideScreenIn();
 		chapter = c;
-		if (c == null || c.active_minigame == null)
+		if (c == null || c.active_minigame == null || (!_is_replay && !_is_unlock_cutscene && c.next_minigame == null))
 		{
 			Story.instance.WideScreenPolariodSetText(string.Empty);
 		}
@@ -169,8 +169,7 @@ public class Cutscene : MonoBehaviour
 			string switch_title = LocalizationManager.GetTranslationOrTerm(gd.start_title);
 			Story.instance.WideScreenPolariodSetText(switch_title);
 		}
-		bc = GetComponent<BoxCollider>();
-		if (bc == null)
+		if (GetComponent<BoxCollider>() == null)
 		{
 			bc = gameObject.AddComponent<BoxCollider>();
 			bc.center = new Vector3(0, 1, 0);

@@ -62,13 +62,16 @@ public class DialogCutsceneComponent : CutsceneComponent
 		{
 			MapPanner.instance.SetZoom(0, 1f);
 		}
-		WorldMapCamera.instance.set_target_position(chapter.walker.transform.position, 1f);
+		if (WorldMapCamera.instance)
+			WorldMapCamera.instance.set_target_position(chapter.walker.transform.position, 1f);
 		cutscene.next();
 	}
 
 	public override void onFinished()
 	{
 		Story.instance.stop_dialog();
+		if (chapter == null)
+			return;
 		chapter.walker.idle();
 
 		StoryActor sa = chapter.active_minigame.story_actor;
@@ -80,6 +83,7 @@ public class DialogCutsceneComponent : CutsceneComponent
 		{
 			MapPanner.instance.SetZoom(0, 1f);
 		}
-		WorldMapCamera.instance.set_target_position(chapter.walker.transform.position, 1f);
+		if (WorldMapCamera.instance)
+			WorldMapCamera.instance.set_target_position(chapter.walker.transform.position, 1f);
 	}
 }

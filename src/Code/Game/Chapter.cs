@@ -61,7 +61,7 @@ public class Chapter : MonoBehaviour
 	}
 	
 	public MinigameTest next_minigame{
-		get{return list[next_active_minigame_index];} 
+		get{return next_active_minigame_index<0 ? null : list[next_active_minigame_index];} 
 	}
 	
 	public ChapterWalker walker;
@@ -163,7 +163,7 @@ public class Chapter : MonoBehaviour
 
 			//if cutscene button has prev cutscene
 			
-			if(mt.next_minigames.Count>0){
+			if(mt.next_minigames.Count>0&&mt.next_minigames[0]!=null){
 				mt.next_minigames[0].PrevMinigameCutscene=mt.CutsceneOnLeave;
 			}
 			

@@ -21,7 +21,6 @@ public class ComicCutscene : MonoBehaviour
     public OnTapDelegate onTapDelegates;
     private float fadeInTime = 0.5f;
     private float fadeOutTime = 0.5f;
-    private float prevWaitTime;
     private string colorCode = "#008aff";
     private bool finished;
 
@@ -44,7 +43,7 @@ public class ComicCutscene : MonoBehaviour
             for (int i = 0; i < images.Length; ++i)
             {
                 animImage(i);
-                float t = images[i].GetComponent<ComicCutsceneImage>().disappearTime;
+                float t = images[i].GetComponent<ComicCutsceneImage>() ? images[i].GetComponent<ComicCutsceneImage>().disappearTime : 0;
                 if (skipTime < t) 
                     skipTime = t;
             }
@@ -214,6 +213,7 @@ public class ComicCutscene : MonoBehaviour
         var legAnchors = data.byImages[imageId].legAnchors;
         var fontSizes = data.byImages[imageId].fontSizes;
         var maxCharacter = data.byImages[imageId].maxCharacterPerRow;
+        float prevWaitTime = 0;
         for (int i = 0; i < texts.Count; ++i)
         {
             yield return new WaitForSeconds(data.byImages[imageId].inTimes[i] - prevWaitTime);

@@ -53,6 +53,7 @@ public class RandomMinigameLauncher : MinigameTest {
     }
 
     void set_next_minigame() {
+        if (minigameList.Count == 0) return;
         int selected = play_order[next_minigame_index];
         type = minigameList[selected].type;
         situationID = minigameList[selected].situationID;
@@ -75,7 +76,7 @@ public class RandomMinigameLauncher : MinigameTest {
             play_order[i] = tmp;
         }
 
-        if (play_order[0] == last && minigameList.Count > 1) {
+        if (minigameList.Count > 1 && play_order[0] == last) {
             int index = Random.Range(1, minigameList.Count);
             int tmp = play_order[index];
             play_order[index] = play_order[0];
@@ -89,7 +90,8 @@ public class RandomMinigameLauncher : MinigameTest {
         base.Start();
         create_random_order(-1);
         check_chapter(true);
-        set_next_minigame();
+        if (locked)
+            set_next_minigame();
     }
 
     public override void Update() {
