@@ -25,12 +25,12 @@ public class CutsceneTests : World
         var actor = GameObject.Find("Map/Chapter 1/Tile 1/Story Actor").GetComponent<StoryActor>();
         Assert.Same(actor, Chapter1.minigame_list[0].story_actor);
         Assert.True(actor.MC.gameObject.activeSelf);
-        Assert.Equal(new[] { "Professor! The river flooded our \nvillage." }, Bubbles());
+        Assert.Equal(new[] { "Professor! The river flooded \nour village." }, Bubbles());
         Assert.Same(actor.MC.head, GameObject.Find("Story").GetComponentInChildren<SpeechBubble_v2>().descriptor.followObject);
         host.Execute("wait 2");
         Assert.Contains("We will bring food and water.", Bubbles());
         host.Execute("wait 2");
-        Assert.Contains("Hurry, the aid station is this way!", Bubbles());
+        Assert.Contains("Hurry, the aid station is this \nway!", Bubbles());
         host.Execute("wait 2.5");
         Assert.NotNull(GameObject.Find("Story/Comic01(Clone)"));
         Assert.Same(Chapter1.minigame_list[0], Chapter1.active_minigame);
@@ -85,7 +85,7 @@ public class CutsceneTests : World
         host.Execute("click StartDialog(Clone)/Window/Cutscene");
         host.Execute("wait 1");
         Assert.Null(GameObject.Find("StartDialog(Clone)"));
-        Assert.Equal(new[] { "Professor! The river flooded our \nvillage." }, Bubbles());
+        Assert.Equal(new[] { "Professor! The river flooded \nour village." }, Bubbles());
         host.Execute("tap 640,360");
         Assert.NotNull(GameObject.Find("Story/Comic01(Clone)"));
         Assert.Null(Step("Dialog"));

@@ -74,6 +74,16 @@ public class MapDialogTests : World
         var restored = GameObject.Find("Map/DYK Pickup(Clone)");
         Assert.NotNull(restored);
         Assert.Equal(new Vector2(kept.x, kept.z), new Vector2(restored.transform.position.x, restored.transform.position.z));
+
+        // A second manager goes at once and brings no icons of its own.
+        var second = new GameObject("Pickups");
+        second.SetActive(false);
+        var manager = second.AddComponent<PickupIconManager>();
+        manager.DYKPickupIconPrefab = PickupIconManager.instance.DYKPickupIconPrefab;
+        manager.resourcePickupIconsPrefab = PickupIconManager.instance.resourcePickupIconsPrefab;
+        second.SetActive(true);
+        host.Execute("wait 0.1");
+        Assert.Single(GameObject.Find("Map").GetComponentsInChildren<PickupIcon>(), p => p.name.StartsWith("DYK Pickup"));
         Assert.Empty(Engine.Exceptions);
     }
 

@@ -209,6 +209,29 @@ public class MissionTests : World
         Assert.Empty(Engine.Exceptions);
     }
 
+    // J11 branch: a level that reveals no chapter but has a camera target still plays its cutscene and refills the lives.
+    [Fact]
+    public void J11_ALevelWithoutAChapterStillPlaysItsCutsceneAndRefillsLives()
+    {
+        Saved(2, 3, 3);
+        foreach (var p in new[] { "Planet", "Manpower", "Assets" }) PlayerPrefs.SetInt("Resource/" + p, 18);
+        Map();
+        var level3 = LevelupSystem.instance.levelupData[2];
+        level3.cameraTarget = GameObject.Find("Map/Chapter 2");
+        level3.cutscene = LevelupSystem.instance.levelupData[1].cutscene;
+        StartTrivia();
+        PlayTrivia(0);
+        Claim();
+        Assert.Equal(3, LevelupSystem.instance.ActLevel);
+        Assert.Equal(4, LifeSystem.instance.Life);
+
+        host.Execute("click FacebookOfferingDialog(Clone)/Window/Later");
+        host.Execute("click LevelupDialog(Clone)/Window/OK");
+        host.Execute("wait 8");
+        Assert.Equal(5, LifeSystem.instance.Life);
+        Assert.Empty(Engine.Exceptions);
+    }
+
     [Fact]
     public void J12_LivesRegenerateBetweenRunsAndTheHudCountsDown()
     {
@@ -223,6 +246,11 @@ public class MissionTests : World
         host.Execute("wait 5");
         var after = TimeSpan.ParseExact(TextAt("HUD/Lives/Timer"), @"m\:ss", null);
         Assert.InRange((before - after).TotalSeconds, 4, 6);
+
+        // A restart before the next life keeps the time already run towards it.
+        Map();
+        Assert.Equal(2, LifeSystem.instance.Life);
+        Assert.InRange(TimeSpan.ParseExact(TextAt("HUD/Lives/Timer"), @"m\:ss", null).TotalSeconds, 285, 300);
         Assert.Empty(Engine.Exceptions);
     }
 

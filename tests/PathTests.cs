@@ -31,6 +31,24 @@ public class PathTests : World
         Assert.True(Vector3.Distance(s.get_vel(0), s.get_vel(end)) < 1e-2f);
     }
 
+    [Fact]
+    public void TridiagonalSystemIsSolved()
+    {
+        float[] a = { 1, 2 }, b = { 2, 3, 4 }, c = { 1, 1 }, r = { 4, 10, 16 }, u = new float[3];
+        Assert.True(new natural_spline_t().solve_tridiagonal_system(3, ref a, ref b, ref c, ref r, ref u));
+        Assert.Equal(new[] { 1f, 2f, 3f }, u.Select(x => (float)Math.Round(x, 4)));
+    }
+
+    // The tutorial hand with no path to show lets the frame end.
+    [Fact]
+    public void TutorialHandWithNoPathLetsTheFrameEnd()
+    {
+        var go = new GameObject("tutorial");
+        go.SetActive(false);
+        global::Make.Set(go.AddComponent<TutorialAnimator>(), "m_Paths", new Spline[0]);
+        Assert.True(System.Threading.Tasks.Task.Run(() => { go.SetActive(true); Engine.Run(0.5f); }).Wait(10000));
+    }
+
     static RectCollider Wall(float x, float z, float w, float h)
     {
         var go = new GameObject("wall");

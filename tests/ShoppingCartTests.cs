@@ -44,7 +44,7 @@ public class ShoppingCartTests : MissionWorld
     string Said()
     {
         host.Execute("wait 2");
-        return TextAt("MINIGAME/Canvas/SpeechBubble_v2(Clone)/Body/Text").Replace("\n", " ");
+        return TextAt("MINIGAME/Canvas/SpeechBubble_v2(Clone)/Body/Text").Replace(" \n", "\n").Replace("\n", " ");
     }
 
     static readonly WRResource.Type[] PillarTypes = { WRResource.Type.Planet, WRResource.Type.Manpower, WRResource.Type.Assets };

@@ -170,6 +170,9 @@ public class MinigameStartDialog : AbstractDialog
     void Update() {
         if(Input.GetKeyDown(KeyCode.Escape))
         {
+            if (_launcher && _launcher.chapter) {
+                GameEngine.instance.zoomInOutChapterWalker(false, _launcher.chapter.walker);
+            }
             die();
         }
     }

@@ -720,7 +720,7 @@ public class EvalDialog : AbstractDialog
 
         FacebookManager.ShareData sd = new FacebookManager.ShareData(GameEngine.instance.shareFromEvalData.title, GameEngine.instance.shareFromEvalData.description);
 
-        sd.title = sd.title.Replace("{score}", score.ToString());
+        sd.title = sd.title.Replace("{score}", descriptor.score.ScoreSum.ToString());
         if(GameEngine.minigame_generator)
             sd.description = sd.description.Replace("{chapter}", GameEngine.minigame_generator.chapter.ChapterName);
         else

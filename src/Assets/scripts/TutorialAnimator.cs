@@ -21,7 +21,7 @@ public class TutorialAnimator : MonoBehaviour {
 
     private System.Collections.IEnumerator anim()
     {
-        while (true)
+        while (m_Paths.Length > 0)
         {
             for (int i = 0; i < m_Paths.Length; ++i)
             {

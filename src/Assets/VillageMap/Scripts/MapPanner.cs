@@ -98,7 +98,7 @@ public class MapPanner : MonoBehaviour {
 		// it is important to preserver the camera direction
 		// otherwise the map will not nest seamlessly
 		float rad = (zoomLevel == 0 ? cameraPitchZoomIn : cameraPitchZoomOut) * Mathf.Deg2Rad;
-		float z = distanceLimit[0] / Mathf.Tan(rad);
+		float z = this.targetPosition.y / Mathf.Tan(rad);
 		this.targetPosition.z -= z;
 		this.velocity.x = 0;
 		this.velocity.y = 0;
@@ -388,6 +388,9 @@ public class MapPanner : MonoBehaviour {
 		if (_locked)
 			return;
 
+		ReleaseGesture gesture = (ReleaseGesture) sender;
+		activeTouches = gesture.ActiveTouches.Count;
+
 		if (InputHelper.isOverGui()) {
 			return;
 		}
@@ -396,9 +399,6 @@ public class MapPanner : MonoBehaviour {
 		{
 			return;
 		}
-
-		ReleaseGesture gesture = (ReleaseGesture) sender;
-		activeTouches = gesture.ActiveTouches.Count;
 
 		if (activeTouches == 0)
 		{

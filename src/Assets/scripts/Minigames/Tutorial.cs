@@ -50,7 +50,8 @@ public class Tutorial : MonoBehaviour {
     void OnEnable () {
         ran = false;
         ++tutorial_counter;
-        GameEngine.instance.add_dialog();
+        if (GameEngine.instance)
+            GameEngine.instance.add_dialog();
         b = GetComponentInChildren<Button>();
         if (b)
             b.enabled = false;
@@ -67,7 +68,8 @@ public class Tutorial : MonoBehaviour {
                 Destroy (main_object);
                 return;
             }
-            start_playing();
+            if (!Minigame.instance)
+                start_playing();
         }
 
         switch (state) {

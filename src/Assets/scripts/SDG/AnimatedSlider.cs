@@ -121,7 +121,7 @@ public class AnimatedSlider : MonoBehaviour
         if (addition)
         {
             Vector2 anchorMax = m_FillTransform.anchorMax;
-            anchorMax.x = Mathf.InverseLerp(MinValue, MaxValue, fromValue);
+            anchorMax.x = Mathf.InverseLerp(MinValue, MaxValue, newValue);
             m_FillTransform.anchorMax = anchorMax;
             anim = this.animateT(duration, (t) => {
                 Color color = m_FillImage.color;
@@ -210,7 +210,14 @@ public class AnimatedSlider : MonoBehaviour
         {
             return;
         }
-        StopCoroutine(anim);
+        if (anim != null)
+        {
+            StopCoroutine(anim);
+            m_Slider.value = newValueTemp;
+            m_Value = newValueTemp;
+            updateText();
+            Destroy(m_Fill);
+        }
         m_AddendumText.text = (value > 0 ? "+" : string.Empty) + value;
         if (value > 0)
         {

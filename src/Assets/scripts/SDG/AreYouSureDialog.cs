@@ -21,6 +21,8 @@ public class AreYouSureDialog : AbstractDialog
     public void init(string yesStr, string noStr, Action<bool> onResult)
     {
         m_Description.gameObject.SetActive(false);
+        m_YesButton.gameObject.GetComponentInChildren<Text>().text = yesStr;
+        m_NoButton.gameObject.GetComponentInChildren<Text>().text = noStr;
         m_YesButton.onClick.AddListener(() => {
             MasterAudio.PlaySoundAndForget("GUI/DialogButtonClicked");
             die(() =>

@@ -121,8 +121,8 @@ public class natural_spline_t
         int F = 1;
         for (; F < iSize; ++F)
         {
-            m[afA_sor] = afC[afA_sor] * c; b = afB[F] - afA[afA_sor + 2] * m[afA_sor];
-            if (b == 0.0f) return false; c = 1.0f / b; afU[F] = (afR[F] - afA[afA_sor + 2] * afU[afA_sor]) * c;
+            m[afA_sor] = afC[afA_sor] * c; b = afB[F] - afA[afA_sor] * m[afA_sor];
+            if (b == 0.0f) return false; c = 1.0f / b; afU[F] = (afR[F] - afA[afA_sor] * afU[afA_sor]) * c;
             afA_sor++;
         }
 

@@ -336,14 +336,14 @@ public class LevelupSystem : MonoBehaviour {
           GameEngine.instance.remove_dialog();
           MapPanner.instance.SetZoom(0, 1);
 
-					Chapter c = act_levelupdata.gameObjectToActivate.GetComponent<Chapter>();
+					Chapter c = act_levelupdata.gameObjectToActivate ? act_levelupdata.gameObjectToActivate.GetComponent<Chapter>() : null;
 
 					if (act_levelupdata.cutscene) {
 						act_levelupdata.cutscene.SetActive(true);
 						act_levelupdata.cutscene.GetComponent<Cutscene>().onFinishDelegates += () => {
 							if (act_levelupdata.tutorialPrefab) {
 								GameEngine.instance.add_tutorial(act_levelupdata.tutorialPrefab, () => {
-                                    c.walker.greet();
+                                    if (c) c.walker.greet();
                                     LifeSystem.instance.refill();
 								});
 							} else {

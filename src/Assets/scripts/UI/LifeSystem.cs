@@ -171,7 +171,7 @@ public class LifeSystem : MonoBehaviour {
     life++;
 
     PlayerPrefs.SetInt("LifeCount", life);
-    PlayerPrefs.SetString("LastSaveDate", System.DateTime.Now.ToBinary().ToString());
+    PlayerPrefs.SetString("LastSaveDate", System.DateTime.Now.AddSeconds(-(life_timer % life_load_sec)).ToBinary().ToString());
 
     set_hearts();
   }

@@ -19,10 +19,10 @@ internal static class StringExtensions
 		for (int i = 0; i < words.Length; i++)
 		{
 			string word = words[i];
-			counter += word.Length;
+			counter += word.Length + (counter > 0 ? 1 : 0);
 			if (counter > maxCharacterInARow)
 			{
-				counter = 0;
+				counter = word.Length;
 				newSentence += '\n';
 			}
 			newSentence += word;
@@ -401,10 +401,10 @@ public class SpeechBubble_v2 : MonoBehaviour
 		for (int i = 0; i < words.Length; i++)
 		{
 			string word = words[i];
-			counter += word.Length;
+			counter += word.Length + (counter > 0 ? 1 : 0);
 			if (counter > maxCharacter)
 			{
-				counter = 0;
+				counter = word.Length;
 				newSentence += '\n';
 			}
 			newSentence += word;
@@ -525,6 +525,13 @@ public class SpeechBubble_v2 : MonoBehaviour
 	private void OnDisable()
 	{
 		speechbubbles.Remove(this);
+	}
+
+	private void OnDestroy()
+	{
+		Destroy(leg.GetComponent<MeshFilter>().mesh);
+		Destroy(leg.GetComponent<MeshRenderer>().material);
+		Destroy(body.GetComponent<Image>().material);
 	}
 
 	Vector3 calcFollowingPosition()

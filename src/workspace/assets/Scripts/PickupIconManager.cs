@@ -60,6 +60,7 @@ public class PickupIconManager : MonoBehaviour {
 		} else {
 			Debug.LogErrorFormat("Destroying second PickupIconManager {0}", name);
 			DestroyImmediate(gameObject);
+			return;
 		}
 		spawned_resource_picked_count = PlayerPrefs.GetInt("pickedupresourcecount", 0);
 

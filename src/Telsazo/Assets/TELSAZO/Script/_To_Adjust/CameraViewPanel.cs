@@ -24,6 +24,8 @@ public class CameraViewPanel : MonoBehaviour {
 
         int width = 4 * (int)rectTransform.rect.width;
         int height = 4 * (int)rectTransform.rect.height;
+        if (renderTexture)
+            Destroy(renderTexture);
         renderTexture = new RenderTexture(width, height, 16, RenderTextureFormat.ARGB32);
         renderTexture.Create();
 
@@ -41,6 +43,12 @@ public class CameraViewPanel : MonoBehaviour {
         {
             rawImage.material = imageMaterial;
         }
+    }
+
+    void OnDestroy ()
+    {
+        if (renderTexture)
+            Destroy(renderTexture);
     }
 
     void Update ()
