@@ -251,6 +251,12 @@ public class MissionTests : World
         Map();
         Assert.Equal(2, LifeSystem.instance.Life);
         Assert.InRange(TimeSpan.ParseExact(TextAt("HUD/Lives/Timer"), @"m\:ss", null).TotalSeconds, 285, 300);
+
+        // So does a restart after a life is used meanwhile.
+        LifeSystem.instance.use_life();
+        Map();
+        Assert.Equal(1, LifeSystem.instance.Life);
+        Assert.InRange(TimeSpan.ParseExact(TextAt("HUD/Lives/Timer"), @"m\:ss", null).TotalSeconds, 285, 300);
         Assert.Empty(Engine.Exceptions);
     }
 

@@ -159,7 +159,7 @@ public class LifeSystem : MonoBehaviour {
       life-= sub;
 
       PlayerPrefs.SetInt("LifeCount", life);
-      PlayerPrefs.SetString("LastSaveDate", System.DateTime.Now.ToBinary().ToString());
+      PlayerPrefs.SetString("LastSaveDate", System.DateTime.Now.AddSeconds(-life_timer).ToBinary().ToString());
 
       set_hearts();
     } else {
