@@ -28,10 +28,10 @@ public class ComicCutsceneTextBox : MonoBehaviour
 
 	public void initToSpeechBubble(Vector3 legAnchor)
 	{
-		Shader orig_before = Shader.Find("Custom/SpeechBubble_v2");
+		Shader bubbleShader = Shader.Find("Custom/SpeechBubble_v2");
 		m_Body.sprite = m_BubbleSprite;
-		m_Body.material = new Material(new Material(orig_before));
-		GameObject leg = SpeechBubble_v2.createLeg(orig_before, this.transform);
+		m_Body.material = new Material(new Material(bubbleShader));
+		GameObject leg = SpeechBubble_v2.createLeg(bubbleShader, this.transform);
 		alignLeg(leg, legAnchor, m_Text.gameObject.transform as RectTransform, 20);
 	}
 

@@ -206,19 +206,19 @@ public class Cutscene : MonoBehaviour
 		}
 		else
 		{
-            GameObject alfaObject = transform.GetChild(index).gameObject;
+            GameObject stepObject = transform.GetChild(index).gameObject;
 
 			if (_replay)
 			{
-                TutorialCutsceneComponent tempTried = alfaObject.GetComponent<TutorialCutsceneComponent>();
-				if (tempTried)
+                TutorialCutsceneComponent tutorial = stepObject.GetComponent<TutorialCutsceneComponent>();
+				if (tutorial)
 				{
 					next();
 					return;
 				}
 			}
 			int at = index;
-			alfaObject.SetActive(true);
+			stepObject.SetActive(true);
 			if (at > 0)
 				transform.GetChild(at - 1).gameObject.SetActive(false);
 			if (index != at)
@@ -227,7 +227,7 @@ public class Cutscene : MonoBehaviour
             if (chapter != null)
 			    MasterAudio.FadeAllPlaylistsToVolume(0, 1f);
 			
-            Story.instance.WideScreenPolariodSetVisible((alfaObject.GetComponent<DialogCutsceneComponent>() && !alfaObject.GetComponent<MinigameDialogCutsceneComponent>()) || alfaObject.GetComponent<SplineWalkerCutsceneComponent>(), polaroidMusicName);
+            Story.instance.WideScreenPolariodSetVisible((stepObject.GetComponent<DialogCutsceneComponent>() && !stepObject.GetComponent<MinigameDialogCutsceneComponent>()) || stepObject.GetComponent<SplineWalkerCutsceneComponent>(), polaroidMusicName);
 		}
 	}
 }

@@ -50,14 +50,14 @@ public class dyn_pack
 		{
 			return String.Empty;
 		}
-		foreach (dyn_item kvp in list)
+		foreach (dyn_item item in list)
 		{
-			if (!kvp.used)
+			if (!item.used)
 			{
-				kvp.used = true;
+				item.used = true;
 				if (used_count < list.Count)
 					used_count++;
-				return kvp.text;
+				return item.text;
 			}
 		}
 		randomize();
@@ -104,49 +104,49 @@ public class DidYouKnowManager : MonoBehaviour
 			string eng = string.Empty;
 			WRUtil.TryGetString(jsonFile[i], "Id", ref ID);
 			WRUtil.TryGetString(jsonFile[i], "English", ref eng);
-			dyn_item kvp = new dyn_item();
-			kvp.key = ID;
-			kvp.text = eng;
-			kvp.used = false;
-			dyn_map.Add(ID, kvp);
-			dyn_list.Add(kvp);
+			dyn_item item = new dyn_item();
+			item.key = ID;
+			item.text = eng;
+			item.used = false;
+			dyn_map.Add(ID, item);
+			dyn_list.Add(item);
 		}
 	}
 
 	public dyn_pack create_pack(string name)
 	{
-		dyn_pack frink;
-		if (pack_map.TryGetValue(name, out frink))
-			return frink;
+		dyn_pack pack;
+		if (pack_map.TryGetValue(name, out pack))
+			return pack;
 
-		frink = new dyn_pack();
-		frink.name = name;
-		frink.list = dyn_list.Where(x => x.key.Contains(name)).ToList();
-		if (frink.list == null || frink.list.Count == 0)
+		pack = new dyn_pack();
+		pack.name = name;
+		pack.list = dyn_list.Where(x => x.key.Contains(name)).ToList();
+		if (pack.list == null || pack.list.Count == 0)
 		{
 			return null;
 		}
-		pack_map.Add(name, frink);
+		pack_map.Add(name, pack);
 
-		return frink;
+		return pack;
 	}
 	public string get_did_you_know(string term)
 	{
-		dyn_item frink;
-		if (dyn_map.TryGetValue(term, out frink))
+		dyn_item item;
+		if (dyn_map.TryGetValue(term, out item))
 		{
-			frink.used = true;
-			return frink.text;
+			item.used = true;
+			return item.text;
 		}
 		return term;
 	}
 
 	public string get_did_you_know_from_pack(string packid)
 	{
-		dyn_pack frink;
-		if (pack_map.TryGetValue(packid, out frink))
+		dyn_pack pack;
+		if (pack_map.TryGetValue(packid, out pack))
 		{
-			return frink.get_dyn();
+			return pack.get_dyn();
 		}
 		return packid;
 	}

@@ -416,7 +416,7 @@ public class EvalDialog : AbstractDialog
                 descriptor.score.pillarScores[(WRResource.Type)capturedI] = newScore;
             }));
 
-            this.animateTLoopPingPong(1f, delegate(float t, bool ha) {
+            this.animateTLoopPingPong(1f, delegate(float t, bool forth) {
                 littleGoldStars[rankCount-1].transform.localScale = EasingFunction.EaseVector3(EasingFunction.Ease.EaseInOutSine, Vector3.one*0.9f, Vector3.one*1.1f, t);
             });
         }

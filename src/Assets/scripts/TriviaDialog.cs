@@ -29,22 +29,22 @@ public class TriviaDialog : MonoBehaviour {
             return;
         }
 
-        List<int> resunion = new List<int>();
+        List<int> order = new List<int>();
         for(int i = 0; i < MAX_TRIVIA_SELECTIONS; i++)
         {
             int j = UnityEngine.Random.Range(0, MAX_TRIVIA_SELECTIONS);
-            while (resunion.Contains(j))
+            while (order.Contains(j))
             {
                 j = UnityEngine.Random.Range(0, MAX_TRIVIA_SELECTIONS);
             }
-            resunion.Add(j);
+            order.Add(j);
         }
 
         for (int i = 0; i < MAX_TRIVIA_SELECTIONS; i++)
         {
             var r = rows[i];
             Text tex = r.gameObject.GetComponentInChildren<Text>();
-            tex.text = rowTexts[resunion[i]];
+            tex.text = rowTexts[order[i]];
         }
     }
 

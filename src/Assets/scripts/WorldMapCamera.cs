@@ -191,8 +191,8 @@ public class WorldMapCamera : MonoBehaviour {
 		if (Input.GetKeyDown(KeyCode.Escape)) {
 			if(GameEngine.paused == false) {
 				if(GameEngine.instance._isDialogActive == false) {
-					QuitMenu go = (QuitMenu)Object.Instantiate(GameEngine.instance.quitMenuPrefab);
-					go.gameObject.SetActive(true);
+					QuitMenu quitMenu = (QuitMenu)Object.Instantiate(GameEngine.instance.quitMenuPrefab);
+					quitMenu.gameObject.SetActive(true);
 				}
 			}
 		}

@@ -186,14 +186,14 @@ public class IAPController : Singleton, IStoreListener
 		{
 			for (int i = 0; i < jsonData.Count && i < 4; ++i)
 			{
-				var tmp = ((IList)jsonData)[i] as JsonData;
-				IJsonWrapper jsonData2 = null;
-				var success = WRUtil.TryGetJsonData(tmp, "android", ref jsonData2);
+				var moreGame = ((IList)jsonData)[i] as JsonData;
+				IJsonWrapper androidData = null;
+				var success = WRUtil.TryGetJsonData(moreGame, "android", ref androidData);
 				if (success)
 				{
-					WRUtil.TryGetString(jsonData2 as JsonData, "title", ref MoreGamesDialog.moregamesonlinedata[i].title);
-					WRUtil.TryGetString(jsonData2 as JsonData, "url", ref MoreGamesDialog.moregamesonlinedata[i].url);
-					WRUtil.TryGetString(jsonData2 as JsonData, "icon", ref MoreGamesDialog.moregamesonlinedata[i].urlicon);
+					WRUtil.TryGetString(androidData as JsonData, "title", ref MoreGamesDialog.moregamesonlinedata[i].title);
+					WRUtil.TryGetString(androidData as JsonData, "url", ref MoreGamesDialog.moregamesonlinedata[i].url);
+					WRUtil.TryGetString(androidData as JsonData, "icon", ref MoreGamesDialog.moregamesonlinedata[i].urlicon);
 				}
 			}
 		}

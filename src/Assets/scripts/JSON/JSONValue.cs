@@ -448,11 +448,11 @@ public class JSONValue
                 stringified += this.StringifyString(pair.Key);
                 stringified += ": ";
                 stringified += pair.Value.Stringify();
-                JSONValue test = pair.Value;
+                JSONValue value = pair.Value;
                 if(--i > 0)
                 {
                     stringified += ",\n";
-                    if(test.IsObject())
+                    if(value.IsObject())
                         stringified += "\n";
                 }
             }
@@ -468,32 +468,32 @@ public class JSONValue
 	
     public string StringifyString(string str)
     {
-        string str2 = "\"";
+        string result = "\"";
         char c;
         foreach(char c2 in str)
         {
             c = c2;
             if(c == '"' || c == '\\' || c == '/'){
-                str2 += '\\';
-                str2 += c;
+                result += '\\';
+                result += c;
             }
             else if(c == '\b'){
-                str2 += "\\b";
+                result += "\\b";
             }
             else if(c == '\f'){
-                str2 += "\\f";
+                result += "\\f";
             }
             else if(c == '\n'){
-                str2 += "\\n";
+                result += "\\n";
             }
             else if(c == '\r'){
-                str2 += "\\r";
+                result += "\\r";
             }
             else if(c == '\t'){
-                str2 += "\\t";
+                result += "\\t";
             }
             else if(c < 32){
-                str2 += "\\u";
+                result += "\\u";
 
                 char n;
                 n = c;
@@ -501,19 +501,19 @@ public class JSONValue
                 {
                     int digit = (n >> 4*3) & 0xf;
                     if(digit >= 0 && digit <= 9)
-                        str2 += (char) ('0' + digit);
+                        result += (char) ('0' + digit);
                     else if(digit >= 10 && digit <= 15)
-                        str2 += (char) ('A' + digit - 10);
+                        result += (char) ('A' + digit - 10);
                     n <<= 4;
                 }
             }
             else{
-                str2 += c;
+                result += c;
             }
 
         }
-        str2 += "\"";
-        return str2;
+        result += "\"";
+        return result;
     }
 	
 	

@@ -117,21 +117,21 @@ public class natural_spline_t
         // set up vectors
         b = afB[0]; c = 1.0f / b; 
         afU[0] = afR[0] * c;
-        int afA_sor = 0;
-        int F = 1;
-        for (; F < iSize; ++F)
+        int j = 0;
+        int i = 1;
+        for (; i < iSize; ++i)
         {
-            m[afA_sor] = afC[afA_sor] * c; b = afB[F] - afA[afA_sor] * m[afA_sor];
-            if (b == 0.0f) return false; c = 1.0f / b; afU[F] = (afR[F] - afA[afA_sor] * afU[afA_sor]) * c;
-            afA_sor++;
+            m[j] = afC[j] * c; b = afB[i] - afA[j] * m[j];
+            if (b == 0.0f) return false; c = 1.0f / b; afU[i] = (afR[i] - afA[j] * afU[j]) * c;
+            j++;
         }
 
         // backsolve
-        afA_sor = iSize - 1;
-        F = iSize - 2;
-        for (; F >= 0; --F)
+        j = iSize - 1;
+        i = iSize - 2;
+        for (; i >= 0; --i)
         {
-            afU[F] -= m[F] * afU[afA_sor]; afA_sor--;
+            afU[i] -= m[i] * afU[j]; j--;
         }
 
         return true;
