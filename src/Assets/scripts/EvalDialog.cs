@@ -399,7 +399,7 @@ public class EvalDialog : AbstractDialog
                 continue;
             }
 
-            GameObject go = (GameObject)GameObject.Instantiate(flyingMultiplierPrefab, this.transform.position, this.transform.rotation);
+            GameObject go = GameObject.Instantiate(flyingMultiplierPrefab, this.transform.position, this.transform.rotation);
             go.GetComponentInChildren<UnityEngine.UI.Text>().text = "x" + pillarMultipliers[(WRResource.Type)i];
             go.transform.SetParent(parent.transform, true);
             go.transform.localScale = Vector3.zero;
@@ -752,7 +752,7 @@ public class EvalDialog : AbstractDialog
             destination.z = destRebasedIntoOffscreenSpace.z = offscreenZ;
             destination = parent.worldCamera.ViewportToWorldPoint(destination);
         }
-        go = (GameObject)GameObject.Instantiate(flyingIconPrefab, this.transform.position, this.transform.rotation);
+        go = GameObject.Instantiate(flyingIconPrefab, this.transform.position, this.transform.rotation);
         go.transform.FindChild("Icon").GetComponent<UnityEngine.UI.Image>().sprite = rewardElement.transform.FindChild("Icon").GetComponent<UnityEngine.UI.Image>().sprite;
         go.transform.FindChild("Text").GetComponent<UnityEngine.UI.Text>().text = value.ToString();
         go.transform.SetParent(parent.transform, true);

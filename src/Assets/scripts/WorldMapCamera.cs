@@ -191,7 +191,7 @@ public class WorldMapCamera : MonoBehaviour {
 		if (Input.GetKeyDown(KeyCode.Escape)) {
 			if(GameEngine.paused == false) {
 				if(GameEngine.instance._isDialogActive == false) {
-					QuitMenu quitMenu = (QuitMenu)Object.Instantiate(GameEngine.instance.quitMenuPrefab);
+					QuitMenu quitMenu = Object.Instantiate(GameEngine.instance.quitMenuPrefab);
 					quitMenu.gameObject.SetActive(true);
 				}
 			}

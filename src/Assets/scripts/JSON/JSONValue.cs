@@ -167,7 +167,7 @@ public class JSONValue
                     return null;
                 }
 
-                double exp_value = (double) JSON.ParseInt(data, ref pointer);
+                double exp_value = JSON.ParseInt(data, ref pointer);
 
                 int n = 0;
                 while(n < exp_value)
