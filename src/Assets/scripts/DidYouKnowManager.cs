@@ -90,8 +90,7 @@ public class DidYouKnowManager : MonoBehaviour
 
 	void load_didyouknows()
 	{
-		string cut = "Config/Did_you_know";
-		TextAsset targetFile = Resources.Load<TextAsset>(cut);
+		TextAsset targetFile = Resources.Load<TextAsset>("Config/Did_you_know");
 		if (targetFile == null)
 		{
 			return;

@@ -394,8 +394,7 @@ public class Story : MonoBehaviour {
 			canvas = GetComponent <Canvas> ();
 
         var allTerms = LocalizationManager.GetTermsList();
-        string termToCheck = storyTerm;
-        var terms = allTerms.FindAll(delegate (string x) { return x.StartsWith(termToCheck); });
+        var terms = allTerms.FindAll(delegate (string x) { return x.StartsWith(storyTerm); });
         terms.Sort();
         if (terms.Count == 0)
         {
@@ -468,7 +467,7 @@ public class Story : MonoBehaviour {
 	}
 
 	void update_bubbles() {
-        var removed = bubbles.RemoveAll(b => b == null || b.Killed);
+        bubbles.RemoveAll(b => b == null || b.Killed);
     }
 
 	// Update is called once per frame

@@ -98,8 +98,7 @@ public class jh
 		{
 			return defaultvalue;
 		}
-		IJsonWrapper jw = value;
-		return get_int(jw);
+		return get_int(value);
 	}
 	public static float get_float(IJsonWrapper w)
 	{
@@ -135,8 +134,7 @@ public class jh
 		{
 			return defaultvalue;
 		}
-		IJsonWrapper jw = value;
-		return get_float(jw);
+		return get_float(value);
 	}
 	public static string get_string(Dictionary<string, Dictionary<string, JsonData>> d,
 		string key, string sitid, string defaultvalue = "")
@@ -151,7 +149,6 @@ public class jh
 		{
 			return defaultvalue;
 		}
-		IJsonWrapper jw = value;
-		return get_string(jw);
+		return get_string(value);
 	}
 }

@@ -106,8 +106,7 @@ public class JSONValue
 
             pointer += (val ? 4 : 5);
 
-            bool n = val;
-            return new JSONValue(n, callerName);
+            return new JSONValue(val, callerName);
         }
 
         // NULL.
@@ -186,9 +185,7 @@ public class JSONValue
                 value *= -1;
             }
 
-            double n2 = value;
-
-            return new JSONValue(n2, callerName);
+            return new JSONValue(value, callerName);
         }
         // Object
         else if(data[pointer] == '{')
@@ -469,10 +466,8 @@ public class JSONValue
     public string StringifyString(string str)
     {
         string result = "\"";
-        char c;
-        foreach(char c2 in str)
+        foreach(char c in str)
         {
-            c = c2;
             if(c == '"' || c == '\\' || c == '/'){
                 result += '\\';
                 result += c;
