@@ -399,7 +399,7 @@ public class EvalDialog : AbstractDialog
                 continue;
             }
 
-            GameObject go = (GameObject)GameObject.Instantiate(flyingMultiplierPrefab, this.transform.position, this.transform.rotation);
+            GameObject go = GameObject.Instantiate(flyingMultiplierPrefab, this.transform.position, this.transform.rotation);
             go.GetComponentInChildren<UnityEngine.UI.Text>().text = "x" + pillarMultipliers[(WRResource.Type)i];
             go.transform.SetParent(parent.transform, true);
             go.transform.localScale = Vector3.zero;
@@ -416,7 +416,7 @@ public class EvalDialog : AbstractDialog
                 descriptor.score.pillarScores[(WRResource.Type)capturedI] = newScore;
             }));
 
-            this.animateTLoopPingPong(1f, delegate(float t, bool ha) {
+            this.animateTLoopPingPong(1f, delegate(float t, bool forth) {
                 littleGoldStars[rankCount-1].transform.localScale = EasingFunction.EaseVector3(EasingFunction.Ease.EaseInOutSine, Vector3.one*0.9f, Vector3.one*1.1f, t);
             });
         }
@@ -752,7 +752,7 @@ public class EvalDialog : AbstractDialog
             destination.z = destRebasedIntoOffscreenSpace.z = offscreenZ;
             destination = parent.worldCamera.ViewportToWorldPoint(destination);
         }
-        go = (GameObject)GameObject.Instantiate(flyingIconPrefab, this.transform.position, this.transform.rotation);
+        go = GameObject.Instantiate(flyingIconPrefab, this.transform.position, this.transform.rotation);
         go.transform.FindChild("Icon").GetComponent<UnityEngine.UI.Image>().sprite = rewardElement.transform.FindChild("Icon").GetComponent<UnityEngine.UI.Image>().sprite;
         go.transform.FindChild("Text").GetComponent<UnityEngine.UI.Text>().text = value.ToString();
         go.transform.SetParent(parent.transform, true);
