@@ -23,7 +23,7 @@ public class AchievementDialog : AbstractDialog
 		int id = 0;
 		foreach(var p in SDGManager.instance.list)
 		{
-			GameObject d = Instantiate(m_AchievementElementPrefab, Vector3.zero, Quaternion.identity, m_Content.transform) as GameObject;
+			GameObject d = Instantiate(m_AchievementElementPrefab, Vector3.zero, Quaternion.identity, m_Content.transform);
 			d.transform.localScale = Vector3.one;
 			d.transform.localPosition = Vector3.zero;
 

@@ -11,7 +11,7 @@ public class DialogInstantiater : MonoBehaviour
         MasterAudio.PlaySoundAndForget("GUI/DialogButtonClicked");
         if (!m_Dialog)
         {
-            m_Dialog = Instantiate(m_DialogPrefab) as GameObject;
+            m_Dialog = Instantiate(m_DialogPrefab);
         }
     }
 }

@@ -101,7 +101,7 @@ public class LevelupDialog : AbstractDialog {
   }
 
   void unlock(Sprite sprite, string text="") {
-    GameObject go = Instantiate(unlockPrefab) as GameObject;
+    GameObject go = Instantiate(unlockPrefab);
     if (sprite){
       go.GetComponentInChildren<Image>().sprite = sprite;
     }
@@ -124,7 +124,7 @@ public class LevelupDialog : AbstractDialog {
       for (int i=0;i<6;++i) {
         float x = Random.Range(0.0f,1.0f);
         float y = Random.Range(0.0f,1.0f);
-        GameObject go = Instantiate(fireworksPrefab,new Vector3(0,0,0),Quaternion.identity) as GameObject;
+        GameObject go = Instantiate(fireworksPrefab,new Vector3(0,0,0),Quaternion.identity);
         go.transform.SetParent(GetComponentInChildren<Canvas>().transform,false);
         go.transform.position += Vector3.back * 5;
         RectTransform rt = go.transform as RectTransform;

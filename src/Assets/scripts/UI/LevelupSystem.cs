@@ -261,7 +261,7 @@ public class LevelupSystem : MonoBehaviour {
     }
 
     if (levelUpDialog) {
-      LevelupDialog ld = Instantiate(levelUpDialog) as LevelupDialog;
+      LevelupDialog ld = Instantiate(levelUpDialog);
       levelUpDialogActive = true;
       ld.gameObject.SetActive(true);
       LevelupDialogDesc desc = new LevelupDialogDesc(act_level);

@@ -35,7 +35,7 @@ public class AidBConsumerSpot : AidBSpot {
 		GameObject part = Resources.Load<GameObject> (ppath);
 		if (part != null)
 		{
-			particle = (GameObject)GameObject.Instantiate(part);
+			particle = GameObject.Instantiate(part);
 			particle.transform.SetParent(game.productAmountDisplay[productIndex-1].transform.parent, true);
 			particle.transform.position = transform.position + 3 * transform.forward + transform.up;
 			particle.transform.eulerAngles = transform.eulerAngles + new Vector3(0, 180, 0);

@@ -31,7 +31,7 @@ public class AidQueue : MonoBehaviour {
 	}
 
 	public bool createNewHero() {
-		heroesinqueue[0] = (AidDistributionHero)GameObject.Instantiate (AidDistributionGame.instance.heroPrefab);
+		heroesinqueue[0] = GameObject.Instantiate (AidDistributionGame.instance.heroPrefab);
 		heroesinqueue [0].queue = this;
 		heroesinqueue [0].transform.SetParent (transform, true);
 		heroesinqueue [0].set_start_pos ();

@@ -10,7 +10,7 @@ public class AidResourceColorizer : MonoBehaviour {
 	// Use this for initialization
 	void Start () {
 		if (obj) {
-			mat = (Material)GameObject.Instantiate (obj.material);
+			mat = GameObject.Instantiate (obj.material);
 			obj.material = mat;
 			white = mat.color;
 		} else {

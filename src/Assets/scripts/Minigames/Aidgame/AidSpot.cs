@@ -54,7 +54,7 @@ public class AidSpot : MonoBehaviour {
 	{
 		foreach (Renderer rd in GetComponentsInChildren<Renderer>()) {
 			string path = AidDistributionGame.instance.RecycleGame ? "Minigames/Recyclegame/Slots/" : "Minigames/Aidgame/Slots/";
-			rd.material = GameObject.Instantiate (rd.material) as Material;
+			rd.material = GameObject.Instantiate (rd.material);
 			rd.material.mainTexture = Resources.Load<Texture>(path + t);
 			_renderer = rd;
 			break;

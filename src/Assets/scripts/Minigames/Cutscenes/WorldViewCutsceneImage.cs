@@ -15,7 +15,7 @@ public class WorldViewCutsceneImage : MonoBehaviour
 
 	private void Awake()
 	{
-		this.m_AnimatedCam = (UnityEngine.Object.Instantiate(this.m_CutsceneCameraPrefab) as GameObject);
+		this.m_AnimatedCam = UnityEngine.Object.Instantiate(this.m_CutsceneCameraPrefab);
 		this.m_AnimatedCamComp = this.m_AnimatedCam.GetComponentInChildren<Camera>();
 		this.m_AnimatedCamComp.gameObject.SetActive(false);
 		this.m_Image = base.GetComponent<Image>();

@@ -72,7 +72,7 @@ public class GiftController : MonoBehaviour
 		MasterAudio.PlaySoundAndForget("Lucky Globe/Gift collect", 1f, null, 0f, null);
 		if (this.collectObject)
 		{
-			GameObject gameObject = UnityEngine.Object.Instantiate(this.collectObject) as GameObject;
+			GameObject gameObject = UnityEngine.Object.Instantiate(this.collectObject);
 			gameObject.transform.SetParent(base.transform.parent);
 			gameObject.transform.position = base.transform.position;
 			UnityEngine.Object.Destroy(gameObject, 1f);

@@ -229,7 +229,7 @@ public class AidBDistributionHero : MonoBehaviour {
         Vector3  dest_pos = r.transform.position;
         Sprite  sprite = r.GetComponent<UnityEngine.UI.Image>().sprite;
 
-        GameObject flyingIcon = (GameObject)Instantiate(flyingIconPrefab,
+        GameObject flyingIcon = Instantiate(flyingIconPrefab,
                                                         this.transform.position, this.transform.rotation);
         
         flyingIcon.transform.parent = AidBDistributionGame.instance.getGuiRoot().transform;
@@ -555,7 +555,7 @@ public class AidBDistributionHero : MonoBehaviour {
         &&  (game.batyu_prefab!=null) 
 		&&	(this.mc.batyu_node!=null) )
 		{
-			this.batyu = (GameObject)GameObject.Instantiate(game.batyu_prefab);
+			this.batyu = GameObject.Instantiate(game.batyu_prefab);
 			this.batyu.transform.SetParent(this.mc.batyu_node.transform,false);
 	    }
 

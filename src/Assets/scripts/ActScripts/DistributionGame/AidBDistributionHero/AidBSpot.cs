@@ -47,7 +47,7 @@ public class AidBSpot : MonoBehaviour {
 	{
 		foreach (Renderer rd in GetComponentsInChildren<Renderer>()) {
 			string path = "Minigames/AidBgame/Slots/";
-			rd.material = GameObject.Instantiate (rd.material) as Material;
+			rd.material = GameObject.Instantiate (rd.material);
 			rd.material.mainTexture = Resources.Load<Texture>(path + t);
 			_renderer = rd;
 			break;
