@@ -106,7 +106,7 @@ public class Credits : MonoBehaviour
     {
         if (m_Scroll.velocity.y > 0)
         {
-            return m_Scroll.velocity.magnitude < (float)m_AutoScrollSpeed;
+            return m_Scroll.velocity.magnitude < m_AutoScrollSpeed;
         }
         else
         {

@@ -712,7 +712,7 @@ public class RescueGame : Minigame
             }
             if (idle_heroes.Count > 0)
             {
-                int a = (int)Random.Range(0, idle_heroes.Count);
+                int a = Random.Range(0, idle_heroes.Count);
                 MinigameCharacter mc = idle_heroes[a].mc;
                 character_gender g = mc.gender;
                 character_age d = mc.age;

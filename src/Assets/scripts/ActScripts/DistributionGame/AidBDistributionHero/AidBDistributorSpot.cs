@@ -64,7 +64,7 @@ public class AidBDistributorSpot : AidBSpot {
                 if(koofa != null)
                 {
                     string text = occupier.CD.offer_data[i].registration_reaction;
-					float	delay = 0.4f + (float)(0.3f)*(float)(i);
+					float	delay = 0.4f + 0.3f*(float)(i);
 
                     if ( !string.IsNullOrEmpty(text) )
                     {
