@@ -55,8 +55,7 @@ public class DidYouKnow : Location
 
         act_rate = Mathf.InverseLerp(0, WorldMapCamera.instance.distance[2], Camera.main.transform.position.y);
 
-        Vector3 scale = this.scale * act_rate;
-        transform.localScale = scale;
+        transform.localScale = this.scale * act_rate;
     }
 
     IEnumerator appear()
