@@ -106,13 +106,13 @@ public class AnimatedSlider : MonoBehaviour
         m_Fill = Instantiate(m_Slider.fillRect.gameObject);
         m_Fill.transform.SetParent(m_Slider.fillRect.gameObject.transform.parent);
         m_Fill.transform.SetAsFirstSibling();
-        Image m_FillImage = m_Fill.GetComponent<Image>();
-        m_FillImage.color = addition ? m_AddColor : m_SubtractColor;
-        RectTransform m_FillTransform = m_Fill.transform as RectTransform;
-        m_FillTransform.anchorMin = m_Slider.fillRect.anchorMin;
-        m_FillTransform.anchorMax = m_Slider.fillRect.anchorMax;
-        m_FillTransform.position = m_Slider.fillRect.position;
-        m_FillTransform.localScale = Vector3.one;
+        Image fillImage = m_Fill.GetComponent<Image>();
+        fillImage.color = addition ? m_AddColor : m_SubtractColor;
+        RectTransform fillTransform = m_Fill.transform as RectTransform;
+        fillTransform.anchorMin = m_Slider.fillRect.anchorMin;
+        fillTransform.anchorMax = m_Slider.fillRect.anchorMax;
+        fillTransform.position = m_Slider.fillRect.position;
+        fillTransform.localScale = Vector3.one;
 
         float fromValue = m_Value;
 
@@ -120,13 +120,13 @@ public class AnimatedSlider : MonoBehaviour
 
         if (addition)
         {
-            Vector2 anchorMax = m_FillTransform.anchorMax;
+            Vector2 anchorMax = fillTransform.anchorMax;
             anchorMax.x = Mathf.InverseLerp(MinValue, MaxValue, newValue);
-            m_FillTransform.anchorMax = anchorMax;
+            fillTransform.anchorMax = anchorMax;
             anim = this.animateT(duration, (t) => {
-                Color color = m_FillImage.color;
+                Color color = fillImage.color;
                 color = EasingFunction.EaseColor32(m_AnimType, m_AddColor, m_Slider.fillRect.GetComponent<Image>().color, t);
-                m_FillImage.color = color;
+                fillImage.color = color;
                 m_Value = EasingFunction.EaseFloat(m_AnimType, fromValue, newValue, t);
                 m_Slider.value = m_Value;
                 updateText();
@@ -144,14 +144,14 @@ public class AnimatedSlider : MonoBehaviour
         }
         else
         {
-            Vector2 anchorMax = m_FillTransform.anchorMax;
+            Vector2 anchorMax = fillTransform.anchorMax;
             anchorMax.x = Mathf.InverseLerp(MinValue, MaxValue, fromValue);
-            m_FillTransform.anchorMax = anchorMax;
+            fillTransform.anchorMax = anchorMax;
             anim = this.animateT(duration, (t) =>
             {
-                Color color = m_FillImage.color;
+                Color color = fillImage.color;
                 color = EasingFunction.EaseColor32(m_AnimType, m_SubtractColor, Color.clear, t);
-                m_FillImage.color = color;
+                fillImage.color = color;
                 m_Value = EasingFunction.EaseFloat(m_AnimType, fromValue, newValue, t);
                 updateText();
                 m_Slider.value = m_Value;
