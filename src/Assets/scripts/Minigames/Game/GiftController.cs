@@ -21,7 +21,7 @@ public class GiftController : MonoBehaviour
 
 	private void Awake()
 	{
-		float d = UnityEngine.Random.Range(this.minMaxPower.x, this.minMaxPower.y);
+		float power = UnityEngine.Random.Range(this.minMaxPower.x, this.minMaxPower.y);
 		Vector3 vector = new Vector3(UnityEngine.Random.Range(this.minMaxXAngle.x, this.minMaxXAngle.y), UnityEngine.Random.Range(this.minMaxYAngle.x, this.minMaxYAngle.y), 0f);
 		vector = Quaternion.Euler(0f, UnityEngine.Random.Range(this.minMaxYAngle.x, this.minMaxYAngle.y), 0f).eulerAngles;
 		vector = Quaternion.Euler(0f, 0f, UnityEngine.Random.Range(this.minMaxXAngle.x, this.minMaxXAngle.y)) * vector;
@@ -30,7 +30,7 @@ public class GiftController : MonoBehaviour
 		{
 			vector.x *= -1f;
 		}
-		this.startDirection = d * vector;
+		this.startDirection = power * vector;
 	}
 
 	private void Start()
@@ -72,10 +72,10 @@ public class GiftController : MonoBehaviour
 		MasterAudio.PlaySoundAndForget("Lucky Globe/Gift collect", 1f, null, 0f, null);
 		if (this.collectObject)
 		{
-			GameObject gameObject = UnityEngine.Object.Instantiate(this.collectObject);
-			gameObject.transform.SetParent(base.transform.parent);
-			gameObject.transform.position = base.transform.position;
-			UnityEngine.Object.Destroy(gameObject, 1f);
+			GameObject collected = UnityEngine.Object.Instantiate(this.collectObject);
+			collected.transform.SetParent(base.transform.parent);
+			collected.transform.position = base.transform.position;
+			UnityEngine.Object.Destroy(collected, 1f);
 		}
 		UnityEngine.Object.Destroy(base.gameObject);
 	}
