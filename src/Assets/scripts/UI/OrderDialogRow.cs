@@ -56,17 +56,17 @@ public class OrderDialogRow : MonoBehaviour, IBeginDragHandler, IDragHandler, IE
     {
         if (listenToSwapID != -1 && Mathf.Abs(listenToSwapID - ID) == 1)
         {
-            GameObject obj = orderDialog.rows[listenToSwapID].gameObject;
-            float minusY = obj.transform.position.y - transform.position.y;
+            GameObject otherRow = orderDialog.rows[listenToSwapID].gameObject;
+            float minusY = otherRow.transform.position.y - transform.position.y;
             if (Math.Abs(minusY) < oneDistance * 0.3f)
             {
                 int tempID = ID;
                 ID = listenToSwapID;
-                obj.GetComponent<OrderDialogRow>().ID = tempID;
+                otherRow.GetComponent<OrderDialogRow>().ID = tempID;
                 orderDialog.resort();
                 for (int i = 0; i < orderDialog.rows.Length; i++)
                 {
-                    orderDialog.rows[i].gameObject.GetComponent<OrderDialogRow>().listenToSwapID = obj.GetComponent<OrderDialogRow>().ID;
+                    orderDialog.rows[i].gameObject.GetComponent<OrderDialogRow>().listenToSwapID = otherRow.GetComponent<OrderDialogRow>().ID;
 
                 }
             }
@@ -75,15 +75,15 @@ public class OrderDialogRow : MonoBehaviour, IBeginDragHandler, IDragHandler, IE
         {
             if (Mathf.Abs(transform.position.y - targetY) < 0.01f)
             {
-                Vector3 vv = transform.position;
-                vv.y = targetY;
-                transform.position = vv;
+                Vector3 position = transform.position;
+                position.y = targetY;
+                transform.position = position;
             }
             else
             {
-                Vector3 vv = transform.position;
-                vv.y += (targetY - vv.y) * 0.5f;
-                transform.position = vv;
+                Vector3 position = transform.position;
+                position.y += (targetY - position.y) * 0.5f;
+                transform.position = position;
             }
         }
     }
