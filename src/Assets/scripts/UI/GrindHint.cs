@@ -4,7 +4,7 @@ using UnityEngine.UI;
 public class GrindHint : MonoBehaviour {
 
 	float timer;
-	Text t;
+	Text text;
 	int state;
 
 	public float life_time = 2.0f;
@@ -13,11 +13,11 @@ public class GrindHint : MonoBehaviour {
 	void Start () {
 		state = 0;
 		timer = life_time;
-		t = GetComponent<Text>();
+		text = GetComponent<Text>();
 	}
 	
 	void Update () {
-		Color c = t.color;
+		Color c = text.color;
 		timer -= GameEngine.DT;
 
 		if (timer < 0) timer = 0;
@@ -38,6 +38,6 @@ public class GrindHint : MonoBehaviour {
 				break;
 		}
 
-		t.color = c;
+		text.color = c;
 	}
 }
