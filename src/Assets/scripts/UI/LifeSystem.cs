@@ -180,10 +180,10 @@ public class LifeSystem : MonoBehaviour {
     if (life < max_life_count) {
       if (life_timer_text) {
         life_timer_text.gameObject.SetActive(true);
-        int r = (int)(life_load_sec - life_timer);
-        int m = r/60;
-        r -= m*60;
-        life_timer_text.text = string.Format("{0:D1}:{1:D2}", m,r);
+        int seconds = (int)(life_load_sec - life_timer);
+        int minutes = seconds/60;
+        seconds -= minutes*60;
+        life_timer_text.text = string.Format("{0:D1}:{1:D2}", minutes,seconds);
       }
       if (GameEngine.RealDT < 1) {
           life_timer += GameEngine.RealDT;
