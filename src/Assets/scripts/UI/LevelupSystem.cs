@@ -47,7 +47,7 @@ public class LevelupSystem : MonoBehaviour {
   bool levelUpDialogActive = false;
 
   int state;
-  float hr;
+  float heightRate;
 	
   public GameObject hand_prefab;
   GameObject hand_instance;
@@ -288,21 +288,21 @@ public class LevelupSystem : MonoBehaviour {
         MapPanner.instance.locked = false;
         WorldMapCamera.instance.locked = false;
 
-        hr = 0;
+        heightRate = 0;
       break;
       case 1:
         MapPanner.instance.locked = true;
         WorldMapCamera.instance.locked = true;
 
-        hr += 2.0f * GameEngine.DT;
+        heightRate += 2.0f * GameEngine.DT;
 
-        if (hr >= 1 || MapPanner.instance.ZoomLevel == 1 || WorldMapCamera.instance.ZoomLevel == 1) {          
-          hr = 1.0f;
+        if (heightRate >= 1 || MapPanner.instance.ZoomLevel == 1 || WorldMapCamera.instance.ZoomLevel == 1) {          
+          heightRate = 1.0f;
           state = 2;
         }
 
-        MapPanner.instance.SetHeightRate(Mathf.SmoothStep(0,1,hr));
-        WorldMapCamera.instance.set_target_height(Mathf.SmoothStep(0,1,hr)+1.0f);
+        MapPanner.instance.SetHeightRate(Mathf.SmoothStep(0,1,heightRate));
+        WorldMapCamera.instance.set_target_height(Mathf.SmoothStep(0,1,heightRate)+1.0f);
       break;
       case 2:
         Color ca = DarkeningPlane.color;
@@ -328,10 +328,10 @@ public class LevelupSystem : MonoBehaviour {
         DarkeningPlane.color = cb;
       break;
       case 4:
-        hr -= 2.0f * GameEngine.DT;
+        heightRate -= 2.0f * GameEngine.DT;
         WorldMapCamera.instance.set_target_height(1);
         if (WorldMapCamera.instance.ZoomLevel == 0) {
-          hr = 0;
+          heightRate = 0;
           state = 0;
           GameEngine.instance.remove_dialog();
           MapPanner.instance.SetZoom(0, 1);
@@ -361,12 +361,12 @@ public class LevelupSystem : MonoBehaviour {
 
     ResourceManager rm = ResourceManager.instance;
 
-    int i = rm.getResourceValue(WRResource.Type.Planet);    
-    int j = rm.getResourceValue(WRResource.Type.Manpower);
-    int k = rm.getResourceValue(WRResource.Type.Assets);
-    int l = levelupData[act_level].value;
+    int planet = rm.getResourceValue(WRResource.Type.Planet);    
+    int manpower = rm.getResourceValue(WRResource.Type.Manpower);
+    int assets = rm.getResourceValue(WRResource.Type.Assets);
+    int needed = levelupData[act_level].value;
 
-    if ( l <= i && l <= j && l <= k && !Cutscene.cutscene_running) {
+    if ( needed <= planet && needed <= manpower && needed <= assets && !Cutscene.cutscene_running) {
       Levelup();
     }
 	}
