@@ -688,7 +688,7 @@ public class RescueGame : Minigame
     }
 
     float idle_sound_timer;
-    int icounder;
+    int idle_sound_counter;
     void init_idle_sound()
     {
         idle_sound_timer = Random.Range(global_data.idle_sound_delay_min, global_data.idle_sound_delay_max);
@@ -700,7 +700,7 @@ public class RescueGame : Minigame
         idle_sound_timer -= GameEngine.DT;
         if (idle_sound_timer <= 0)
         {
-            icounder++;
+            idle_sound_counter++;
             init_idle_sound();
             List<RescueHero> idle_heroes = new List<RescueHero>();
             foreach (RescueHero h in heroes)
@@ -712,11 +712,11 @@ public class RescueGame : Minigame
             }
             if (idle_heroes.Count > 0)
             {
-                int a = Random.Range(0, idle_heroes.Count);
-                MinigameCharacter mc = idle_heroes[a].mc;
-                character_gender g = mc.gender;
-                character_age d = mc.age;
-                string sound_path = "RescueGame/Idle_" + (g == character_gender.female ? "Female_" : "Male_") + (d == character_age.child ? "Child" : "Adult");
+                int index = Random.Range(0, idle_heroes.Count);
+                MinigameCharacter mc = idle_heroes[index].mc;
+                character_gender gender = mc.gender;
+                character_age age = mc.age;
+                string sound_path = "RescueGame/Idle_" + (gender == character_gender.female ? "Female_" : "Male_") + (age == character_age.child ? "Child" : "Adult");
                 DarkTonic.MasterAudio.MasterAudio.PlaySoundAndForget(sound_path);
             }
         }
