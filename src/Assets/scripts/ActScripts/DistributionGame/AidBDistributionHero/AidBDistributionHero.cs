@@ -111,7 +111,7 @@ public class AidBDistributionHero : MonoBehaviour {
 		AidBDistributionGame.CharacterData	character_data;
 
     List<Vector3>   path;
-    int             pi  = -1;
+    int             pathIndex = -1;
 
     Vector3         moveVec = Vector3.zero;
     float           hipXAdd;
@@ -338,7 +338,7 @@ public class AidBDistributionHero : MonoBehaviour {
 	{
 		set
 		{
-			this.pi = value;   
+			this.pathIndex = value;   
 		}
 	}
 
@@ -459,7 +459,7 @@ public class AidBDistributionHero : MonoBehaviour {
                 Vector3 actPos = Vector3.zero;
                 if( this.path != null )
                 {   
-                    actPos = this.path[this.pi];
+                    actPos = this.path[this.pathIndex];
                     
                     float t = 0.0f;
 
@@ -495,9 +495,9 @@ public class AidBDistributionHero : MonoBehaviour {
                 if( distance < dt*this.walkSpeed )
                 {
                     if( this.path != null 
-                    &&  pi < this.path.Count-1 )
+                    &&  pathIndex < this.path.Count-1 )
                     {
-                        pi = pi+1;
+                        pathIndex = pathIndex+1;
                     }
                     else
                     {
@@ -675,11 +675,11 @@ public class AidBDistributionHero : MonoBehaviour {
         this.path = AidBDistributionGame.instance.PathFinder.find_path(this.transform.position,targetpos);
         if( this.path != null )
         {
-            this.pi = 1;
+            this.pathIndex = 1;
         }
         else
         {
-            pi = -1;
+            pathIndex = -1;
         }
     }
 
