@@ -97,7 +97,7 @@ public class RescueGameLevelData : MonoBehaviour
 		
 		string filename="Config/Rescue_Characters";
 		
-		TextAsset textAsset=(TextAsset)Resources.Load<TextAsset>(filename);
+		TextAsset textAsset=Resources.Load<TextAsset>(filename);
 		
 		if(textAsset == null)
 			return;

@@ -90,7 +90,7 @@ public class RescueHero : MinigameHero {
         var target_pos = element.transform.position;
         var target_image = element.GetComponent<Image>().sprite;
 
-        GameObject newIcon = (GameObject)Instantiate(flyingIconPrefab, transform.position, transform.rotation);
+        GameObject newIcon = Instantiate(flyingIconPrefab, transform.position, transform.rotation);
         newIcon.transform.parent = RescueGame.instance.IngameGUI.transform;
         newIcon.transform.localScale = new Vector3(1.0f, 1.0f, 1.0f);
         newIcon.transform.rotation = RescueGame.instance.IngameGUI.transform.rotation;
@@ -287,7 +287,7 @@ public class RescueHero : MinigameHero {
                     {
                         game._act_level_data.act_life--;
                     }
-                    RescueSavior savior = Instantiate(RescueGame.instance.savior_prefab) as RescueSavior;
+                    RescueSavior savior = Instantiate(RescueGame.instance.savior_prefab);
                     savior.transform.SetParent(RescueGame.instance.transform, true);
                     savior.HeroToRescue = this;
                 }

@@ -18,7 +18,7 @@ public class RescueHeroSpawner : MonoBehaviour {
     RescueHero createNewHero()
     {
         RescueGame game = RescueGame.instance;
-        RescueHero new_hero = Instantiate(game.heroPrefab) as RescueHero;
+        RescueHero new_hero = Instantiate(game.heroPrefab);
         new_hero.transform.SetParent(transform, true);
         new_hero.transform.localPosition = Vector3.zero;
         game.AddHero(new_hero);

@@ -96,7 +96,7 @@ public class CharacterGenerator : MonoBehaviour
         {
             costume_renderer.shadowCastingMode = UnityEngine.Rendering.ShadowCastingMode.On;
             costume_renderer.receiveShadows = false;
-            costume_renderer.materials[0] = Instantiate<Material>(costume_renderer.materials[0]) as Material;
+            costume_renderer.materials[0] = Instantiate<Material>(costume_renderer.materials[0]);
             var m = costume_renderer.materials[0];
             var tx = costume_list[ct.costume_texture_index[UnityEngine.Random.Range(0, ct.costume_texture_index.Count)]];
             m.SetTexture("_EmissionMap", tx);
@@ -130,7 +130,7 @@ public class CharacterGenerator : MonoBehaviour
         {
             costume_renderer.shadowCastingMode = UnityEngine.Rendering.ShadowCastingMode.On;
             costume_renderer.receiveShadows = false;
-            costume_renderer.materials[1] = Instantiate<Material>(costume_renderer.materials[1]) as Material;
+            costume_renderer.materials[1] = Instantiate<Material>(costume_renderer.materials[1]);
             var m = costume_renderer.materials[1];
             m.mainTexture = texture2d;
         }

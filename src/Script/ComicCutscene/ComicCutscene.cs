@@ -224,7 +224,7 @@ public class ComicCutscene : MonoBehaviour
             switch (types[i])
             {
                 case ComicCutsceneData.Type.Text:
-                    go = Instantiate(CutsceneTextBoxPrefab, Vector3.zero, Quaternion.identity) as GameObject;
+                    go = Instantiate(CutsceneTextBoxPrefab, Vector3.zero, Quaternion.identity);
                     var text = go.GetComponentInChildren<Text>();
                     text.text = texts[i].wrap(maxCharacter[i])
                         .Replace("[", "<color=" + colorCode + ">")
@@ -261,7 +261,7 @@ public class ComicCutscene : MonoBehaviour
                     cg.alpha = 1;
                     break;
                 case ComicCutsceneData.Type.Prefab:
-                    go = Instantiate(Resources.Load<GameObject>("MAP/Story_animation/" + names[i]), Vector3.zero, Quaternion.identity) as GameObject;
+                    go = Instantiate(Resources.Load<GameObject>("MAP/Story_animation/" + names[i]), Vector3.zero, Quaternion.identity);
                     var g_rect = go.GetComponent<RectTransform>();
                     g_rect.anchorMin = anchors[i];
                     g_rect.anchorMax = anchors[i];

@@ -65,7 +65,7 @@ public class SpeechBubble : MonoBehaviour {
 			speechbubble = create_dyn(I2.Loc.LocalizationManager.GetTranslationOrTerm(text, false), pos3D, parent_canvas, up, right, _timeout, fade_out_time, _tr);
 
 		} else {
-			GameObject go = Instantiate(prefab) as GameObject;
+			GameObject go = Instantiate(prefab);
 			go.transform.SetParent(parent_canvas.transform, false);
 			speechbubble = go.GetComponent<SpeechBubble>();
 		

@@ -610,7 +610,7 @@ public class SpeechBubble_v2 : MonoBehaviour
 			prefab = Resources.Load<GameObject>("Prefabs/GUI/SpeechBubble_v2");
 
     	SpeechBubble_v2 speechbubble = null;
-		GameObject go = Instantiate(prefab) as GameObject;
+		GameObject go = Instantiate(prefab);
 		go.transform.SetParent(parent_canvas.transform, false);
     	speechbubble = go.GetComponent<SpeechBubble_v2>();
 
