@@ -385,9 +385,7 @@ public class RescueHero : MinigameHero {
             if (shadow != null)
             {
                 shadow.SetActive(true);
-                Vector3 wp = game.grabpos;
-
-                shadow.transform.position = wp;
+                shadow.transform.position = game.grabpos;
                 shadow.transform.localScale = Vector3.one * game.shadow_scale;
                 shadow.transform.rotation = Camera.main.transform.rotation;
             }

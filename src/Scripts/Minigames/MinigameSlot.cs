@@ -16,10 +16,8 @@ public class MinigameSlot : MonoBehaviour {
     }
     public void SetSlotTexture(string t)
     {
-        Renderer r;
-        foreach (var re in GetComponentsInChildren<Renderer>())
+        foreach (var r in GetComponentsInChildren<Renderer>())
         {
-            r = re;
             string path = "Minigames/Recyclegame/Slots/";
             r.material = Instantiate(r.material);
             r.material.mainTexture = Resources.Load<Texture>(path + t);

@@ -90,8 +90,7 @@ public class SpeechBubble : MonoBehaviour {
 			speechbubble.offset = pos3D;
 			speechbubble.gameObject.transform.position = _world_pos ? _tr.position + pos3D : Camera.main.WorldToScreenPoint(_tr.position + pos3D);
 		}
-		var s = Vector3.one;
-		s = new Vector3(right?1:-1, up?1:-1, 1f);
+		var s = new Vector3(right?1:-1, up?1:-1, 1f);
 		speechbubble.gameObject.transform.localScale = s;
 		speechbubble.text.transform.localScale = s;
 		speechbubble.tr = _tr;

@@ -1001,8 +1001,7 @@ public class AidDistributionGame : Minigame
         float d = 0;
         if (p.Raycast(r, out d))
         {
-            Vector3 p2 = r.origin + d * r.direction;
-            fingerPos = p2;
+            fingerPos = r.origin + d * r.direction;
         }
 
         p.distance = 0;

@@ -583,8 +583,7 @@ public class AidBDistributionGame : Minigame {
 		Plane heropaneto = new Plane(Vector3.up, height);
 		float dhero = 0;
 		if (heropaneto.Raycast(wr, out dhero)) {
-			Vector3 pos = wr.origin + dhero * wr.direction;
-			fingerPos = pos;
+			fingerPos = wr.origin + dhero * wr.direction;
 		}
 		heropaneto.distance = 0;
 		if (heropaneto.Raycast(wr, out dhero)) {
