@@ -466,7 +466,7 @@ public class RescueHero : MinigameHero {
                 p = Vector3.up;
             }
         }
-        transform.transform.up = p;
+        transform.up = p;
 
         transform.GetChild(0).localEulerAngles = new Vector3(0, heading, 0);
 

@@ -60,7 +60,7 @@ public class CharacterGenerator : MonoBehaviour
 			character_type = child.GetComponent<Character_Type>();
 			if (character_type == null)
 				continue;
-			if ((character_type).name == id)
+			if (character_type.name == id)
 				return generate_character(character_type);
 		}
 		return null;

@@ -23,13 +23,13 @@ public class SpriteSwapper : MonoBehaviour {
         else
             m_Image.sprite = m_OrigSprite;
 
-		(this).animateT(1, (float t) => {
+		this.animateT(1, (float t) => {
 			Vector3 scl = transform.localScale;
 			scl.x = EasingFunction.EaseFloat(EasingFunction.Ease.EaseOutElastic, 4f, 1f, t);
 			transform.localScale = scl;
 		});
 
-		(this).animateT(1, (float t) => {
+		this.animateT(1, (float t) => {
 			Vector3 scl = transform.localScale;
 			scl.y = EasingFunction.EaseFloat(EasingFunction.Ease.EaseOutElastic, 4f, 1f, t);
 			transform.localScale = scl;

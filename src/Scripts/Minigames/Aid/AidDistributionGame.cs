@@ -715,7 +715,7 @@ public class AidDistributionGame : Minigame
 
             switch (situationData.light)
             {
-                case "Random": which = UnityEngine.Random.Range(0, lightingPrefabs.Count); ; break;
+                case "Random": which = UnityEngine.Random.Range(0, lightingPrefabs.Count); break;
                 case "All": which = UnityEngine.Random.Range(0, lightingPrefabs.Count); break;
                 case "Del": which = 0; break;
                 case "Delelott": which = 1; break;
