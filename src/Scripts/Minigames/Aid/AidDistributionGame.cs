@@ -544,9 +544,9 @@ public class AidDistributionGame : Minigame
     {
         switch (act_setting)
         {
-            case 0: MasterAudio.PlaySoundAndForget("AidGame/Jungle"); break;
-            case 1: MasterAudio.PlaySoundAndForget("AidGame/Desert"); break;
-            case 2: MasterAudio.PlaySoundAndForget("AidGame/Urban"); break;
+            case jungle: MasterAudio.PlaySoundAndForget("AidGame/Jungle"); break;
+            case desert: MasterAudio.PlaySoundAndForget("AidGame/Desert"); break;
+            case urban: MasterAudio.PlaySoundAndForget("AidGame/Urban"); break;
         }
     }
 
@@ -697,9 +697,9 @@ public class AidDistributionGame : Minigame
             act_setting = 0;
             switch (situationData.background)
             {
-                case "Jungle": act_setting = 0; break;
-                case "Desert": act_setting = 1; break;
-                case "Urban": act_setting = 2; break;
+                case "Jungle": act_setting = jungle; break;
+                case "Desert": act_setting = desert; break;
+                case "Urban": act_setting = urban; break;
                 case "Random": act_setting = Random.Range(0, 3); break;
             }
 
