@@ -360,11 +360,11 @@ class JSONFile
         if (txtasset)
         {
             watchFile(filename);
-            int x = txtasset.text.Length;
+            int size = txtasset.text.Length;
             buff = txtasset.text;
             if (buff.Length >= 1 && buff[0] == '\uFEFF')
                 buff = buff.Substring(1);
-            string tmpbuff = decompress(buff, x);
+            string tmpbuff = decompress(buff, size);
             if (tmpbuff.Length != 0) buff = tmpbuff;
 
             int pos = 0;

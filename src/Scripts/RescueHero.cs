@@ -267,9 +267,9 @@ public class RescueHero : MinigameHero {
             case eState.exit:
                 exittimer -= GameEngine.DT;
                 // turnto velocity
-                float angle1 = 0, angle2 = 0;
-                MathUtil.Vector3ToEuler(Vector3.back, ref angle1, ref angle2);
-                heading = turnto(heading, angle2 * Mathf.Rad2Deg);
+                float backPitch = 0, backYaw = 0;
+                MathUtil.Vector3ToEuler(Vector3.back, ref backPitch, ref backYaw);
+                heading = turnto(heading, backYaw * Mathf.Rad2Deg);
                 if (exittimer <= 0)
                 {
                     TargetPos = actSlot.transform.position + RescueGame.instance.layout_data.exitwalkdistance * actSlot.transform.right;
@@ -368,9 +368,9 @@ public class RescueHero : MinigameHero {
                     delta.Normalize();
                     transform.position = transform.position + dt * speed * delta;
                     //turnto velocity
-                    float angle = 0, angle3 = 0;
-                    MathUtil.Vector3ToEuler(delta, ref angle, ref angle3);
-                    heading = turnto(heading, angle3 * Mathf.Rad2Deg);
+                    float pitch = 0, yaw = 0;
+                    MathUtil.Vector3ToEuler(delta, ref pitch, ref yaw);
+                    heading = turnto(heading, yaw * Mathf.Rad2Deg);
                 }
                 break;
         }

@@ -104,15 +104,15 @@ public class CharacterGenerator : MonoBehaviour
         }
 
         // Select face texture.
-        Texture2D texture2d = null;
+        Texture2D head_texture = null;
         if(ct.face_texture == null)
         {
         string gender = Enum.GetNames(typeof(character_gender))[(int)ct.gender];
         string race = Enum.GetNames(typeof(character_race))[(int)ct.race];
         string age = Enum.GetNames(typeof(character_age))[(int)ct.age];
         string head_tex_path = "Characters/Minigame/heads/mini_head_" + gender + "_" + race + "_" + age;
-            texture2d = Resources.Load(head_tex_path) as Texture2D;
-        if(texture2d == null)
+            head_texture = Resources.Load(head_tex_path) as Texture2D;
+        if(head_texture == null)
         {
             Debug.LogError("head texture " + head_tex_path + " not found!!!");
         }
@@ -120,10 +120,10 @@ public class CharacterGenerator : MonoBehaviour
         else
         {
             //handling import from skin window
-            texture2d = ct.face_texture;
+            head_texture = ct.face_texture;
         }
         
-        mc.HeadTexture = texture2d;
+        mc.HeadTexture = head_texture;
 
         // Use the face emission map as the body emission map without the beard.
         if (costume_renderer)
@@ -132,7 +132,7 @@ public class CharacterGenerator : MonoBehaviour
             costume_renderer.receiveShadows = false;
             costume_renderer.materials[1] = Instantiate<Material>(costume_renderer.materials[1]);
             var m = costume_renderer.materials[1];
-            m.mainTexture = texture2d;
+            m.mainTexture = head_texture;
         }
 
 		// Find out hair model.
@@ -175,8 +175,8 @@ public class CharacterGenerator : MonoBehaviour
             if (mat)
                 DestroyImmediate(mat);
 
-            headren.material.SetTexture("_EmissionMap", texture2d);
-            headren.material.SetTexture("_MainTex", texture2d);
+            headren.material.SetTexture("_EmissionMap", head_texture);
+            headren.material.SetTexture("_MainTex", head_texture);
         }
         
 		mc.gameObject.name = ct.name;

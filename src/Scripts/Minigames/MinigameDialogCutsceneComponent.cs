@@ -22,9 +22,9 @@ public class MinigameDialogCutsceneComponent : DialogCutsceneComponent {
     {
         if (Minigame.instance.canvas)
         {
-            UnityEngine.UI.CanvasScaler CS = Minigame.instance.canvas.GetComponent<UnityEngine.UI.CanvasScaler>();
-            if (CS)
-                CS.matchWidthOrHeight = 0.001f - CS.matchWidthOrHeight;
+            UnityEngine.UI.CanvasScaler scaler = Minigame.instance.canvas.GetComponent<UnityEngine.UI.CanvasScaler>();
+            if (scaler)
+                scaler.matchWidthOrHeight = 0.001f - scaler.matchWidthOrHeight;
         } 
         Canvas.ForceUpdateCanvases();
         if (state == State.Unset)

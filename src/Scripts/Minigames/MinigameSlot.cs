@@ -91,10 +91,10 @@ public class MinigameSlot : MonoBehaviour {
     {
         if (!sensor)
         {
-            Vector3 tmp2 = pos - transform.position;
+            Vector3 offset = pos - transform.position;
             float ss = AidBDistributionGame.instance.slotSize;
-            if (Mathf.Abs(tmp2.x) > ss / 2f) return false;
-            if (Mathf.Abs(tmp2.z) > ss / 2f) return false;
+            if (Mathf.Abs(offset.x) > ss / 2f) return false;
+            if (Mathf.Abs(offset.z) > ss / 2f) return false;
             return true;
         }
         else

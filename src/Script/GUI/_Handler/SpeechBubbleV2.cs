@@ -264,13 +264,13 @@ public class SpeechBubble_v2 : MonoBehaviour
 		}
 		offsetDirection = position + offsetDirection;
 
-		Vector3 delta2 = offsetDirection - bodyPoint;
+		Vector3 bodyShift = offsetDirection - bodyPoint;
 		if (instant)
-			body.transform.localPosition += delta2;
+			body.transform.localPosition += bodyShift;
 		else
 		{
-			Vector3 dir = Vector3.Normalize(delta2) * (isIn ? -1 : 1);
-			Vector3 movement = dir * descriptor.followSpeed * Mathf.Pow(Vector3.Magnitude(delta2), descriptor.exponent) * GameEngine.DT;
+			Vector3 dir = Vector3.Normalize(bodyShift) * (isIn ? -1 : 1);
+			Vector3 movement = dir * descriptor.followSpeed * Mathf.Pow(Vector3.Magnitude(bodyShift), descriptor.exponent) * GameEngine.DT;
 			if (!float.IsNaN(movement.x))
 				body.transform.localPosition += movement;
 		}

@@ -97,7 +97,7 @@ public class ChapterWalker : MonoBehaviour
 
 		if (idle_bubble) { idle_bubble.Kill(); }
 
-		var n = Story.instance.GetComponent<Canvas>();
+		var canvas = Story.instance.GetComponent<Canvas>();
 
 		var d = new SpeechBubble_v2.Descriptor();
 		d.followObject = mc.head;
@@ -108,7 +108,7 @@ public class ChapterWalker : MonoBehaviour
 		d.autoAngle = false;
 		d.stayInCanvas = false;
 
-		idle_bubble = SpeechBubble_v2.create(d, chapter.active_minigame.idle_text, n.gameObject, true);
+		idle_bubble = SpeechBubble_v2.create(d, chapter.active_minigame.idle_text, canvas.gameObject, true);
 	}
 
 	// Updates.

@@ -32,10 +32,10 @@ public class AidDistributionGame : Minigame
     int actslot = 0;
     public RecycleGarbageSlot generate_garbage_slot()
     {
-        GameObject t = Garbage.transform.GetChild(actslot).gameObject;
-        GameObject obj = new GameObject("Garbage Drop Slot");
-        RecycleGarbageSlot slot = obj.AddComponent<RecycleGarbageSlot>();
-        obj.transform.SetParent(t.transform, false);
+        GameObject slotParent = Garbage.transform.GetChild(actslot).gameObject;
+        GameObject slotObject = new GameObject("Garbage Drop Slot");
+        RecycleGarbageSlot slot = slotObject.AddComponent<RecycleGarbageSlot>();
+        slotObject.transform.SetParent(slotParent.transform, false);
         actslot = (actslot + 1) % Garbage.transform.childCount;
         return slot;
     }
@@ -185,8 +185,8 @@ public class AidDistributionGame : Minigame
         switch (s.Type)
         {
             case AidSpot.eType.consume:
-                AidConsumerSpot s2 = s as AidConsumerSpot;
-                if (situationData.available_resource_slots[s2.productIndex - 1].Contains(s2.index))
+                AidConsumerSpot consumer = s as AidConsumerSpot;
+                if (situationData.available_resource_slots[consumer.productIndex - 1].Contains(consumer.index))
                 {
                     return true;
                 }

@@ -580,13 +580,13 @@ public class AidBDistributionGame : Minigame {
 		if (h && h.mc.age == character_age.child){
 			height.y *= CharacterGenerator.instance.child_body_scale;
 		}
-		Plane heropaneto = new Plane(Vector3.up, height);
+		Plane heroPlane = new Plane(Vector3.up, height);
 		float dhero = 0;
-		if (heropaneto.Raycast(wr, out dhero)) {
+		if (heroPlane.Raycast(wr, out dhero)) {
 			fingerPos = wr.origin + dhero * wr.direction;
 		}
-		heropaneto.distance = 0;
-		if (heropaneto.Raycast(wr, out dhero)) {
+		heroPlane.distance = 0;
+		if (heroPlane.Raycast(wr, out dhero)) {
 			Vector3 groundpos = wr.origin + dhero * wr.direction;
 			groundpos.y = 0;
 			groundPos = groundpos;
@@ -625,9 +625,9 @@ public class AidBDistributionGame : Minigame {
 			Transform t = h.mc.head_collider.transform;
 			Vector2 top = Camera.main.WorldToScreenPoint (t.position);
 			Vector2 side = Camera.main.WorldToScreenPoint (t.position + Camera.main.transform.right * (h.mc.head_collider.radius * t.lossyScale.x));
-			float d2 = (top - side).sqrMagnitude;
+			float headRadiusSqr = (top - side).sqrMagnitude;
 			float d = (top - sp).sqrMagnitude;
-			if (d < bestDist && d < d2) {
+			if (d < bestDist && d < headRadiusSqr) {
 				bestDist = d;
 				grabbedHero = h;
 			}
@@ -774,8 +774,8 @@ public class AidBDistributionGame : Minigame {
 		
 		List<KeyValuePair<string, int>> breakDown = new List<KeyValuePair<string, int>>();
 		
-		int buzz = (int)base_score;
-		int buzz2 = (int)timebonus;
+		int baseScore = (int)base_score;
+		int timeBonus = (int)timebonus;
 		
 		// ResourceBundle összeállítása
 		ResourceBundle bundle = new ResourceBundle(breakDown);
@@ -788,7 +788,7 @@ public class AidBDistributionGame : Minigame {
 			breakDown.Add (new KeyValuePair<string, int> ("Time Bonus", (int)timebonus));
 		}
 		// Ha nem elegendő a jatekos pontszama, akkor az osszes kept nullara allitjuk
-		if (buzz + buzz2 >= situationData.star_score[0]) {
+		if (baseScore + timeBonus >= situationData.star_score[0]) {
 			bundle.pillarScores[WRResource.Type.Planet]   = (int)(float.Parse(bar_GUI.barTexts[0].text) * situationData.reward_multiplier);
 			bundle.pillarScores[WRResource.Type.Manpower] = (int)(float.Parse(bar_GUI.barTexts[1].text) * situationData.reward_multiplier);
 			bundle.pillarScores[WRResource.Type.Assets]   = (int)(float.Parse(bar_GUI.barTexts[2].text) * situationData.reward_multiplier);
