@@ -12,7 +12,7 @@ public class MinigameDialogCutsceneComponent : DialogCutsceneComponent {
     State state = State.Unset;
     public List<GameObject> characters = new List<GameObject>();
     List<Vector3> positions = null;
-    bool ff = true;
+    bool first_update = true;
 
     private MinigameDialogCutsceneComponent()
         : base(CutsceneComponent.Type.MinigameDialog)
@@ -33,7 +33,7 @@ public class MinigameDialogCutsceneComponent : DialogCutsceneComponent {
         {
             dialog_finished();
         }
-        ff = true;
+        first_update = true;
     }
     public void setPositions(List<Vector3> ps)
     {
@@ -43,9 +43,9 @@ public class MinigameDialogCutsceneComponent : DialogCutsceneComponent {
     public override void Update()
     {
         base.Update();
-        if(ff)
+        if(first_update)
         {
-            ff = false;
+            first_update = false;
             int i = 0;
             foreach (var go in characters)
             {

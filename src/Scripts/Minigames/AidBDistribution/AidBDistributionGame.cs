@@ -392,20 +392,20 @@ public class AidBDistributionGame : Minigame {
 	#region speech/thought bubble
 	IEnumerator create_bubble(SpeechBubble_v2.Descriptor desc, string t, float delay){
 		yield return new WaitForSeconds(delay);
-		cb (desc, t);
+		create_bubble_now (desc, t);
 	}
 	
-	SpeechBubble_v2 cb (SpeechBubble_v2.Descriptor desc, string t){
+	SpeechBubble_v2 create_bubble_now (SpeechBubble_v2.Descriptor desc, string t){
 		if (grabbedHero){
 			return null;
 		}
 		SpeechBubble_v2 nsb = SpeechBubble_v2.create (desc, t, InGameGUI, false);
-		sb.Add (nsb);
-		return sb[sb.Count - 1];
+		bubbles.Add (nsb);
+		return bubbles[bubbles.Count - 1];
 	}
 	public SpeechBubble_v2 createBubble( SpeechBubble_v2.Descriptor desc, string t, float delay=0){
 		if (delay == 0){
-			return cb (desc,t);
+			return create_bubble_now (desc,t);
 		} else {
 			StartCoroutine(create_bubble(desc, t, delay));
 		}
@@ -413,18 +413,18 @@ public class AidBDistributionGame : Minigame {
 	}
 	
 	void kill_bubbles(){
-		foreach (SpeechBubble_v2 bubble in sb){
+		foreach (SpeechBubble_v2 bubble in bubbles){
 			if (bubble != null)
 				bubble.Kill();
 		}
-		sb.Clear();
+		bubbles.Clear();
 	}
 	void update_bubbles(){
-		sb.RemoveAll(b => b == null || b.Killed);
+		bubbles.RemoveAll(b => b == null || b.Killed);
 	}
 
 	#endregion
-	private List<SpeechBubble_v2> sb = new List<SpeechBubble_v2>();
+	private List<SpeechBubble_v2> bubbles = new List<SpeechBubble_v2>();
 
 	public void CameraIntroFinished(){
 		gameTimer = 0;
