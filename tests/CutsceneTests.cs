@@ -135,7 +135,7 @@ public class CutsceneTests : World
         host.Execute("click EvalDialog(Clone)/Window/Done");
         host.Execute("wait 1.5");
         Assert.Equal("Chapter 1 Tile 1 Leave", Cutscene.act_cutscene.name);
-        Assert.Equal(ChapterWalker.State.walk, Chapter1.walker.sTate);
+        Assert.Equal(ChapterWalker.State.walk, Chapter1.walker.CurrentState);
         host.Execute("wait 3");
         Assert.False(Cutscene.cutscene_running);
         Assert.Same(Chapter1.minigame_list[1], Chapter1.active_minigame);

@@ -266,7 +266,7 @@ public class MinigameTest : MonoBehaviour
 
         if (chapter && locked)
         {
-            if (chapter.walker.sTate == ChapterWalker.State.idle)
+            if (chapter.walker.CurrentState == ChapterWalker.State.idle)
                 chapter.walker.MC.start_anim(character_anim.angry, 0.2f, character_anim.idle1);
 
             return;

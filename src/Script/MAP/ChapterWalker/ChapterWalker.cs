@@ -38,7 +38,7 @@ public class ChapterWalker : MonoBehaviour
 	public MinigameCharacter MC { get { return mc; } }
 	private GameObject mco { get { return mc.gameObject; } }
 	private State state { get { return _state; } set { this._set_state(value); } }
-	public State sTate { get { return state; } }
+	public State CurrentState { get { return state; } }
 
 	private void _set_state(State new_state)
 	{
