@@ -74,7 +74,7 @@ public class ComicCutscene : MonoBehaviour
 		Destroy(gameObject);
 	}
 
-    public void fingerUp(FingerInput obj)
+    public void fingerUp(FingerInput finger)
     {
         if (finished) return;
         finished = true;

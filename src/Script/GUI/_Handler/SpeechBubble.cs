@@ -133,10 +133,10 @@ public class SpeechBubble : MonoBehaviour {
 
 			if (world_pos)
 			{
-				var v1 = Camera.main.WorldToViewportPoint(canvas.transform.position);
-				var v2 = Camera.main.WorldToViewportPoint(gameObject.transform.position);
-				v2.z = v1.z;
-				gameObject.transform.position = Camera.main.ViewportToWorldPoint(v2);
+				var canvasPoint = Camera.main.WorldToViewportPoint(canvas.transform.position);
+				var bubblePoint = Camera.main.WorldToViewportPoint(gameObject.transform.position);
+				bubblePoint.z = canvasPoint.z;
+				gameObject.transform.position = Camera.main.ViewportToWorldPoint(bubblePoint);
 			}
 		}
 

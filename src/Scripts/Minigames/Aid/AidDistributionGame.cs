@@ -102,7 +102,7 @@ public class AidDistributionGame : Minigame
     public float slotSize = 3; // minden slot negyzet alaku, fix meretu, ezzel fognak hozza igazodni a geometriak
     public float characterRadius = 1;
 
-    private int needindex, needindex2, needstartindex;
+    private int needindex, nextneedindex, needstartindex;
 
     public List<AidDistributionHero> heroes = new List<AidDistributionHero>();
     public List<AidQueue> queue = new List<AidQueue>();
@@ -512,13 +512,13 @@ public class AidDistributionGame : Minigame
 	
 	public void GetNeed(AidDistributionHero h)
 	{
-        var theSelectedNeed = needs[(needstartindex + needindex2) % needs.Count];
+        var theSelectedNeed = needs[(needstartindex + nextneedindex) % needs.Count];
 
         if (theSelectedNeed.a > 0)
             h.neededAmounts[theSelectedNeed.a - 1] ++;
         if (theSelectedNeed.b > 0)
             h.neededAmounts[theSelectedNeed.b - 1] ++;
-        needindex2 ++;
+        nextneedindex ++;
     }
 	
 	public void AddHero(AidDistributionHero h)
