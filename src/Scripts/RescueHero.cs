@@ -90,7 +90,7 @@ public class RescueHero : MinigameHero {
         var target_pos = element.transform.position;
         var target_image = element.GetComponent<Image>().sprite;
 
-        GameObject newIcon = (GameObject)Instantiate(flyingIconPrefab, transform.position, transform.rotation);
+        GameObject newIcon = Instantiate(flyingIconPrefab, transform.position, transform.rotation);
         newIcon.transform.parent = RescueGame.instance.IngameGUI.transform;
         newIcon.transform.localScale = new Vector3(1.0f, 1.0f, 1.0f);
         newIcon.transform.rotation = RescueGame.instance.IngameGUI.transform.rotation;
@@ -267,9 +267,9 @@ public class RescueHero : MinigameHero {
             case eState.exit:
                 exittimer -= GameEngine.DT;
                 // turnto velocity
-                float angle1 = 0, angle2 = 0;
-                MathUtil.Vector3ToEuler(Vector3.back, ref angle1, ref angle2);
-                heading = turnto(heading, angle2 * Mathf.Rad2Deg);
+                float backPitch = 0, backYaw = 0;
+                MathUtil.Vector3ToEuler(Vector3.back, ref backPitch, ref backYaw);
+                heading = turnto(heading, backYaw * Mathf.Rad2Deg);
                 if (exittimer <= 0)
                 {
                     TargetPos = actSlot.transform.position + RescueGame.instance.layout_data.exitwalkdistance * actSlot.transform.right;
@@ -287,7 +287,7 @@ public class RescueHero : MinigameHero {
                     {
                         game._act_level_data.act_life--;
                     }
-                    RescueSavior savior = Instantiate(RescueGame.instance.savior_prefab) as RescueSavior;
+                    RescueSavior savior = Instantiate(RescueGame.instance.savior_prefab);
                     savior.transform.SetParent(RescueGame.instance.transform, true);
                     savior.HeroToRescue = this;
                 }
@@ -368,9 +368,9 @@ public class RescueHero : MinigameHero {
                     delta.Normalize();
                     transform.position = transform.position + dt * speed * delta;
                     //turnto velocity
-                    float angle = 0, angle3 = 0;
-                    MathUtil.Vector3ToEuler(delta, ref angle, ref angle3);
-                    heading = turnto(heading, angle3 * Mathf.Rad2Deg);
+                    float pitch = 0, yaw = 0;
+                    MathUtil.Vector3ToEuler(delta, ref pitch, ref yaw);
+                    heading = turnto(heading, yaw * Mathf.Rad2Deg);
                 }
                 break;
         }
@@ -385,9 +385,7 @@ public class RescueHero : MinigameHero {
             if (shadow != null)
             {
                 shadow.SetActive(true);
-                Vector3 wp = game.grabpos;
-
-                shadow.transform.position = wp;
+                shadow.transform.position = game.grabpos;
                 shadow.transform.localScale = Vector3.one * game.shadow_scale;
                 shadow.transform.rotation = Camera.main.transform.rotation;
             }
@@ -468,7 +466,7 @@ public class RescueHero : MinigameHero {
                 p = Vector3.up;
             }
         }
-        transform.transform.up = p;
+        transform.up = p;
 
         transform.GetChild(0).localEulerAngles = new Vector3(0, heading, 0);
 

@@ -65,7 +65,7 @@ public class SpeechBubble : MonoBehaviour {
 			speechbubble = create_dyn(I2.Loc.LocalizationManager.GetTranslationOrTerm(text, false), pos3D, parent_canvas, up, right, _timeout, fade_out_time, _tr);
 
 		} else {
-			GameObject go = Instantiate(prefab) as GameObject;
+			GameObject go = Instantiate(prefab);
 			go.transform.SetParent(parent_canvas.transform, false);
 			speechbubble = go.GetComponent<SpeechBubble>();
 		
@@ -90,8 +90,7 @@ public class SpeechBubble : MonoBehaviour {
 			speechbubble.offset = pos3D;
 			speechbubble.gameObject.transform.position = _world_pos ? _tr.position + pos3D : Camera.main.WorldToScreenPoint(_tr.position + pos3D);
 		}
-		var s = Vector3.one;
-		s = new Vector3(right?1:-1, up?1:-1, 1f);
+		var s = new Vector3(right?1:-1, up?1:-1, 1f);
 		speechbubble.gameObject.transform.localScale = s;
 		speechbubble.text.transform.localScale = s;
 		speechbubble.tr = _tr;
@@ -134,10 +133,10 @@ public class SpeechBubble : MonoBehaviour {
 
 			if (world_pos)
 			{
-				var v1 = Camera.main.WorldToViewportPoint(canvas.transform.position);
-				var v2 = Camera.main.WorldToViewportPoint(gameObject.transform.position);
-				v2.z = v1.z;
-				gameObject.transform.position = Camera.main.ViewportToWorldPoint(v2);
+				var canvasPoint = Camera.main.WorldToViewportPoint(canvas.transform.position);
+				var bubblePoint = Camera.main.WorldToViewportPoint(gameObject.transform.position);
+				bubblePoint.z = canvasPoint.z;
+				gameObject.transform.position = Camera.main.ViewportToWorldPoint(bubblePoint);
 			}
 		}
 

@@ -32,10 +32,10 @@ public class AidDistributionGame : Minigame
     int actslot = 0;
     public RecycleGarbageSlot generate_garbage_slot()
     {
-        GameObject t = Garbage.transform.GetChild(actslot).gameObject;
-        GameObject obj = new GameObject("Garbage Drop Slot");
-        RecycleGarbageSlot slot = obj.AddComponent<RecycleGarbageSlot>();
-        obj.transform.SetParent(t.transform, false);
+        GameObject slotParent = Garbage.transform.GetChild(actslot).gameObject;
+        GameObject slotObject = new GameObject("Garbage Drop Slot");
+        RecycleGarbageSlot slot = slotObject.AddComponent<RecycleGarbageSlot>();
+        slotObject.transform.SetParent(slotParent.transform, false);
         actslot = (actslot + 1) % Garbage.transform.childCount;
         return slot;
     }
@@ -102,7 +102,7 @@ public class AidDistributionGame : Minigame
     public float slotSize = 3; // minden slot negyzet alaku, fix meretu, ezzel fognak hozza igazodni a geometriak
     public float characterRadius = 1;
 
-    private int needindex, needindex2, needstartindex;
+    private int needindex, nextneedindex, needstartindex;
 
     public List<AidDistributionHero> heroes = new List<AidDistributionHero>();
     public List<AidQueue> queue = new List<AidQueue>();
@@ -185,8 +185,8 @@ public class AidDistributionGame : Minigame
         switch (s.Type)
         {
             case AidSpot.eType.consume:
-                AidConsumerSpot s2 = s as AidConsumerSpot;
-                if (situationData.available_resource_slots[s2.productIndex - 1].Contains(s2.index))
+                AidConsumerSpot consumer = s as AidConsumerSpot;
+                if (situationData.available_resource_slots[consumer.productIndex - 1].Contains(consumer.index))
                 {
                     return true;
                 }
@@ -512,13 +512,13 @@ public class AidDistributionGame : Minigame
 	
 	public void GetNeed(AidDistributionHero h)
 	{
-        var theSelectedNeed = needs[(needstartindex + needindex2) % needs.Count];
+        var theSelectedNeed = needs[(needstartindex + nextneedindex) % needs.Count];
 
         if (theSelectedNeed.a > 0)
             h.neededAmounts[theSelectedNeed.a - 1] ++;
         if (theSelectedNeed.b > 0)
             h.neededAmounts[theSelectedNeed.b - 1] ++;
-        needindex2 ++;
+        nextneedindex ++;
     }
 	
 	public void AddHero(AidDistributionHero h)
@@ -544,9 +544,9 @@ public class AidDistributionGame : Minigame
     {
         switch (act_setting)
         {
-            case 0: MasterAudio.PlaySoundAndForget("AidGame/Jungle"); break;
-            case 1: MasterAudio.PlaySoundAndForget("AidGame/Desert"); break;
-            case 2: MasterAudio.PlaySoundAndForget("AidGame/Urban"); break;
+            case jungle: MasterAudio.PlaySoundAndForget("AidGame/Jungle"); break;
+            case desert: MasterAudio.PlaySoundAndForget("AidGame/Desert"); break;
+            case urban: MasterAudio.PlaySoundAndForget("AidGame/Urban"); break;
         }
     }
 
@@ -697,9 +697,9 @@ public class AidDistributionGame : Minigame
             act_setting = 0;
             switch (situationData.background)
             {
-                case "Jungle": act_setting = 0; break;
-                case "Desert": act_setting = 1; break;
-                case "Urban": act_setting = 2; break;
+                case "Jungle": act_setting = jungle; break;
+                case "Desert": act_setting = desert; break;
+                case "Urban": act_setting = urban; break;
                 case "Random": act_setting = Random.Range(0, 3); break;
             }
 
@@ -715,7 +715,7 @@ public class AidDistributionGame : Minigame
 
             switch (situationData.light)
             {
-                case "Random": which = UnityEngine.Random.Range(0, lightingPrefabs.Count); ; break;
+                case "Random": which = UnityEngine.Random.Range(0, lightingPrefabs.Count); break;
                 case "All": which = UnityEngine.Random.Range(0, lightingPrefabs.Count); break;
                 case "Del": which = 0; break;
                 case "Delelott": which = 1; break;
@@ -1001,8 +1001,7 @@ public class AidDistributionGame : Minigame
         float d = 0;
         if (p.Raycast(r, out d))
         {
-            Vector3 p2 = r.origin + d * r.direction;
-            fingerPos = p2;
+            fingerPos = r.origin + d * r.direction;
         }
 
         p.distance = 0;
