@@ -33,7 +33,7 @@ public class GuiAnimator : MonoBehaviour {
 	public bool flashing(){
 		if(m_FlashPosition){
 			if(m_FlashAnimEnabled){
-				m_FlashingGO = Instantiate(m_FlashLight) as GameObject;
+				m_FlashingGO = Instantiate(m_FlashLight);
 				m_FlashingGO.transform.SetParent(transform);
 				m_FlashingGO.transform.position = m_FlashPosition.position;
 				m_FlashingGO.transform.localRotation = Quaternion.identity;

@@ -71,7 +71,7 @@ public class MoreGamesDialog : AbstractDialog {
 					}
 				}
 				int clickedIndex = rowindex;
-				GameObject copy = (GameObject)Instantiate (m_RowPrefab);
+				GameObject copy = Instantiate (m_RowPrefab);
 				copy.transform.SetParent(m_ContentPanel, false);
 				copy.GetComponent<MoreGamesRow>().init(sprite, title, color, ()=>{
 					Application.OpenURL(url);

@@ -144,7 +144,7 @@ public class CalendarBElement : MonoBehaviour, IBeginDragHandler, IDragHandler, 
 				game.hideTaskInfo();
 				return;
 			}
-			el = Object.Instantiate( el, el.transform.position, el.transform.rotation ) as GameObject;
+			el = Object.Instantiate( el, el.transform.position, el.transform.rotation );
 		}
 		else if( _originalParentSlot != null && _originalParentSlot._elementOnMe == this )
 		{

@@ -411,7 +411,7 @@ public class CalendarBHolder : MonoBehaviour
 		if( temp == null )
 			return null;
 		
-		GameObject go = Instantiate( temp ) as GameObject;
+		GameObject go = Instantiate( temp );
 		
 		if( parent )
 		{

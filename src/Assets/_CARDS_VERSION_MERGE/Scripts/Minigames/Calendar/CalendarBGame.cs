@@ -318,7 +318,7 @@ public class CalendarBGame : Minigame {
         planetBar.MinValue = 0;
         manpowerBar.MinValue = 0;
 
-        float max = Mathf.Max(new int[] { (int)_situation._needAssets, (int)_situation._needPlanet, (int)_situation._needManpower }) * 1.5f;
+        float max = Mathf.Max(new int[] { _situation._needAssets, _situation._needPlanet, _situation._needManpower }) * 1.5f;
         assetsBar.MaxValue = max;
         planetBar.MaxValue = max;
         manpowerBar.MaxValue = max;
@@ -627,23 +627,23 @@ public class CalendarBGame : Minigame {
 
             updateSliders(true);
 
-            if (assetsBar.Value < (int)_situation._needAssets ||
-                planetBar.Value < (int)_situation._needPlanet ||
-                manpowerBar.Value < (int)_situation._needManpower) {
+            if (assetsBar.Value < _situation._needAssets ||
+                planetBar.Value < _situation._needPlanet ||
+                manpowerBar.Value < _situation._needManpower) {
 
                 // Print missing pilar status bars.
                 string missingreferences = string.Empty;
 
-                if (assetsBar.Value < (int)_situation._needAssets) {
+                if (assetsBar.Value < _situation._needAssets) {
                     missingreferences += _situation._rewardNames[2];
                 }
-                if (planetBar.Value < (int)_situation._needPlanet) {
+                if (planetBar.Value < _situation._needPlanet) {
                     if (!string.IsNullOrEmpty(missingreferences)) {
                         missingreferences += ", ";
                     }
                     missingreferences += _situation._rewardNames[0];
                 }
-                if (manpowerBar.Value < (int)_situation._needManpower) {
+                if (manpowerBar.Value < _situation._needManpower) {
                     if (!string.IsNullOrEmpty(missingreferences)) {
                         missingreferences += ", ";
                     }
