@@ -144,20 +144,17 @@ public class GameEngine : MonoBehaviour
 
     public RateUsDialog rateUs()
     {
-        RateUsDialog dlg = Instantiate(rateUsDialogPrefab).GetComponent<RateUsDialog>();
-        return dlg;
+        return Instantiate(rateUsDialogPrefab).GetComponent<RateUsDialog>();
     }
 
     public RecruiterWindow recruiterWindow()
     {
-        RecruiterWindow window = Instantiate(recruiterWindowPrefab).GetComponent<RecruiterWindow>();
-        return window;
+        return Instantiate(recruiterWindowPrefab).GetComponent<RecruiterWindow>();
     }
 
     public PurchaseDialog shop()
     {
-        PurchaseDialog dialog = Instantiate(purchaseDialogPrefab).GetComponent<PurchaseDialog>();
-        return dialog;
+        return Instantiate(purchaseDialogPrefab).GetComponent<PurchaseDialog>();
     }
 
     public FacebookOfferingDialog offerFacebook()

@@ -22,8 +22,7 @@ public class Zoom : MonoBehaviour
 
 			float delta = (touch0DeltaPosition - touch1DeltaPosition).magnitude;
 			float delta2 = (touch0.position - touch1.position).magnitude;
-			float d = delta - delta2;
-			oldDelta = d;
+			oldDelta = delta - delta2;
 		}
 			
 		if (transform.localScale.x > minScale && transform.localScale.x < maxScale)
