@@ -31,7 +31,7 @@ public class CalendarBSituation
 	//## <summary> How many slots the player can assign on a day </summary>
 	public int _slotsPerDay;
 	//## <summary> Initial preset to use when starting this situation </summary>
-	public DayPreset[,] _baseDaysMatrix = new DayPreset[7, 9];
+	public DayPreset[,] _baseDaysMatrix = new DayPreset[_maxDaysPerWeek, _maxSlotsPerDay];
 
 	//## <summary> How the escalation meter will behave.
 	//## <para> "large" = will grow a lot per task correctly done; "small" will grow a little bit; "large_and_happy" will not got below a base value </para> </summary>
@@ -73,7 +73,7 @@ public class CalendarBSituation
 	public int _needAssets;
 	
 	//## <summary> Complete titles from first row </summary>
-	public string[] _columnTitles = new string[7];
+	public string[] _columnTitles = new string[_maxDaysPerWeek];
 	//## <summary> Complete titles from first column </summary>
 	public List<string> _rowTitles = new List<string>();
 	//## <summary> List of names for rewards </summary>

@@ -428,7 +428,7 @@ public class CalendarBGame : Minigame {
             WRUtil.applyLayerRecursively(minigameCharacter.transform, renderingLayer);
 
             float scalar = 4;
-            if ((int)mgCharacter.age == 0) {// If the character is a child...
+            if (mgCharacter.age == character_age.child) {// If the character is a child...
                 scalar = 2.5f;
             }
 
