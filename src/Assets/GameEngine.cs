@@ -697,10 +697,10 @@ public class GameEngine : MonoBehaviour
             }
             else if (Input.GetKeyUp("l"))
             {
-                LevelupDialog instance = Instantiate<LevelupDialog>(LevelupSystem.instance.levelUpDialog);
-                instance.gameObject.SetActive(true);
+                LevelupDialog levelupDialog = Instantiate<LevelupDialog>(LevelupSystem.instance.levelUpDialog);
+                levelupDialog.gameObject.SetActive(true);
                 LevelupDialogDesc desc = new LevelupDialogDesc(5);
-                instance.init(desc);
+                levelupDialog.init(desc);
             }
             else if (Input.GetKeyUp("r"))
             {

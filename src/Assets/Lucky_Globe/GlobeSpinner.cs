@@ -90,15 +90,15 @@ public class GlobeSpinner : MonoBehaviour {
 		spawnStartTime = Time.time;
 
 		if (earthBase.transform.childCount > 0) {
-			GameObject globeObjet = earthBase.transform.GetChild (0).gameObject;
+			GameObject globeObject = earthBase.transform.GetChild (0).gameObject;
 
-			if (globeObjet) {
-				MeshFilter meshFilter = globeObjet.GetComponent<MeshFilter> ();
+			if (globeObject) {
+				MeshFilter meshFilter = globeObject.GetComponent<MeshFilter> ();
 				if (meshFilter) {
 					globeRadius = meshFilter.mesh.bounds.max.x;
 				}
 
-				earthRenderer = globeObjet.GetComponent<Renderer> ();
+				earthRenderer = globeObject.GetComponent<Renderer> ();
 			}
 
 			if (whooshObject) {

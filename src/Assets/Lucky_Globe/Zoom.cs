@@ -17,12 +17,12 @@ public class Zoom : MonoBehaviour
 			Touch touch0 = Input.GetTouch (0);
 			Touch touch1 = Input.GetTouch (1);	
 
-			Vector2 touch0DeltaPosition = touch0.position - touch0.deltaPosition;
-			Vector2 touch1DeltaPosition = touch1.position - touch1.deltaPosition;
+			Vector2 touch0PrevPosition = touch0.position - touch0.deltaPosition;
+			Vector2 touch1PrevPosition = touch1.position - touch1.deltaPosition;
 
-			float delta = (touch0DeltaPosition - touch1DeltaPosition).magnitude;
-			float delta2 = (touch0.position - touch1.position).magnitude;
-			oldDelta = delta - delta2;
+			float prevTouchDistance = (touch0PrevPosition - touch1PrevPosition).magnitude;
+			float touchDistance = (touch0.position - touch1.position).magnitude;
+			oldDelta = prevTouchDistance - touchDistance;
 		}
 			
 		if (transform.localScale.x > minScale && transform.localScale.x < maxScale)

@@ -406,12 +406,12 @@ public class CalendarBHolder : MonoBehaviour
 		{
 			return null;
 		}
-		GameObject temp = Resources.Load<GameObject>( prefabName );
+		GameObject prefab = Resources.Load<GameObject>( prefabName );
 		
-		if( temp == null )
+		if( prefab == null )
 			return null;
 		
-		GameObject go = Instantiate( temp );
+		GameObject go = Instantiate( prefab );
 		
 		if( parent )
 		{

@@ -50,26 +50,26 @@ public class TriviaDataHolder : MonoBehaviour {
 
 		}
 
-		TextAsset file2 = Resources.Load<TextAsset>("Config/PuzzlePacks");
-		JsonData[] json_data2 = JsonMapper.ToObject<JsonData[]>(file2.text);
-		for(int i = 0 ; i < json_data2.Length ; i++){
+		TextAsset pack_file = Resources.Load<TextAsset>("Config/PuzzlePacks");
+		JsonData[] pack_json_data = JsonMapper.ToObject<JsonData[]>(pack_file.text);
+		for(int i = 0 ; i < pack_json_data.Length ; i++){
 			TriviaPackData _data = new TriviaPackData();
 
-			WRUtil.TryGetString(json_data2[i],"Id",ref _data.id);
-			WRUtil.TryGetString(json_data2[i],"Title",ref _data.title);
-			WRUtil.TryGetString(json_data2[i],"Briefing",ref _data.briefing);
-			WRUtil.TryGetInt(json_data2[i],"Difficulty",ref _data.difficulty);
-			WRUtil.TryGetFloat(json_data2[i],"Time_Limit",ref _data.time_limit);
-			WRUtil.TryGetInt(json_data2[i],"Puzzle_Max",ref _data.puzzle_max);
-			WRUtil.TryGetInt(json_data2[i],"Reward_Env",ref _data.reward_env);
-			WRUtil.TryGetInt(json_data2[i],"Reward_Soc",ref _data.reward_soc);
-			WRUtil.TryGetInt(json_data2[i],"Reward_Eco",ref _data.reward_eco);
-			WRUtil.TryGetInt(json_data2[i],"Reward_SP",ref _data.reward_spw);
-			WRUtil.TryGetInt(json_data2[i],"LifePrice",ref _data.life_price_first_play);
+			WRUtil.TryGetString(pack_json_data[i],"Id",ref _data.id);
+			WRUtil.TryGetString(pack_json_data[i],"Title",ref _data.title);
+			WRUtil.TryGetString(pack_json_data[i],"Briefing",ref _data.briefing);
+			WRUtil.TryGetInt(pack_json_data[i],"Difficulty",ref _data.difficulty);
+			WRUtil.TryGetFloat(pack_json_data[i],"Time_Limit",ref _data.time_limit);
+			WRUtil.TryGetInt(pack_json_data[i],"Puzzle_Max",ref _data.puzzle_max);
+			WRUtil.TryGetInt(pack_json_data[i],"Reward_Env",ref _data.reward_env);
+			WRUtil.TryGetInt(pack_json_data[i],"Reward_Soc",ref _data.reward_soc);
+			WRUtil.TryGetInt(pack_json_data[i],"Reward_Eco",ref _data.reward_eco);
+			WRUtil.TryGetInt(pack_json_data[i],"Reward_SP",ref _data.reward_spw);
+			WRUtil.TryGetInt(pack_json_data[i],"LifePrice",ref _data.life_price_first_play);
 			_data.life_price_second_play = 0;
-			WRUtil.TryGetInt(json_data2[i],"LifePrice 2",ref _data.life_price_second_play);
+			WRUtil.TryGetInt(pack_json_data[i],"LifePrice 2",ref _data.life_price_second_play);
 
-			WRUtil.TryGetInt(json_data2[i],"Tolerance",ref _data.tolerance);
+			WRUtil.TryGetInt(pack_json_data[i],"Tolerance",ref _data.tolerance);
 
 			_data.trivialist = _list.Where(x => x.id.Contains(_data.id)).ToList();
 

@@ -67,7 +67,7 @@ public class TriviaMinigame : Minigame
             randomIds[i] = randomIds[rand];
             randomIds[rand] = tmp;
         }
-        indexe = 0;
+        index = 0;
         timer = packdata.time_limit;
         start_dialog();
     }
@@ -76,7 +76,7 @@ public class TriviaMinigame : Minigame
 
     int trivia_count;
 
-    int indexe;
+    int index;
     int failcount;
 
     void game_finished(bool success) {
@@ -93,7 +93,7 @@ public class TriviaMinigame : Minigame
 
         resBundle.maxScore = 100;
 
-        failcount += trivia_count - indexe;
+        failcount += trivia_count - index;
 
         int threestar = (int)((float)resBundle.maxScore * (float)(trivia_count - packdata.tolerance) / (float)trivia_count);
         resBundle.ranks = new int[] { threestar };
@@ -124,25 +124,25 @@ public class TriviaMinigame : Minigame
     }
     bool start_dialog() {
         
-        if (indexe >= trivia_count)
+        if (index >= trivia_count)
         { //Minigame missionFinished
             game_finished(failcount <= packdata.tolerance);
 
         }
         else {
-            int rand_indexe = randomIds[indexe];
-            if (string.IsNullOrEmpty(packdata.trivialist[rand_indexe].selection[3])) {
+            int rand_index = randomIds[index];
+            if (string.IsNullOrEmpty(packdata.trivialist[rand_index].selection[3])) {
                 td = GameEngine.Instantiate<TriviaDialog>(triviaDialogPrefab);
                 td.gameObject.SetActive(true);
                 td.finishDelegates += (bool succ) => {
-                    indexe++;
+                    index++;
                     if (!succ)
                     {
                         failcount++;
                     }
                     start_dialog();
                 };
-                td.create(packdata.trivialist[rand_indexe]);
+                td.create(packdata.trivialist[rand_index]);
 
                 if (td.timer_text)
                 {
@@ -157,14 +157,14 @@ public class TriviaMinigame : Minigame
                 od = GameEngine.Instantiate<OrderDialog>(orderDialogPrefab);
                 od.gameObject.SetActive(true);
                 od.finishDelegates += (bool succ) => {
-                    indexe++;
+                    index++;
                     if (!succ)
                     {
                         failcount++;
                     }
                     start_dialog();
                 };
-                od.create(packdata.trivialist[rand_indexe]);
+                od.create(packdata.trivialist[rand_index]);
 
                 if (od.timer_text)
                 {
@@ -207,7 +207,7 @@ public class TriviaMinigame : Minigame
 
         if (counter_text)
         {
-            counter_text.text = string.Format("{0:D}/{1:D}",indexe+1,trivia_count);
+            counter_text.text = string.Format("{0:D}/{1:D}",index+1,trivia_count);
         }
     }
 

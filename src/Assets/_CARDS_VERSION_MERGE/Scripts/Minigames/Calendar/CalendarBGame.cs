@@ -693,11 +693,11 @@ public class CalendarBGame : Minigame {
             manpowerBar.Value - _situation._needManpower >= 0 &&
             assetsBar.Value - _situation._needAssets >= 0) {
 
-            int s1 = (int)planetBar.Value - _situation._needPlanet;
-            int s2 = (int)manpowerBar.Value - _situation._needManpower;
-            int s3 = (int)assetsBar.Value - _situation._needAssets;
+            int planetSurplus = (int)planetBar.Value - _situation._needPlanet;
+            int manpowerSurplus = (int)manpowerBar.Value - _situation._needManpower;
+            int assetsSurplus = (int)assetsBar.Value - _situation._needAssets;
             scorings.Add(new KeyValuePair<string, int>("Base Score", _situation._baseScore));
-            scorings.Add(new KeyValuePair<string, int>("Bonus", _situation._scoreMultiplier * (s1 + s2 + s3)));
+            scorings.Add(new KeyValuePair<string, int>("Bonus", _situation._scoreMultiplier * (planetSurplus + manpowerSurplus + assetsSurplus)));
 
             rewards[WRResource.Type.Planet] = (int)planetBar.Value * _situation._rewardMultiplier;
             rewards[WRResource.Type.Manpower] = (int)manpowerBar.Value * _situation._rewardMultiplier;
