@@ -209,7 +209,7 @@ public class CalendarBHolder : MonoBehaviour
 							break;
 							
 						case "Difficulty":
-							WRUtil.TryGetInt( jsituations[ row ], situationName, ref situation._diffiCulty);
+							WRUtil.TryGetInt( jsituations[ row ], situationName, ref situation._difficulty);
 							break;
 							
 						case "Briefing Description":

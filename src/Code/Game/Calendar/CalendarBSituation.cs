@@ -42,7 +42,7 @@ public class CalendarBSituation
 	//## <summary> Index of the chapter of the starting cutscene </summary>
 	public int start_cutscene_chapter_index=-1;
 	//## <summary> Difficulty of this situation </summary>
-	public int _diffiCulty = 1;
+	public int _difficulty = 1;
 	//## <summary> This is the text of briefing description </summary>
 	public string _briefing_description = "United Calendar Description";
 	
