@@ -273,7 +273,7 @@ public class Chapter : MonoBehaviour
 	
 	//last unlocked mission, excluding trivias
 	//random missions only count when no mission is locked
-	public MinigameTest LastMission2{
+	public MinigameTest LastUnlockedMission{
 		get{
 			
 			MinigameTest r=null;

@@ -184,7 +184,7 @@ public class LevelupSystem : MonoBehaviour {
     } 
 
     Chapter lc = LastChapter;
-    if (lc != null && (lc.LastMission2) is RandomMinigameLauncher) {      
+    if (lc != null && (lc.LastUnlockedMission) is RandomMinigameLauncher) {      
       if (grindHint) grindHint.SetActive(true);
     }
 	}
@@ -280,7 +280,7 @@ public class LevelupSystem : MonoBehaviour {
         if (!hand_instance) {
             hand_instance = Instantiate(hand_prefab);
         }
-        hand_instance.transform.position = LastChapter.LastMission2.transform.position;
+        hand_instance.transform.position = LastChapter.LastUnlockedMission.transform.position;
     }
 
     switch (state) {
