@@ -254,7 +254,7 @@ public class CalendarBHolder : MonoBehaviour
 						case "Pillar Category":
 							if( WRUtil.TryGetString( jsituations[ row ], situationName, ref firstTask ) )
 							{
-								for(  int i = 0; i != 4; ++i )
+								for(  int i = 0; i != (int)WRResource.Type.INVALID; ++i )
 								{
 									
 									WRResource.Type tt = (WRResource.Type) i;

@@ -36,7 +36,7 @@ public class CalendarBTask
 		string type = null;
 		if( WRUtil.TryGetString( jso, "Task Type", ref type ) )
 		{
-			for( int i = 0; i != 5; ++i )
+			for( int i = 0; i != (int)TaskType.INVALID; ++i )
 			{
 				TaskType tt = (TaskType) i;
 				if( tt.ToString() == type )
