@@ -17,14 +17,14 @@ public class LoadingHintRandomizer : MonoBehaviour {
 		string category = string.Empty;
 
 		string categoryRequirement = "Did you know/" + category;
-		var lSpriteTermsFound = I2.Loc.LocalizationManager.GetTermsList()
+		var hintTermsFound = I2.Loc.LocalizationManager.GetTermsList()
 			.Where(x => x.StartsWith(categoryRequirement));
 
-		if (lSpriteTermsFound.Count() > 0)
+		if (hintTermsFound.Count() > 0)
 		{
-			var loadingHintNumber = Random.Range(0, lSpriteTermsFound.Count());
-			var spriteTermName = lSpriteTermsFound.ElementAt(loadingHintNumber);
-			loadingHintText.text = LocalizationManager.GetTranslationOrTerm(spriteTermName);
+			var loadingHintNumber = Random.Range(0, hintTermsFound.Count());
+			var hintTermName = hintTermsFound.ElementAt(loadingHintNumber);
+			loadingHintText.text = LocalizationManager.GetTranslationOrTerm(hintTermName);
 		}
 		else
 			Debug.LogErrorFormat("Did not found any 'Did you know' localized strings for category {0}", category);
