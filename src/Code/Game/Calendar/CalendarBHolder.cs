@@ -209,7 +209,7 @@ public class CalendarBHolder : MonoBehaviour
 							break;
 							
 						case "Difficulty":
-							WRUtil.TryGetInt( jsituations[ row ], situationName, ref situation._diffiCulty);
+							WRUtil.TryGetInt( jsituations[ row ], situationName, ref situation._difficulty);
 							break;
 							
 						case "Briefing Description":
@@ -254,7 +254,7 @@ public class CalendarBHolder : MonoBehaviour
 						case "Pillar Category":
 							if( WRUtil.TryGetString( jsituations[ row ], situationName, ref firstTask ) )
 							{
-								for(  int i = 0; i != 4; ++i )
+								for(  int i = 0; i != (int)WRResource.Type.INVALID; ++i )
 								{
 									
 									WRResource.Type tt = (WRResource.Type) i;
@@ -406,12 +406,12 @@ public class CalendarBHolder : MonoBehaviour
 		{
 			return null;
 		}
-		GameObject temp = Resources.Load<GameObject>( prefabName );
+		GameObject prefab = Resources.Load<GameObject>( prefabName );
 		
-		if( temp == null )
+		if( prefab == null )
 			return null;
 		
-		GameObject go = Instantiate( temp ) as GameObject;
+		GameObject go = Instantiate( prefab );
 		
 		if( parent )
 		{

@@ -318,7 +318,7 @@ public class CalendarBGame : Minigame {
         planetBar.MinValue = 0;
         manpowerBar.MinValue = 0;
 
-        float max = Mathf.Max(new int[] { (int)_situation._needAssets, (int)_situation._needPlanet, (int)_situation._needManpower }) * 1.5f;
+        float max = Mathf.Max(new int[] { _situation._needAssets, _situation._needPlanet, _situation._needManpower }) * 1.5f;
         assetsBar.MaxValue = max;
         planetBar.MaxValue = max;
         manpowerBar.MaxValue = max;
@@ -428,7 +428,7 @@ public class CalendarBGame : Minigame {
             WRUtil.applyLayerRecursively(minigameCharacter.transform, renderingLayer);
 
             float scalar = 4;
-            if ((int)mgCharacter.age == 0) {// If the character is a child...
+            if (mgCharacter.age == character_age.child) {// If the character is a child...
                 scalar = 2.5f;
             }
 
@@ -627,23 +627,23 @@ public class CalendarBGame : Minigame {
 
             updateSliders(true);
 
-            if (assetsBar.Value < (int)_situation._needAssets ||
-                planetBar.Value < (int)_situation._needPlanet ||
-                manpowerBar.Value < (int)_situation._needManpower) {
+            if (assetsBar.Value < _situation._needAssets ||
+                planetBar.Value < _situation._needPlanet ||
+                manpowerBar.Value < _situation._needManpower) {
 
                 // Print missing pilar status bars.
                 string missingreferences = string.Empty;
 
-                if (assetsBar.Value < (int)_situation._needAssets) {
+                if (assetsBar.Value < _situation._needAssets) {
                     missingreferences += _situation._rewardNames[2];
                 }
-                if (planetBar.Value < (int)_situation._needPlanet) {
+                if (planetBar.Value < _situation._needPlanet) {
                     if (!string.IsNullOrEmpty(missingreferences)) {
                         missingreferences += ", ";
                     }
                     missingreferences += _situation._rewardNames[0];
                 }
-                if (manpowerBar.Value < (int)_situation._needManpower) {
+                if (manpowerBar.Value < _situation._needManpower) {
                     if (!string.IsNullOrEmpty(missingreferences)) {
                         missingreferences += ", ";
                     }
@@ -693,11 +693,11 @@ public class CalendarBGame : Minigame {
             manpowerBar.Value - _situation._needManpower >= 0 &&
             assetsBar.Value - _situation._needAssets >= 0) {
 
-            int s1 = (int)planetBar.Value - _situation._needPlanet;
-            int s2 = (int)manpowerBar.Value - _situation._needManpower;
-            int s3 = (int)assetsBar.Value - _situation._needAssets;
+            int planetSurplus = (int)planetBar.Value - _situation._needPlanet;
+            int manpowerSurplus = (int)manpowerBar.Value - _situation._needManpower;
+            int assetsSurplus = (int)assetsBar.Value - _situation._needAssets;
             scorings.Add(new KeyValuePair<string, int>("Base Score", _situation._baseScore));
-            scorings.Add(new KeyValuePair<string, int>("Bonus", _situation._scoreMultiplier * (s1 + s2 + s3)));
+            scorings.Add(new KeyValuePair<string, int>("Bonus", _situation._scoreMultiplier * (planetSurplus + manpowerSurplus + assetsSurplus)));
 
             rewards[WRResource.Type.Planet] = (int)planetBar.Value * _situation._rewardMultiplier;
             rewards[WRResource.Type.Manpower] = (int)manpowerBar.Value * _situation._rewardMultiplier;
