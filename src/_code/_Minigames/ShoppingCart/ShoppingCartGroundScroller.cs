@@ -67,10 +67,10 @@ public class ShoppingCartGroundScroller : MonoBehaviour
 
         m_velocity = Vector3.Lerp(m_velocity, Vector3.zero, m_lerpFreeSpeed * GameEngine.DT);
         
-        if (m_velocity.magnitude > (float)0.01)
+        if (m_velocity.magnitude > 0.01f)
         {
             float delta = Mathf.Abs(prevZ - pos.z);
-            delta = delta * (float)0.001 * ShoppingCartGame.instance.cartReccingSize;
+            delta = delta * 0.001f * ShoppingCartGame.instance.cartReccingSize;
             ShoppingCartGame.instance._cart.transform.FindChild("Model").rotation = Quaternion.Euler(Random.Range(-delta, delta), Random.Range(-delta, delta), Random.Range(-delta, delta));
 
             delta = ShoppingCartGame.instance.cartReccingSize;

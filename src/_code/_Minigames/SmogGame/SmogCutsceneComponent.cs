@@ -18,7 +18,7 @@ public class SmogCutsceneComponent : CutsceneComponent
     {
         smoggame = GameObject.Instantiate(
                                 Resources.Load<GameObject>("Prefabs/Smog/SmogGame")
-                                ) as GameObject;
+                                );
     }
     override public void Update()
     {

@@ -14,7 +14,7 @@ public class RecycleBHeroIcon : MonoBehaviour {
 		}
 		var Game = RecycleBGame.instance;
 		if (Game.GrabbedHero != null){return null;}
-		GameObject g = Instantiate(prefab) as GameObject;
+		GameObject g = Instantiate(prefab);
 		g.transform.SetParent(Game.InGameGUI.transform.GetChild(0),false);
 		var b = g.GetComponent<RecycleBHeroIcon>();
 		b.imageObject.overrideSprite = Resources.Load <Sprite> (image);
