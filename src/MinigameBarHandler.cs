@@ -45,10 +45,10 @@ public class MinigameBarHandler
 		
 		if(Minigame.instance != null && Minigame.instance is RescueGame)
 		{
-			var x = barSliders[((int)barv + 1) % 3].transform.parent.GetComponent<CanvasGroup>();
+			var x = barSliders[(barv + 1) % 3].transform.parent.GetComponent<CanvasGroup>();
 			x.alpha = 0.0f;
 			
-			x = barSliders[((int)barv + 2) % 3].transform.parent.GetComponent<CanvasGroup>();
+			x = barSliders[(barv + 2) % 3].transform.parent.GetComponent<CanvasGroup>();
 			x.alpha = 0.0f;
 		}
 		

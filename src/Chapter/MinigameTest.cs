@@ -517,7 +517,7 @@ public class MinigameTest : MonoBehaviour
         if (this != GameEngine.instance.SDG_TriviaGame)
         { 
             //spawnolunk a csempére az ikont.
-            GameObject reference = Instantiate(go) as GameObject;
+            GameObject reference = Instantiate(go);
             reference.transform.SetParent(this.transform,false);
             reference.transform.localPosition=GameEngine.instance.minigameObjectOffset;
             reference.transform.eulerAngles = new Vector3(0, 0, 0);

@@ -996,7 +996,7 @@ public class ShoppingCartGame : Minigame
 		Vector3 to = toIcon.transform.position;
 		Sprite sprite = toIcon.sprite;
 
-		GameObject iconObject = (GameObject)Instantiate(flyingIconPrefab, base.transform.position, base.transform.rotation);
+		GameObject iconObject = Instantiate(flyingIconPrefab, base.transform.position, base.transform.rotation);
 		iconObject.transform.SetParent(throwIconCanvas.transform);
 		iconObject.transform.localScale = new Vector3(1f, 1f, 1f);
 		iconObject.transform.rotation = throwIconCanvas.transform.rotation;

@@ -101,7 +101,7 @@ public abstract class QueueGame : Minigame {
 		Ray r = Camera.main.ScreenPointToRay(sp);
 		Vector3 posOfPlane = transform.position;
 		posOfPlane.y = grab_height;
-		if(h && (int)h.mc.age == (int)character_age.child)
+		if(h && h.mc.age == character_age.child)
 			posOfPlane.y *= CharacterGenerator.instance.child_body_scale;
 		Plane p = new Plane(Vector3.up, posOfPlane);
 		float dist = 0;

@@ -22,7 +22,7 @@ public class RecycleBDropSlot : MinigameSlot {
 		string particle_prefab_path = "Minigames/AidBgame/Prefabs/FILLUP_Package1";
 		GameObject prefab = Resources.Load<GameObject>(particle_prefab_path);
 		if (prefab!=null && !particle) {
-			particle = (GameObject)GameObject.Instantiate(prefab);
+			particle = GameObject.Instantiate(prefab);
 			particle.transform.SetParent(game.container_position[garbage_index-1].transform.parent, true);
 			particle.transform.position = transform.position+transform.up;
 			particle.transform.eulerAngles = transform.eulerAngles;
@@ -113,7 +113,7 @@ public class RecycleBDropSlot : MinigameSlot {
     public void ThrowReward(RecycleBGame.CharacterData.Component c)
     {
         int index = (int)c.rew_type;
-        GameObject flying = (GameObject)GameObject.Instantiate(this.flyingIconPrefab, transform.position, transform.rotation);
+        GameObject flying = GameObject.Instantiate(this.flyingIconPrefab, transform.position, transform.rotation);
         flying.transform.SetParent(RecycleBGame.instance.InGameGUI.transform);
         flying.transform.localScale = new Vector3(1, 1, 1);
         flying.transform.FindChild("Icon").GetComponent<Image>().sprite = Game.bar_GUI.barIcons[index].sprite;

@@ -170,7 +170,7 @@ public class ShoppingCartElement : MonoBehaviour
                 transformStarted = false;
                 return;
             }
-            el = Object.Instantiate(el, el.transform.position, el.transform.rotation) as GameObject;
+            el = Object.Instantiate(el, el.transform.position, el.transform.rotation);
         }
         else
             ShoppingCartGame.instance.showNotEnoughMoneyPanel(false);

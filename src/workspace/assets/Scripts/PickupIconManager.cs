@@ -172,7 +172,7 @@ public class PickupIconManager : MonoBehaviour {
 		dyk_count--;
 		
 		if (_picked && gameObject.activeInHierarchy) {	
-			GameObject newRibbon = Instantiate(GameEngine.instance.didYouKnowRibbonDialogPrefab, _icon.transform.position, Quaternion.identity) as GameObject;
+			GameObject newRibbon = Instantiate(GameEngine.instance.didYouKnowRibbonDialogPrefab, _icon.transform.position, Quaternion.identity);
 			DidYouKnow newRibbonDYK = newRibbon.GetComponentInChildren<DidYouKnow>();
 
 			MapPanner.instance.SetTargetPosition(_icon.transform.position + Vector3.forward * newRibbonDYK.animdistance, 0);
@@ -277,7 +277,7 @@ public class PickupIconManager : MonoBehaviour {
 		Vector3 end = sourceIcon.transform.position;
 		Sprite icon = sourceIcon.GetComponent<Image>().sprite;
 		
-		GameObject icon_object = (GameObject)Instantiate(flyingIconPrefab, transform.position, transform.rotation);
+		GameObject icon_object = Instantiate(flyingIconPrefab, transform.position, transform.rotation);
 		icon_object.transform.SetParent(GameEngine.instance.resourcesCanvasGO.transform);
 		icon_object.transform.localScale = new Vector3(1f, 1f, 1f);
 		icon_object.transform.rotation = GameEngine.instance.resourcesCanvasGO.transform.rotation;
@@ -311,7 +311,7 @@ public class PickupIconManager : MonoBehaviour {
 		Vector3 end = sourceIcon.transform.position;
 		Sprite icon = ribbon.icon.sprite;
 		
-		GameObject icon_object = (GameObject)Instantiate(flyingIconPrefab, transform.position, transform.rotation);
+		GameObject icon_object = Instantiate(flyingIconPrefab, transform.position, transform.rotation);
 	    icon_object.transform.SetParent(GameEngine.instance.resourcesCanvasGO.transform);
 	    icon_object.transform.localScale = new Vector3(1f, 1f, 1f);
     	icon_object.transform.rotation = GameEngine.instance.resourcesCanvasGO.transform.rotation;

@@ -151,7 +151,7 @@ public class AidDistributionHero : MonoBehaviour
     Vector3 target_position = Camera.main.WorldToScreenPoint(GrabPos);
     Vector3 own_position = sample_icon.transform.position;
     Sprite icon_sprite = sample_icon.GetComponent<UnityEngine.UI.Image>().sprite;
-    GameObject icon_object = (GameObject)GameObject.Instantiate(flyingIconPrefab, this.transform.position, this.transform.rotation);
+    GameObject icon_object = GameObject.Instantiate(flyingIconPrefab, this.transform.position, this.transform.rotation);
     icon_object.transform.SetParent(AidDistributionGame.instance.getGuiRoot().transform);
     icon_object.transform.localScale = new Vector3(1.0f,1.0f,1.0f);
     icon_object.transform.rotation = AidDistributionGame.instance.getGuiRoot().transform.rotation;
@@ -232,7 +232,7 @@ public class AidDistributionHero : MonoBehaviour
 
     if (AidDistributionGame.instance.batyu_prefab != null && AidDistributionGame.instance.RecycleGame && mc != null && mc.batyu_node != null)
     {
-      batyu = Instantiate(AidDistributionGame.instance.batyu_prefab) as GameObject;
+      batyu = Instantiate(AidDistributionGame.instance.batyu_prefab);
       batyu.transform.SetParent(mc.batyu_node.transform, false);
     }
 
@@ -401,7 +401,7 @@ public class AidDistributionHero : MonoBehaviour
     {
       if (batyu == null && Satisfied && ads.batyu_prefab != null && mc.batyu_node != null)
       {
-        batyu = Instantiate(ads.batyu_prefab) as GameObject;
+        batyu = Instantiate(ads.batyu_prefab);
         batyu.transform.SetParent(mc.batyu_node.transform, false);
       }
     }
