@@ -75,9 +75,9 @@ public class MinigameBarHandler
 				barv = -1;
 			}
 		}else{
-			foreach(Slider img in barSliders)
+			foreach(Slider slider in barSliders)
 			{
-				var x = img.transform.parent.GetComponent<CanvasGroup>();
+				var x = slider.transform.parent.GetComponent<CanvasGroup>();
 				
 				if(Minigame.instance != null && Minigame.instance is RescueGame)
 				{					

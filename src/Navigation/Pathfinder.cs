@@ -45,17 +45,17 @@ public class Pathfinder
 
         var excluders = RectCollider.rectCollidersByType[(int)RectCollider.ColliderType.Excluder];
         var paths = RectCollider.rectCollidersByType[(int)RectCollider.ColliderType.PathFind];
-        List<RectCollider> c = new List<RectCollider>();
+        List<RectCollider> colliders = new List<RectCollider>();
         if(excluders!=null)
             foreach(RectCollider r in excluders)
-                c.Add(r);
+                colliders.Add(r);
         if(paths!=null)
             foreach(RectCollider r in paths)
-                c.Add(r);
+                colliders.Add(r);
 
-        for (int i = 0; i < c.Count; ++i)
+        for (int i = 0; i < colliders.Count; ++i)
         {
-            RectCollider coll = c[i];
+            RectCollider coll = colliders[i];
             add_node(coll, 1, 1);
             add_node(coll, 1, -1);
             add_node(coll, -1, -1);
@@ -66,9 +66,9 @@ public class Pathfinder
         {
             for (int j = i + 1; j < node_list.Count; ++j)
             {
-                float dac;
-                if (RectCollider.segmentIntersection(RectCollider.ColliderType.Excluder, node_list[i].position, node_list[j].position, out dac) == null
-                    && RectCollider.segmentIntersection(RectCollider.ColliderType.PathFind, node_list[i].position, node_list[j].position, out dac) == null)
+                float t;
+                if (RectCollider.segmentIntersection(RectCollider.ColliderType.Excluder, node_list[i].position, node_list[j].position, out t) == null
+                    && RectCollider.segmentIntersection(RectCollider.ColliderType.PathFind, node_list[i].position, node_list[j].position, out t) == null)
                 {
                     node_list[i].adj_nodes.Add(node_list[j]);
                     node_list[j].adj_nodes.Add(node_list[i]);
@@ -98,13 +98,13 @@ public class Pathfinder
 
     List<PathNode> a_star(PathNode start, PathNode goal)
     {
-        foreach (PathNode i in node_list)
+        foreach (PathNode node in node_list)
         {
-            i.fscore = Mathf.Infinity;
-            i.gscore = Mathf.Infinity;
-            i.open = false;
-            i.closed = false;
-            i.comefrom = null;
+            node.fscore = Mathf.Infinity;
+            node.gscore = Mathf.Infinity;
+            node.open = false;
+            node.closed = false;
+            node.comefrom = null;
         }
 
         open_set.Clear();
@@ -160,9 +160,9 @@ public class Pathfinder
     public List<Vector3> find_path(Vector3 start, Vector3 dest)
     {
         List<Vector3> ret = new List<Vector3>();
-        float dac;
-        if (RectCollider.segmentIntersection(RectCollider.ColliderType.Excluder, start, dest, out dac) == null
-        && RectCollider.segmentIntersection(RectCollider.ColliderType.PathFind, start, dest, out dac) == null)
+        float t;
+        if (RectCollider.segmentIntersection(RectCollider.ColliderType.Excluder, start, dest, out t) == null
+        && RectCollider.segmentIntersection(RectCollider.ColliderType.PathFind, start, dest, out t) == null)
         {
             ret.Add(start);
             ret.Add(dest);
@@ -184,14 +184,14 @@ public class Pathfinder
         }
         ret.Add(dest);
 
-        if (RectCollider.segmentIntersection(RectCollider.ColliderType.Excluder, ret[0], ret[2], out dac) == null
-            && RectCollider.segmentIntersection(RectCollider.ColliderType.PathFind, ret[0], ret[2], out dac) == null)
+        if (RectCollider.segmentIntersection(RectCollider.ColliderType.Excluder, ret[0], ret[2], out t) == null
+            && RectCollider.segmentIntersection(RectCollider.ColliderType.PathFind, ret[0], ret[2], out t) == null)
         {
             ret.RemoveAt(1);
         }
 
-        if (ret.Count > 2 && RectCollider.segmentIntersection(RectCollider.ColliderType.Excluder, ret[ret.Count - 3], ret[ret.Count - 1], out dac) == null
-            && RectCollider.segmentIntersection(RectCollider.ColliderType.PathFind, ret[ret.Count - 3], ret[ret.Count - 1], out dac) == null)
+        if (ret.Count > 2 && RectCollider.segmentIntersection(RectCollider.ColliderType.Excluder, ret[ret.Count - 3], ret[ret.Count - 1], out t) == null
+            && RectCollider.segmentIntersection(RectCollider.ColliderType.PathFind, ret[ret.Count - 3], ret[ret.Count - 1], out t) == null)
         {
             ret.RemoveAt(ret.Count - 2);
         }

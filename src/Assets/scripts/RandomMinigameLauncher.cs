@@ -31,13 +31,13 @@ public class RandomMinigameLauncher : MinigameTest {
 
     void check_chapter(bool forced = false) {
         if (!locked && !forced) return;
-        int stbc = 0;
+        int starCount = 0;
         foreach (MinigameTest t in chapter.minigame_list) {
             if (t is RandomMinigameLauncher) continue;
-            stbc += t.Rank;
+            starCount += t.Rank;
         }
 
-        if (stbc >= starCountToUnlock) {
+        if (starCount >= starCountToUnlock) {
             unlock();
             if (minigameList.Count > 0) {
                 set_next_minigame();
@@ -47,7 +47,7 @@ public class RandomMinigameLauncher : MinigameTest {
                 text.transform.parent.gameObject.SetActive(false);
         } else {
             if (text) {
-                text.text = stbc.ToString() + "/" + starCountToUnlock.ToString();
+                text.text = starCount.ToString() + "/" + starCountToUnlock.ToString();
             }
         }
     }

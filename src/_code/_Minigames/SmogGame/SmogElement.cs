@@ -9,12 +9,12 @@ public class SmogElement : MonoBehaviour
 	public float _maxRotationSpeed=15;
 	public SmogGame _smogGame;
 	private float _selectedRotationSpeed=0;
-	Image i;
+	Image image;
     float max_alpha = 1f - 0.25f;
 	void Start()
 	{
 		_selectedRotationSpeed=Random.Range(-_maxRotationSpeed,_maxRotationSpeed);
-		i = GetComponent<Image>();
+		image = GetComponent<Image>();
     }
 
     float timer = -1;
@@ -25,9 +25,9 @@ public class SmogElement : MonoBehaviour
         {
             float alpha = Mathf.Clamp(_smogGame.t / _smogGame.fade_in_time, 0f, 1f);
             alpha = alpha * alpha * alpha;
-            Color c = i.color;
+            Color c = image.color;
             c.a = alpha * max_alpha;
-            i.color = c;
+            image.color = c;
         }
 
 		if(_selectedRotationSpeed != 0)
@@ -71,9 +71,9 @@ public class SmogElement : MonoBehaviour
             timer -= GameEngine.DT;
 
             float alpha = Mathf.Clamp(timer / fade_out_time, 0f, 1f);
-            Color c = i.color;
+            Color c = image.color;
             c.a = alpha * max_alpha;
-            i.color = c;
+            image.color = c;
 
             yield return null;
         }
