@@ -100,11 +100,11 @@ public class MinigameStartDialog : AbstractDialog
 
         if (_launcher && launcher.chapter)
         {
-            Vector3 ssa=Vector3.zero;
-            ssa.x = 2.8f;
-            ssa.z = 0.8f;
+            Vector3 offset=Vector3.zero;
+            offset.x = 2.8f;
+            offset.z = 0.8f;
 
-            GameEngine.instance.zoomInOutChapterWalker(true,_launcher.chapter.walker,ssa);
+            GameEngine.instance.zoomInOutChapterWalker(true,_launcher.chapter.walker,offset);
         }
     }
 
@@ -117,11 +117,11 @@ public class MinigameStartDialog : AbstractDialog
 
         if (_launcher && _launcher.chapter)
         {
-            Vector3 ssa = Vector3.zero;
-            ssa.x = 2.8f;
-            ssa.z = 0.8f;
+            Vector3 offset = Vector3.zero;
+            offset.x = 2.8f;
+            offset.z = 0.8f;
 
-            GameEngine.instance.zoomInOutChapterWalker(true, _launcher.chapter.walker, ssa);
+            GameEngine.instance.zoomInOutChapterWalker(true, _launcher.chapter.walker, offset);
         }
     }
 

@@ -31,23 +31,23 @@ public class ShoppingCartElement : MonoBehaviour
 
     private void OnEnable()
     {
-        var component = GetComponent<TouchScript.Gestures.TransformGesture>();
-        if (component)
+        var transformGesture = GetComponent<TouchScript.Gestures.TransformGesture>();
+        if (transformGesture)
         {
-            component.TransformStarted += onTransformStarted;
-            component.Transformed += onTransformed;
-            component.TransformCompleted += onTransformCompleted;
+            transformGesture.TransformStarted += onTransformStarted;
+            transformGesture.Transformed += onTransformed;
+            transformGesture.TransformCompleted += onTransformCompleted;
         }
     }
 
     private void OnDisable()
     {
-        var component = GetComponent<TouchScript.Gestures.TransformGesture>();
-        if (component)
+        var transformGesture = GetComponent<TouchScript.Gestures.TransformGesture>();
+        if (transformGesture)
         {
-            component.TransformStarted -= onTransformStarted;
-            component.Transformed -= onTransformed;
-            component.TransformCompleted -= onTransformCompleted;
+            transformGesture.TransformStarted -= onTransformStarted;
+            transformGesture.Transformed -= onTransformed;
+            transformGesture.TransformCompleted -= onTransformCompleted;
         }
 
     }
@@ -209,11 +209,11 @@ public class ShoppingCartElement : MonoBehaviour
             return;
 
         TouchScript.Gestures.TransformGesture gesture = (TouchScript.Gestures.TransformGesture)sender;
-		Vector3 temp = _grabbedElement.transform.position;
-        temp.x += gesture.DeltaPosition.x;
-		temp.y = 25;
-        temp.z += gesture.DeltaPosition.z;
-		_grabbedElement.transform.position = temp;
+		Vector3 position = _grabbedElement.transform.position;
+        position.x += gesture.DeltaPosition.x;
+		position.y = 25;
+        position.z += gesture.DeltaPosition.z;
+		_grabbedElement.transform.position = position;
     }
 
     private void onTransformCompleted(object sender, System.EventArgs e)

@@ -67,21 +67,21 @@ public class PickupIconManager : MonoBehaviour {
 		loadData("Config/Pickups");
 
 		// counts
-		List<Vector3> temp_list = new List<Vector3>();
-		List<int> i_list = new List<int>();
+		List<Vector3> position_list = new List<Vector3>();
+		List<int> type_list = new List<int>();
 		resource_count = 0;
 		dyk_count = 0;
 
-		LoadSave.load_dyk_icons(ref temp_list);
-		for (int i=0; i<temp_list.Count; ++i) {
-			new_dyk_icon(temp_list[i]);
+		LoadSave.load_dyk_icons(ref position_list);
+		for (int i=0; i<position_list.Count; ++i) {
+			new_dyk_icon(position_list[i]);
 		}
 
-		temp_list.Clear();
-		i_list.Clear();
-		LoadSave.load_resource_icons(ref temp_list, ref i_list);
-		for (int i=0; i<i_list.Count; ++i) {
-			new_resource_icon(i_list[i], temp_list[i]);
+		position_list.Clear();
+		type_list.Clear();
+		LoadSave.load_resource_icons(ref position_list, ref type_list);
+		for (int i=0; i<type_list.Count; ++i) {
+			new_resource_icon(type_list[i], position_list[i]);
 		}	
 	}
 	
@@ -257,11 +257,11 @@ public class PickupIconManager : MonoBehaviour {
 		}		
 	}
 	
-	void throwReward(int rc, Vector3 start_pos) {
+	void throwReward(int resourceIndex, Vector3 start_pos) {
 		spawned_resource_picked_count++;
 		PlayerPrefs.SetInt ("pickedupresourcecount", spawned_resource_picked_count);
 
-		WRResource.Type resourceType = (WRResource.Type)rc;
+		WRResource.Type resourceType = (WRResource.Type)resourceIndex;
 		int reward_amount = 3;
 
 		GameObject sourceIcon = AidBDistributionGame.getRewardElement(resourceType);
