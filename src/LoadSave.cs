@@ -342,8 +342,8 @@ public class LoadSave : MonoBehaviour
 			{
 				MinigameTest test = c.minigame_list[i];
 				PlayerPrefs.SetInt (c.name + "/" + test.name + "/locked", test.locked ? 1 : 0);
-				PlayerPrefs.SetInt (c.name + "/" + test.name + "/rank", (int)test.Rank);
-				PlayerPrefs.SetInt (c.name + "/" + test.name + "/tryharder", (int)test.TryHarder);
+				PlayerPrefs.SetInt (c.name + "/" + test.name + "/rank", test.Rank);
+				PlayerPrefs.SetInt (c.name + "/" + test.name + "/tryharder", test.TryHarder);
 				PlayerPrefs.SetInt (c.name + "/" + test.name + "/playcount", test.PlayCount);
 				
 			}
