@@ -277,8 +277,8 @@ public class LoadSave : MonoBehaviour
 			{
 				MinigameTest test = c.minigame_list[i];
 				
-				int l = PlayerPrefs.GetInt(c.name + "/" + test.name + "/locked", -1);
-				if(l != -1 && l == 0)
+				int locked = PlayerPrefs.GetInt(c.name + "/" + test.name + "/locked", -1);
+				if(locked != -1 && locked == 0)
 				{
 					test.unlock();
 				}
@@ -388,10 +388,10 @@ public class LoadSave : MonoBehaviour
 		if(PlayerPrefs.HasKey("pending_tutorials"))
 		{
 			string s = PlayerPrefs.GetString("pending_tutorials");
-			string[] ss = s.Split(',');
-			foreach(string sss in ss)
+			string[] parts = s.Split(',');
+			foreach(string part in parts)
 			{
-				int i = int.Parse(sss);
+				int i = int.Parse(part);
 				if(i >= 0 && i < GameEngine.instance.tutorial_prefab_list.Count)
 				{
 					GameEngine.instance.PendingTutorials.Enqueue(GameEngine.instance.tutorial_prefab_list[i]);
@@ -402,10 +402,10 @@ public class LoadSave : MonoBehaviour
 		if(PlayerPrefs.HasKey("played_tutorials"))
 		{
 			string s = PlayerPrefs.GetString("played_tutorials");
-			string[] ss = s.Split(',');
-			foreach(string sss in ss)
+			string[] parts = s.Split(',');
+			foreach(string part in parts)
 			{
-				int i = int.Parse(sss);
+				int i = int.Parse(part);
 				if(i >= 0 && i < GameEngine.instance.tutorial_prefab_list.Count)
 				{
 					GameEngine.instance.PlayedTutorials.Add(GameEngine.instance.tutorial_prefab_list[i]);
@@ -423,7 +423,7 @@ public class LoadSave : MonoBehaviour
 			PlayerPrefs.DeleteKey("pending_tutorials");
 		}else{
 			string s = string.Empty;
-			bool b = true;
+			bool empty = true;
 			foreach(GameObject go in GameEngine.instance.PendingTutorials)
 			{
 				int i = GameEngine.instance.tutorial_prefab_list.IndexOf(go);
@@ -434,11 +434,11 @@ public class LoadSave : MonoBehaviour
 						s += ",";
 					}
 					s += i.ToString();
-					b = false;
+					empty = false;
 				}
 			}
 			
-			if(!b)
+			if(!empty)
 			{
 				PlayerPrefs.SetString("pending_tutorials", s);
 			}else{
@@ -451,7 +451,7 @@ public class LoadSave : MonoBehaviour
 			PlayerPrefs.DeleteKey("played_tutorials");
 		}else{
 			string s = string.Empty;
-			bool b = true;
+			bool empty = true;
 			foreach(GameObject go in GameEngine.instance.PlayedTutorials)
 			{
 				int i = GameEngine.instance.tutorial_prefab_list.IndexOf(go);
@@ -462,11 +462,11 @@ public class LoadSave : MonoBehaviour
 						s += ",";
 					}
 					s += i.ToString();
-					b = false;
+					empty = false;
 				}
 			}
 			
-			if(!b)
+			if(!empty)
 			{
 				PlayerPrefs.SetString("played_tutorials", s);
 			}else{

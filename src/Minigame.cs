@@ -133,14 +133,14 @@ public abstract class Minigame : MonoBehaviour
 	
 	public static Minigame instance = null;
 	
-	private void faszomsag()
+	private void unloadUnusedAssets()
 	{
 		Resources.UnloadUnusedAssets();
 	}
 	
 	public virtual void Awake()
 	{
-		faszomsag();
+		unloadUnusedAssets();
 		
 		if(GameEngine.minigame_situation_id != string.Empty)
 		{
@@ -160,7 +160,7 @@ public abstract class Minigame : MonoBehaviour
 	{
 		instance = null;
 		
-		faszomsag();
+		unloadUnusedAssets();
 	}
 	
 	//Pause gombnak hivva
