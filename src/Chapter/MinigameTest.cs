@@ -184,14 +184,14 @@ public class MinigameTest : MonoBehaviour
                     if (rank == 0)
                     {
                         if (this is RandomMinigameLauncher)
-                            rend.material.mainTexture = (Texture)Resources.Load<Texture2D>(tokenunlockedstr_grind);
+                            rend.material.mainTexture = Resources.Load<Texture2D>(tokenunlockedstr_grind);
                         else
-                            rend.material.mainTexture = (Texture)Resources.Load<Texture2D>(tokenunlockedstr);
+                            rend.material.mainTexture = Resources.Load<Texture2D>(tokenunlockedstr);
                     }
                     else
                     {
                         if (!(this is RandomMinigameLauncher))
-                            rend.material.mainTexture = (Texture)Resources.Load<Texture2D>(tokenunlockedstr_completed);
+                            rend.material.mainTexture = Resources.Load<Texture2D>(tokenunlockedstr_completed);
                     }
                 }
                 else
