@@ -320,14 +320,14 @@ public class MinigameTest : MonoBehaviour
 
         var explanation = new List<KeyValuePair<string, int>>();
         explanation.Add(new KeyValuePair<string, int>("Base Score", 400));
-        ResourceBundle sc = new ResourceBundle(explanation);
+        ResourceBundle score = new ResourceBundle(explanation);
 
-        sc.maxScore = 400;
-        sc.ranks = new[] { 100, 200, 300 };
-        sc.pillarScores[WRResource.Type.Planet] = chapter.superpower_reward;
-        sc.pillarScores[WRResource.Type.Manpower] = chapter.superpower_reward;
-        sc.pillarScores[WRResource.Type.Assets] = chapter.superpower_reward;
-        GameEngine.instance.missionFinished(sc);
+        score.maxScore = 400;
+        score.ranks = new[] { 100, 200, 300 };
+        score.pillarScores[WRResource.Type.Planet] = chapter.superpower_reward;
+        score.pillarScores[WRResource.Type.Manpower] = chapter.superpower_reward;
+        score.pillarScores[WRResource.Type.Assets] = chapter.superpower_reward;
+        GameEngine.instance.missionFinished(score);
 
         TrackingController.instance.missionsolvedbysuperpower(this);
     }
@@ -535,9 +535,9 @@ public class MinigameTest : MonoBehaviour
             unlock();
         }
 
-        foreach (GameObject go2 in visual_path_to_next)
+        foreach (GameObject pathObject in visual_path_to_next)
         {
-            go2.SetActive(rank > 0);
+            pathObject.SetActive(rank > 0);
         }
     }
 
