@@ -135,29 +135,29 @@ public class ShoppingCartHolder : MonoBehaviour
     }
     public void loadAllCartProducts(string fileName)
     {
-        int fail = 0;
+        int row = 0;
         try
         {
             TextAsset openText = Resources.Load<TextAsset>(fileName);
             JsonData[] productsJsonArray = JsonMapper.ToObject<JsonData[]>(openText.text);
             _allProducts.Clear();
-            for (; fail < productsJsonArray.Length; ++fail)
+            for (; row < productsJsonArray.Length; ++row)
             {
-                if(productsJsonArray[fail].Keys.Contains("ID"))
+                if(productsJsonArray[row].Keys.Contains("ID"))
                 {
-                    CartProduct addProduct = new CartProduct(productsJsonArray[fail]);
+                    CartProduct addProduct = new CartProduct(productsJsonArray[row]);
                     _allProducts[addProduct._id] = (addProduct);
                 }
             }
         }
         catch
         {
-            Debug.LogErrorFormat("Cannot parse {0} at row {1}!", fileName, fail);
+            Debug.LogErrorFormat("Cannot parse {0} at row {1}!", fileName, row);
         }
     }
     public void loadAllSituations(string fileName)
     {
-        int fail = 0;
+        int row = 0;
         try
         {
             TextAsset openText = Resources.Load<TextAsset>(fileName);
@@ -167,25 +167,25 @@ public class ShoppingCartHolder : MonoBehaviour
             List<string> situationIds = new List<string>();
             int headerIndex = 0;
             string tempStr = null;
-            for (; fail < situationsJsonArray.Length; ++fail)
+            for (; row < situationsJsonArray.Length; ++row)
             {
-                if(WRUtil.TryGetString(situationsJsonArray[fail],"Product Name",ref tempStr) && tempStr == "Name")
+                if(WRUtil.TryGetString(situationsJsonArray[row],"Product Name",ref tempStr) && tempStr == "Name")
                 {
-                    situationIds.AddRange(situationsJsonArray[fail].Keys);
+                    situationIds.AddRange(situationsJsonArray[row].Keys);
                     situationIds.Remove("Product Name");
-                    headerIndex = fail;
+                    headerIndex = row;
                     break;
                 }
             }
             foreach (string situationId in situationIds)
             {
                 CartSituation currSituation = new CartSituation();
-                for (fail = 0; fail < situationsJsonArray.Length; ++fail)
+                for (row = 0; row < situationsJsonArray.Length; ++row)
                 {
-                    if (fail < headerIndex)
+                    if (row < headerIndex)
                     {
                         int productID = -1;
-                        if (!WRUtil.TryGetInt(situationsJsonArray[fail], "ID", ref productID))
+                        if (!WRUtil.TryGetInt(situationsJsonArray[row], "ID", ref productID))
                         {
                             continue;
                         }
@@ -195,7 +195,7 @@ public class ShoppingCartHolder : MonoBehaviour
                             continue;
                         }
                         int amount = -1;
-                        if (WRUtil.TryGetInt(situationsJsonArray[fail], string.Format("{0}:Available Products", situationId), ref amount))
+                        if (WRUtil.TryGetInt(situationsJsonArray[row], string.Format("{0}:Available Products", situationId), ref amount))
                         {
                             currSituation._availableProducts[targetProduct] = amount;
                         }
@@ -203,54 +203,54 @@ public class ShoppingCartHolder : MonoBehaviour
                     else
                     {
                         string currProductName = string.Empty;
-                        WRUtil.TryGetString(situationsJsonArray[fail], "Product Name", ref currProductName);
+                        WRUtil.TryGetString(situationsJsonArray[row], "Product Name", ref currProductName);
                         switch (currProductName)
                         {
                             case "Name":
-                                WRUtil.TryGetString(situationsJsonArray[fail], situationId, ref currSituation._name);
+                                WRUtil.TryGetString(situationsJsonArray[row], situationId, ref currSituation._name);
                                 break;
                             case "Start Cutscene Chapter Index":
-                                WRUtil.TryGetInt(situationsJsonArray[fail], situationId, ref currSituation.start_cutscene_chapter_index);
+                                WRUtil.TryGetInt(situationsJsonArray[row], situationId, ref currSituation.start_cutscene_chapter_index);
                                 break;
                             case "Start Cutscene Dialog Index":
-                                WRUtil.TryGetInt(situationsJsonArray[fail], situationId, ref currSituation.start_cutscene_dialog_index);
+                                WRUtil.TryGetInt(situationsJsonArray[row], situationId, ref currSituation.start_cutscene_dialog_index);
                                 break;
                             case "Short Description":
-                                WRUtil.TryGetString(situationsJsonArray[fail], situationId, ref currSituation._short_description);
+                                WRUtil.TryGetString(situationsJsonArray[row], situationId, ref currSituation._short_description);
                                 break;
                             case "Difficulty":
-                                WRUtil.TryGetInt(situationsJsonArray[fail], situationId, ref currSituation._diffiCulty);
+                                WRUtil.TryGetInt(situationsJsonArray[row], situationId, ref currSituation._diffiCulty);
                                 break;
                             case "Briefing Description":
-                                WRUtil.TryGetString(situationsJsonArray[fail], situationId, ref currSituation._briefing_description);
+                                WRUtil.TryGetString(situationsJsonArray[row], situationId, ref currSituation._briefing_description);
                                 break;
                             case "Start Title":
-                                WRUtil.TryGetString(situationsJsonArray[fail], situationId, ref currSituation.start_title);
+                                WRUtil.TryGetString(situationsJsonArray[row], situationId, ref currSituation.start_title);
                                 break;
                             case "Escalation Size":
-                                WRUtil.TryGetString(situationsJsonArray[fail], situationId, ref currSituation._escalationSize);
+                                WRUtil.TryGetString(situationsJsonArray[row], situationId, ref currSituation._escalationSize);
                                 break;
                             case "Did You Know Tags":
-                                WRUtil.TryGetStringArray(situationsJsonArray[fail], situationId, ref currSituation._didYouKnowTags, ",");
+                                WRUtil.TryGetStringArray(situationsJsonArray[row], situationId, ref currSituation._didYouKnowTags, ",");
                                 break;
                             case "Character Race":
-                                WRUtil.TryGetString(situationsJsonArray[fail], situationId, ref currSituation._characterRace);
+                                WRUtil.TryGetString(situationsJsonArray[row], situationId, ref currSituation._characterRace);
                                 break;
                             case "Character Gender":
-                                WRUtil.TryGetStringArray(situationsJsonArray[fail], situationId, ref currSituation._characterGender, ",");
+                                WRUtil.TryGetStringArray(situationsJsonArray[row], situationId, ref currSituation._characterGender, ",");
                                 break;
                             case "Character Age":
-                                WRUtil.TryGetStringArray(situationsJsonArray[fail], situationId, ref currSituation._characterAge, ",");
+                                WRUtil.TryGetStringArray(situationsJsonArray[row], situationId, ref currSituation._characterAge, ",");
                                 break;
                             case "Character Diet":
-                                WRUtil.TryGetStringArray(situationsJsonArray[fail], situationId, ref currSituation._characterDiets, ",");
+                                WRUtil.TryGetStringArray(situationsJsonArray[row], situationId, ref currSituation._characterDiets, ",");
                                 break;
                             case "Region Tag":
-                                WRUtil.TryGetString(situationsJsonArray[fail], situationId, ref currSituation._regionTag);
+                                WRUtil.TryGetString(situationsJsonArray[row], situationId, ref currSituation._regionTag);
                                 break;
                             case "Pillar Category":
                                 List<string> categoryStrings = new List<string>();
-                                if (WRUtil.TryGetStringArray(situationsJsonArray[fail], situationId, ref categoryStrings, ","))
+                                if (WRUtil.TryGetStringArray(situationsJsonArray[row], situationId, ref categoryStrings, ","))
                                 {
                                     foreach (string currCategoryStr in categoryStrings)
                                     {
@@ -272,40 +272,40 @@ public class ShoppingCartHolder : MonoBehaviour
                                 }
                                 break;
                             case "Available Money":
-                                WRUtil.TryGetInt(situationsJsonArray[fail], situationId, ref currSituation._availableMoney);
+                                WRUtil.TryGetInt(situationsJsonArray[row], situationId, ref currSituation._availableMoney);
                                 break;
                             case "Need Luxury":
-                                WRUtil.TryGetInt(situationsJsonArray[fail], situationId, ref currSituation._needLuxury);
+                                WRUtil.TryGetInt(situationsJsonArray[row], situationId, ref currSituation._needLuxury);
                                 break;
                             case "Need Energy":
-                                WRUtil.TryGetInt(situationsJsonArray[fail], situationId, ref currSituation._needEnergy);
+                                WRUtil.TryGetInt(situationsJsonArray[row], situationId, ref currSituation._needEnergy);
                                 break;
                             case "Need Health":
-                                WRUtil.TryGetInt(situationsJsonArray[fail], situationId, ref currSituation._needHealth);
+                                WRUtil.TryGetInt(situationsJsonArray[row], situationId, ref currSituation._needHealth);
                                 break;
                             case "RewardMultiplier":
-                                WRUtil.TryGetFloat(situationsJsonArray[fail], situationId, ref currSituation._rewardMultiplier);
+                                WRUtil.TryGetFloat(situationsJsonArray[row], situationId, ref currSituation._rewardMultiplier);
                                 break;
                             case "BaseScore":
-                                WRUtil.TryGetInt(situationsJsonArray[fail], situationId, ref currSituation._baseScore);
+                                WRUtil.TryGetInt(situationsJsonArray[row], situationId, ref currSituation._baseScore);
                                 break;
                             case "ScoreMultiplier":
-                                WRUtil.TryGetInt(situationsJsonArray[fail], situationId, ref currSituation._scoreMultiplier);
+                                WRUtil.TryGetInt(situationsJsonArray[row], situationId, ref currSituation._scoreMultiplier);
                                 break;
                             case "Rank1":
-                                WRUtil.TryGetInt(situationsJsonArray[fail], situationId, ref currSituation._rank1);
+                                WRUtil.TryGetInt(situationsJsonArray[row], situationId, ref currSituation._rank1);
                                 break;
                             case "Rank2":
-                                WRUtil.TryGetInt(situationsJsonArray[fail], situationId, ref currSituation._rank2);
+                                WRUtil.TryGetInt(situationsJsonArray[row], situationId, ref currSituation._rank2);
                                 break;
                             case "Rank3":
-                                WRUtil.TryGetInt(situationsJsonArray[fail], situationId, ref currSituation._rank3);
+                                WRUtil.TryGetInt(situationsJsonArray[row], situationId, ref currSituation._rank3);
                                 break;
                             case "Max Score":
-                                WRUtil.TryGetInt(situationsJsonArray[fail], situationId, ref currSituation._maxScore);
+                                WRUtil.TryGetInt(situationsJsonArray[row], situationId, ref currSituation._maxScore);
                                 break;
                             case "Reward Names":
-                                WRUtil.TryGetStringArray(situationsJsonArray[fail], situationId, ref currSituation._rewardNames, ",");
+                                WRUtil.TryGetStringArray(situationsJsonArray[row], situationId, ref currSituation._rewardNames, ",");
                                 break;
                         }
                     }
@@ -318,7 +318,7 @@ public class ShoppingCartHolder : MonoBehaviour
         }
         catch
         {
-            Debug.LogErrorFormat("Cannot parse {0} at row {1}!", fileName, fail);
+            Debug.LogErrorFormat("Cannot parse {0} at row {1}!", fileName, row);
         }
     }
     public CartProduct getProduct(int id)
