@@ -219,7 +219,7 @@ public class AidDistributionHero : MonoBehaviour
     float phi = 0, theta = 0;
     MathUtil.Vector3ToEuler(tangent, ref theta, ref phi);
     Quaternion rotation = new Quaternion();
-    rotation.eulerAngles = new Vector3(0.0f, phi * 57.29578f, 0.0f);
+    rotation.eulerAngles = new Vector3(0.0f, phi * Mathf.Rad2Deg, 0.0f);
     transform.rotation = rotation;
     if (displayPrefab != null)
     {
@@ -296,7 +296,7 @@ public class AidDistributionHero : MonoBehaviour
         exittimer -= GameEngine.DT;
         float phi = 0, theta = 0;
         MathUtil.Vector3ToEuler(Vector3.back, ref theta, ref phi);
-        turnto(phi * 57.29578f);
+        turnto(phi * Mathf.Rad2Deg);
         if (exittimer <= 0)
         {
           State = eState.exitwalkout;
@@ -307,7 +307,7 @@ public class AidDistributionHero : MonoBehaviour
         transform.position += dt * walk_speed * exitdir;
         phi = 0; theta = 0;
         MathUtil.Vector3ToEuler(exitdir, ref theta, ref phi);
-        turnto(phi * 57.29578f);
+        turnto(phi * Mathf.Rad2Deg);
         if (exittimer <= 0)
         {
           Destroy(this.gameObject);
@@ -331,7 +331,7 @@ public class AidDistributionHero : MonoBehaviour
         Vector3 tangent = queue.Queue.m_Spline.get_vel(splineTime).normalized;
         phi = 0; theta = 0;
         MathUtil.Vector3ToEuler(tangent, ref theta, ref phi);
-        transform.eulerAngles = new Vector3(0.0f, phi * 57.29578f, 0.0f);
+        transform.eulerAngles = new Vector3(0.0f, phi * Mathf.Rad2Deg, 0.0f);
         break;
       case eState.walkingback:
         Vector3 targetpos = Vector3.zero;
@@ -379,7 +379,7 @@ public class AidDistributionHero : MonoBehaviour
           this.transform.position += dt * walk_speed * dif;
           phi = 0; theta = 0;
           MathUtil.Vector3ToEuler(dif, ref theta, ref phi);
-          turnto(phi * 57.29578f);
+          turnto(phi * Mathf.Rad2Deg);
         }
         break;
       case eState.onspot:
