@@ -255,12 +255,12 @@ public class AidDistributionHero : MonoBehaviour
       path = value;
     }
   }
-  int pi = -1;
+  int path_index = -1;
   public int PathIndex
   {
     set
     {
-      pi = value;
+      path_index = value;
     }
   }
   float exittimer = 0;
@@ -337,7 +337,7 @@ public class AidDistributionHero : MonoBehaviour
         Vector3 targetpos = Vector3.zero;
         if (path != null)
         {
-          targetpos = path[pi];
+          targetpos = path[path_index];
           float dist;
           if (RectCollider.segmentIntersection(RectCollider.ColliderType.Excluder, transform.position, path[path.Count - 1], out dist) == null && RectCollider.segmentIntersection(RectCollider.ColliderType.PathFind, transform.position, path[path.Count - 1], out dist) == null)
           {
@@ -357,9 +357,9 @@ public class AidDistributionHero : MonoBehaviour
         float dist2 = dif.magnitude;
         if (dist2 < walk_speed * dt)
         {
-          if (path != null && pi < path.Count - 1)
+          if (path != null && path_index < path.Count - 1)
           {
-            pi++;
+            path_index++;
           }
           else
           {
@@ -520,11 +520,11 @@ public class AidDistributionHero : MonoBehaviour
     path = AidDistributionGame.instance.PathFinder.find_path(this.transform.position, targetpos);
     if (path == null)
     {
-      pi = -1;
+      path_index = -1;
     }
     else
     {
-      pi = 1;
+      path_index = 1;
     }
   }
   public void onRelease(AidSpot spot)
