@@ -16,9 +16,9 @@ public class RecycleBGame : QueueGame
     const int desert = 1;
     const int urban = 2;
 
-    List<SpeechBubble_v2> sb = new List<SpeechBubble_v2>();
+    List<SpeechBubble_v2> bubbles = new List<SpeechBubble_v2>();
     
-    public int bubblecount { get { return sb.Count; } }
+    public int bubblecount { get { return bubbles.Count; } }
 
     public override Canvas canvas { get { return InGameGUI.GetComponent<Canvas>(); } }
     public GameObject InGameGUI;
@@ -28,7 +28,7 @@ public class RecycleBGame : QueueGame
         yield return new WaitForSeconds(delay);
         if (grabbedHero)
             yield break;
-        sb.Add(SpeechBubble_v2.create(desc, t, InGameGUI, false));
+        bubbles.Add(SpeechBubble_v2.create(desc, t, InGameGUI, false));
     }
     public void createBubble(string t, SpeechBubble_v2.Descriptor desc, float delay = 0)
     {
@@ -36,16 +36,16 @@ public class RecycleBGame : QueueGame
     }
     void kill_bubbles()
     {
-        foreach (SpeechBubble_v2 s in sb)
+        foreach (SpeechBubble_v2 s in bubbles)
 	        if (s != null)	
 			    s.Kill();
 		
-        sb.Clear();
+        bubbles.Clear();
     }
     void update_bubbles()
     {
         if (grabbedHero) kill_bubbles();
-        sb.RemoveAll(b=>b == null || b.Killed);
+        bubbles.RemoveAll(b=>b == null || b.Killed);
     }
 
     [System.NonSerialized] public float speechBubbleAngleOnDropSlot = 0.0f;
@@ -178,31 +178,31 @@ public class RecycleBGame : QueueGame
     {
         if (lightings.Count > 0)
         {
-            int ligh_ind = 0;
+            int light_index = 0;
 
             switch (situation_data.light)
             {
                 case "All":
-                    ligh_ind = UnityEngine.Random.Range(0, lightings.Count);
+                    light_index = UnityEngine.Random.Range(0, lightings.Count);
                     break;
                 case "Del":
-                    ligh_ind = 0;
+                    light_index = 0;
                     break;
                 case "Delelott":
-                    ligh_ind = 1;
+                    light_index = 1;
                     break;
                 case "Delutan":
-                    ligh_ind = 2;
+                    light_index = 2;
                     break;
                 case "Este":
-                    ligh_ind = 3;
+                    light_index = 3;
                     break;
                 case "Reggel":
-                    ligh_ind = 4;
+                    light_index = 4;
                     break;
             }
             
-            GameObject go = UnityEngine.Object.Instantiate(lightings[ligh_ind]);
+            GameObject go = UnityEngine.Object.Instantiate(lightings[light_index]);
             go.transform.SetParent(this.transform, true);
             go.transform.position = Vector3.zero;
             go.transform.eulerAngles = Vector3.zero;
@@ -251,11 +251,11 @@ public class RecycleBGame : QueueGame
         for (int i = 0; i < situation_data.resource_types.Count; i++)
         {
             string path = gen_path + situation_data.resource_types[i] + "s";
-            var ManPrefab = Resources.Load<GameObject>(path);
+            var containerPrefab = Resources.Load<GameObject>(path);
 
-            if (ManPrefab != null)
+            if (containerPrefab != null)
             {
-                var go = UnityEngine.Object.Instantiate(ManPrefab);
+                var go = UnityEngine.Object.Instantiate(containerPrefab);
                 go.transform.SetParent(container_position[i].transform, true);
                 go.transform.localPosition = Vector3.zero;
                 colorizer.Add(go.AddComponent<AidResourceColorizer>());
