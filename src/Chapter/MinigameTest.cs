@@ -218,8 +218,7 @@ public class MinigameTest : MonoBehaviour
 
             if (start_sdg)
             {
-                SDGManager m = SDGManager.instance;
-                m.startSDG();
+                SDGManager.instance.startSDG();
             }
             if (start_resource_collect)
             {

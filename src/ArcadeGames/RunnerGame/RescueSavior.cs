@@ -67,8 +67,7 @@ public class RescueSavior : MonoBehaviour
         st*=st;
         st=Mathf.Clamp(st,0,1);
         float h = targetheight + st * (startheight - targetheight);
-        Vector3 pos = new Vector3(x, h, y);
-        transform.position = pos;
+        transform.position = new Vector3(x, h, y);
     }
 
     // Update is called once per frame

@@ -79,7 +79,7 @@ public class ShoppingCartElement : MonoBehaviour
         if (_priceText)
         {
             _priceText.gameObject.SetActive(true);
-            _priceText.text = string.Empty + amount.ToString() + string.Empty;
+            _priceText.text = amount.ToString();
         }
     }
 

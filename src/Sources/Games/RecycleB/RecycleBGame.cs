@@ -211,8 +211,7 @@ public class RecycleBGame : QueueGame
 
     public GameObject generate_character(out CharacterData _cd)
     {
-        var c = character_data;
-        if (c.Count <= character_index)
+        if (character_data.Count <= character_index)
         {
             _cd = null;
             return null;
