@@ -618,7 +618,7 @@ public class ShoppingCartGame : Minigame
 		}
 
 		if (_moneyText)
-			_moneyText.text = string.Format("{0}{1}{2}", string.Empty, _money, string.Empty);
+			_moneyText.text = string.Format("{0}{1}{2}", _currencyPrefix, _money, _currencyPostfix);
 
 		foreach (KeyValuePair<CartProduct, int> pair in _productMaxAmount)
 		{

@@ -79,7 +79,7 @@ public class ShoppingCartElement : MonoBehaviour
         if (_priceText)
         {
             _priceText.gameObject.SetActive(true);
-            _priceText.text = amount.ToString();
+            _priceText.text = ShoppingCartGame._currencyPrefix + amount.ToString() + ShoppingCartGame._currencyPostfix;
         }
     }
 
