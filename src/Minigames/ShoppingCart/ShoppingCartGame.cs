@@ -203,10 +203,7 @@ public class ShoppingCartGame : Minigame
 				continue;
 
 			// fill tray
-			GameObject go = null;
-
-			go = _elementPrefab;
-			go = Instantiate(go);
+			GameObject go = Instantiate(_elementPrefab);
 			go.name = string.Format("ShoppingCartElement {0}", pair.Key._name);
 			go.transform.SetParent(_productTray, false);
 			go.transform.Translate(0f, 0f, _productCurrentAmount.Count * Mathf.Abs(colliderThickness));
@@ -709,9 +706,7 @@ public class ShoppingCartGame : Minigame
 				text += _situation._rewardNames[0];
 			}
 
-			string say = null;
-
-			say = string.Format("Hmm, you have not filled up the required pillar levels. Next time work more on your\n{0} pillars!", text);
+			string say = string.Format("Hmm, you have not filled up the required pillar levels. Next time work more on your\n{0} pillars!", text);
 
 			saySomething(say, true);
 		}
