@@ -152,16 +152,16 @@ public class ShoppingCartGame : Minigame
 
 	GameObject instantiateProductObject(string _object)
 	{
-		GameObject pro = new GameObject("Element " + _object);
-		MeshFilter mf = pro.AddComponent<MeshFilter>();
-		MeshRenderer mr = pro.AddComponent<MeshRenderer>();
-		BoxCollider bc = pro.AddComponent<BoxCollider>();
-		Mesh me = Resources.Load<Mesh>(_objectPath + _object);
+		GameObject productObject = new GameObject("Element " + _object);
+		MeshFilter mf = productObject.AddComponent<MeshFilter>();
+		MeshRenderer mr = productObject.AddComponent<MeshRenderer>();
+		BoxCollider bc = productObject.AddComponent<BoxCollider>();
+		Mesh mesh = Resources.Load<Mesh>(_objectPath + _object);
 		Material mat = null;
 
-		if (me == null)
+		if (mesh == null)
 		{
-			me = Resources.Load<Mesh>("Minigames/ShoppingCart/Objects/placeholder");
+			mesh = Resources.Load<Mesh>("Minigames/ShoppingCart/Objects/placeholder");
 			mat = Resources.Load<Material>("Minigames/ShoppingCart/Objects/Materials/Placeholder");
 		}
 		else
@@ -169,13 +169,13 @@ public class ShoppingCartGame : Minigame
 			mat = Resources.Load<Material>("Minigames/ShoppingCart/Objects/Materials/" + _object);
 		}
 
-		mf.mesh = me;
+		mf.mesh = mesh;
 		mr.material = mat;
 		bc.size = new Vector3(4.3568f, 4.3568f, 4.3568f);
 		bc.center = new Vector3(0.0f, 2.108248f, 0.0f);
 		bc.material = _productPhysicsMaterial;
 
-		return pro;
+		return productObject;
 	}
 
 	public void create()
