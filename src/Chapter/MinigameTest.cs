@@ -184,14 +184,14 @@ public class MinigameTest : MonoBehaviour
                     if (rank == 0)
                     {
                         if (this is RandomMinigameLauncher)
-                            rend.material.mainTexture = (Texture)Resources.Load<Texture2D>(tokenunlockedstr_grind);
+                            rend.material.mainTexture = Resources.Load<Texture2D>(tokenunlockedstr_grind);
                         else
-                            rend.material.mainTexture = (Texture)Resources.Load<Texture2D>(tokenunlockedstr);
+                            rend.material.mainTexture = Resources.Load<Texture2D>(tokenunlockedstr);
                     }
                     else
                     {
                         if (!(this is RandomMinigameLauncher))
-                            rend.material.mainTexture = (Texture)Resources.Load<Texture2D>(tokenunlockedstr_completed);
+                            rend.material.mainTexture = Resources.Load<Texture2D>(tokenunlockedstr_completed);
                     }
                 }
                 else
@@ -218,8 +218,7 @@ public class MinigameTest : MonoBehaviour
 
             if (start_sdg)
             {
-                SDGManager m = SDGManager.instance;
-                m.startSDG();
+                SDGManager.instance.startSDG();
             }
             if (start_resource_collect)
             {
@@ -320,14 +319,14 @@ public class MinigameTest : MonoBehaviour
 
         var explanation = new List<KeyValuePair<string, int>>();
         explanation.Add(new KeyValuePair<string, int>("Base Score", 400));
-        ResourceBundle sc = new ResourceBundle(explanation);
+        ResourceBundle score = new ResourceBundle(explanation);
 
-        sc.maxScore = 400;
-        sc.ranks = new[] { 100, 200, 300 };
-        sc.pillarScores[WRResource.Type.Planet] = chapter.superpower_reward;
-        sc.pillarScores[WRResource.Type.Manpower] = chapter.superpower_reward;
-        sc.pillarScores[WRResource.Type.Assets] = chapter.superpower_reward;
-        GameEngine.instance.missionFinished(sc);
+        score.maxScore = 400;
+        score.ranks = new[] { 100, 200, 300 };
+        score.pillarScores[WRResource.Type.Planet] = chapter.superpower_reward;
+        score.pillarScores[WRResource.Type.Manpower] = chapter.superpower_reward;
+        score.pillarScores[WRResource.Type.Assets] = chapter.superpower_reward;
+        GameEngine.instance.missionFinished(score);
 
         TrackingController.instance.missionsolvedbysuperpower(this);
     }
@@ -517,7 +516,7 @@ public class MinigameTest : MonoBehaviour
         if (this != GameEngine.instance.SDG_TriviaGame)
         { 
             //spawnolunk a csempére az ikont.
-            GameObject reference = Instantiate(go) as GameObject;
+            GameObject reference = Instantiate(go);
             reference.transform.SetParent(this.transform,false);
             reference.transform.localPosition=GameEngine.instance.minigameObjectOffset;
             reference.transform.eulerAngles = new Vector3(0, 0, 0);
@@ -535,9 +534,9 @@ public class MinigameTest : MonoBehaviour
             unlock();
         }
 
-        foreach (GameObject go2 in visual_path_to_next)
+        foreach (GameObject pathObject in visual_path_to_next)
         {
-            go2.SetActive(rank > 0);
+            pathObject.SetActive(rank > 0);
         }
     }
 

@@ -152,16 +152,16 @@ public class ShoppingCartGame : Minigame
 
 	GameObject instantiateProductObject(string _object)
 	{
-		GameObject pro = new GameObject("Element " + _object);
-		MeshFilter mf = pro.AddComponent<MeshFilter>();
-		MeshRenderer mr = pro.AddComponent<MeshRenderer>();
-		BoxCollider bc = pro.AddComponent<BoxCollider>();
-		Mesh me = Resources.Load<Mesh>(_objectPath + _object);
+		GameObject productObject = new GameObject("Element " + _object);
+		MeshFilter mf = productObject.AddComponent<MeshFilter>();
+		MeshRenderer mr = productObject.AddComponent<MeshRenderer>();
+		BoxCollider bc = productObject.AddComponent<BoxCollider>();
+		Mesh mesh = Resources.Load<Mesh>(_objectPath + _object);
 		Material mat = null;
 
-		if (me == null)
+		if (mesh == null)
 		{
-			me = Resources.Load<Mesh>("Minigames/ShoppingCart/Objects/placeholder");
+			mesh = Resources.Load<Mesh>("Minigames/ShoppingCart/Objects/placeholder");
 			mat = Resources.Load<Material>("Minigames/ShoppingCart/Objects/Materials/Placeholder");
 		}
 		else
@@ -169,13 +169,13 @@ public class ShoppingCartGame : Minigame
 			mat = Resources.Load<Material>("Minigames/ShoppingCart/Objects/Materials/" + _object);
 		}
 
-		mf.mesh = me;
+		mf.mesh = mesh;
 		mr.material = mat;
 		bc.size = new Vector3(4.3568f, 4.3568f, 4.3568f);
 		bc.center = new Vector3(0.0f, 2.108248f, 0.0f);
 		bc.material = _productPhysicsMaterial;
 
-		return pro;
+		return productObject;
 	}
 
 	public void create()
@@ -203,10 +203,7 @@ public class ShoppingCartGame : Minigame
 				continue;
 
 			// fill tray
-			GameObject go = null;
-
-			go = _elementPrefab;
-			go = Instantiate(go);
+			GameObject go = Instantiate(_elementPrefab);
 			go.name = string.Format("ShoppingCartElement {0}", pair.Key._name);
 			go.transform.SetParent(_productTray, false);
 			go.transform.Translate(0f, 0f, _productCurrentAmount.Count * Mathf.Abs(colliderThickness));
@@ -618,7 +615,7 @@ public class ShoppingCartGame : Minigame
 		}
 
 		if (_moneyText)
-			_moneyText.text = string.Format("{0}{1}{2}", string.Empty, _money, string.Empty);
+			_moneyText.text = string.Format("{0}{1}{2}", _currencyPrefix, _money, _currencyPostfix);
 
 		foreach (KeyValuePair<CartProduct, int> pair in _productMaxAmount)
 		{
@@ -709,9 +706,7 @@ public class ShoppingCartGame : Minigame
 				text += _situation._rewardNames[0];
 			}
 
-			string say = null;
-
-			say = string.Format("Hmm, you have not filled up the required pillar levels. Next time work more on your\n{0} pillars!", text);
+			string say = string.Format("Hmm, you have not filled up the required pillar levels. Next time work more on your\n{0} pillars!", text);
 
 			saySomething(say, true);
 		}
@@ -996,7 +991,7 @@ public class ShoppingCartGame : Minigame
 		Vector3 to = toIcon.transform.position;
 		Sprite sprite = toIcon.sprite;
 
-		GameObject iconObject = (GameObject)Instantiate(flyingIconPrefab, base.transform.position, base.transform.rotation);
+		GameObject iconObject = Instantiate(flyingIconPrefab, base.transform.position, base.transform.rotation);
 		iconObject.transform.SetParent(throwIconCanvas.transform);
 		iconObject.transform.localScale = new Vector3(1f, 1f, 1f);
 		iconObject.transform.rotation = throwIconCanvas.transform.rotation;

@@ -151,7 +151,7 @@ public class AidDistributionHero : MonoBehaviour
     Vector3 target_position = Camera.main.WorldToScreenPoint(GrabPos);
     Vector3 own_position = sample_icon.transform.position;
     Sprite icon_sprite = sample_icon.GetComponent<UnityEngine.UI.Image>().sprite;
-    GameObject icon_object = (GameObject)GameObject.Instantiate(flyingIconPrefab, this.transform.position, this.transform.rotation);
+    GameObject icon_object = GameObject.Instantiate(flyingIconPrefab, this.transform.position, this.transform.rotation);
     icon_object.transform.SetParent(AidDistributionGame.instance.getGuiRoot().transform);
     icon_object.transform.localScale = new Vector3(1.0f,1.0f,1.0f);
     icon_object.transform.rotation = AidDistributionGame.instance.getGuiRoot().transform.rotation;
@@ -219,7 +219,7 @@ public class AidDistributionHero : MonoBehaviour
     float phi = 0, theta = 0;
     MathUtil.Vector3ToEuler(tangent, ref theta, ref phi);
     Quaternion rotation = new Quaternion();
-    rotation.eulerAngles = new Vector3(0.0f, phi * 57.29578f, 0.0f);
+    rotation.eulerAngles = new Vector3(0.0f, phi * Mathf.Rad2Deg, 0.0f);
     transform.rotation = rotation;
     if (displayPrefab != null)
     {
@@ -232,7 +232,7 @@ public class AidDistributionHero : MonoBehaviour
 
     if (AidDistributionGame.instance.batyu_prefab != null && AidDistributionGame.instance.RecycleGame && mc != null && mc.batyu_node != null)
     {
-      batyu = Instantiate(AidDistributionGame.instance.batyu_prefab) as GameObject;
+      batyu = Instantiate(AidDistributionGame.instance.batyu_prefab);
       batyu.transform.SetParent(mc.batyu_node.transform, false);
     }
 
@@ -255,12 +255,12 @@ public class AidDistributionHero : MonoBehaviour
       path = value;
     }
   }
-  int pi = -1;
+  int path_index = -1;
   public int PathIndex
   {
     set
     {
-      pi = value;
+      path_index = value;
     }
   }
   float exittimer = 0;
@@ -296,7 +296,7 @@ public class AidDistributionHero : MonoBehaviour
         exittimer -= GameEngine.DT;
         float phi = 0, theta = 0;
         MathUtil.Vector3ToEuler(Vector3.back, ref theta, ref phi);
-        turnto(phi * 57.29578f);
+        turnto(phi * Mathf.Rad2Deg);
         if (exittimer <= 0)
         {
           State = eState.exitwalkout;
@@ -307,7 +307,7 @@ public class AidDistributionHero : MonoBehaviour
         transform.position += dt * walk_speed * exitdir;
         phi = 0; theta = 0;
         MathUtil.Vector3ToEuler(exitdir, ref theta, ref phi);
-        turnto(phi * 57.29578f);
+        turnto(phi * Mathf.Rad2Deg);
         if (exittimer <= 0)
         {
           Destroy(this.gameObject);
@@ -331,13 +331,13 @@ public class AidDistributionHero : MonoBehaviour
         Vector3 tangent = queue.Queue.m_Spline.get_vel(splineTime).normalized;
         phi = 0; theta = 0;
         MathUtil.Vector3ToEuler(tangent, ref theta, ref phi);
-        transform.eulerAngles = new Vector3(0.0f, phi * 57.29578f, 0.0f);
+        transform.eulerAngles = new Vector3(0.0f, phi * Mathf.Rad2Deg, 0.0f);
         break;
       case eState.walkingback:
         Vector3 targetpos = Vector3.zero;
         if (path != null)
         {
-          targetpos = path[pi];
+          targetpos = path[path_index];
           float dist;
           if (RectCollider.segmentIntersection(RectCollider.ColliderType.Excluder, transform.position, path[path.Count - 1], out dist) == null && RectCollider.segmentIntersection(RectCollider.ColliderType.PathFind, transform.position, path[path.Count - 1], out dist) == null)
           {
@@ -357,9 +357,9 @@ public class AidDistributionHero : MonoBehaviour
         float dist2 = dif.magnitude;
         if (dist2 < walk_speed * dt)
         {
-          if (path != null && pi < path.Count - 1)
+          if (path != null && path_index < path.Count - 1)
           {
-            pi++;
+            path_index++;
           }
           else
           {
@@ -379,7 +379,7 @@ public class AidDistributionHero : MonoBehaviour
           this.transform.position += dt * walk_speed * dif;
           phi = 0; theta = 0;
           MathUtil.Vector3ToEuler(dif, ref theta, ref phi);
-          turnto(phi * 57.29578f);
+          turnto(phi * Mathf.Rad2Deg);
         }
         break;
       case eState.onspot:
@@ -401,7 +401,7 @@ public class AidDistributionHero : MonoBehaviour
     {
       if (batyu == null && Satisfied && ads.batyu_prefab != null && mc.batyu_node != null)
       {
-        batyu = Instantiate(ads.batyu_prefab) as GameObject;
+        batyu = Instantiate(ads.batyu_prefab);
         batyu.transform.SetParent(mc.batyu_node.transform, false);
       }
     }
@@ -520,11 +520,11 @@ public class AidDistributionHero : MonoBehaviour
     path = AidDistributionGame.instance.PathFinder.find_path(this.transform.position, targetpos);
     if (path == null)
     {
-      pi = -1;
+      path_index = -1;
     }
     else
     {
-      pi = 1;
+      path_index = 1;
     }
   }
   public void onRelease(AidSpot spot)
