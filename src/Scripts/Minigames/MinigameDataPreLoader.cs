@@ -102,7 +102,7 @@ public class MinigameDataPreLoader
         if (shopMissionData == null)
             return gdat;
         gdat.situation_id = sitid;
-        gdat.difficulty = shopMissionData._diffiCulty;
+        gdat.difficulty = shopMissionData._difficulty;
         gdat.description_term = shopMissionData._briefing_description;
         gdat.dyn_terms = shopMissionData._didYouKnowTags;
         gdat.start_title = shopMissionData.start_title;

@@ -75,7 +75,7 @@ public class CartSituation
 {
     public string _name;
     public string _short_description;
-    public int _diffiCulty = 1;
+    public int _difficulty = 1;
     public string _briefing_description = "Uninited Shopping Description";
     public string start_title = "Not found!";
     public string _escalationSize;
@@ -219,7 +219,7 @@ public class ShoppingCartHolder : MonoBehaviour
                                 WRUtil.TryGetString(situationsJsonArray[row], situationId, ref currSituation._short_description);
                                 break;
                             case "Difficulty":
-                                WRUtil.TryGetInt(situationsJsonArray[row], situationId, ref currSituation._diffiCulty);
+                                WRUtil.TryGetInt(situationsJsonArray[row], situationId, ref currSituation._difficulty);
                                 break;
                             case "Briefing Description":
                                 WRUtil.TryGetString(situationsJsonArray[row], situationId, ref currSituation._briefing_description);

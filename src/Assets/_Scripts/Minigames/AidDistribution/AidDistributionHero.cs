@@ -255,12 +255,12 @@ public class AidDistributionHero : MonoBehaviour
       path = value;
     }
   }
-  int path_index = -1;
+  int pathIndex = -1;
   public int PathIndex
   {
     set
     {
-      path_index = value;
+      pathIndex = value;
     }
   }
   float exittimer = 0;
@@ -337,7 +337,7 @@ public class AidDistributionHero : MonoBehaviour
         Vector3 targetpos = Vector3.zero;
         if (path != null)
         {
-          targetpos = path[path_index];
+          targetpos = path[pathIndex];
           float dist;
           if (RectCollider.segmentIntersection(RectCollider.ColliderType.Excluder, transform.position, path[path.Count - 1], out dist) == null && RectCollider.segmentIntersection(RectCollider.ColliderType.PathFind, transform.position, path[path.Count - 1], out dist) == null)
           {
@@ -357,9 +357,9 @@ public class AidDistributionHero : MonoBehaviour
         float dist2 = dif.magnitude;
         if (dist2 < walk_speed * dt)
         {
-          if (path != null && path_index < path.Count - 1)
+          if (path != null && pathIndex < path.Count - 1)
           {
-            path_index++;
+            pathIndex++;
           }
           else
           {
@@ -520,11 +520,11 @@ public class AidDistributionHero : MonoBehaviour
     path = AidDistributionGame.instance.PathFinder.find_path(this.transform.position, targetpos);
     if (path == null)
     {
-      path_index = -1;
+      pathIndex = -1;
     }
     else
     {
-      path_index = 1;
+      pathIndex = 1;
     }
   }
   public void onRelease(AidSpot spot)

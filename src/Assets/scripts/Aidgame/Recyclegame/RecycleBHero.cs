@@ -137,7 +137,7 @@ public class RecycleBHero : QueueHero
 	private int queueindex = 0;
 	private float splineTime = 0.0f;
 	private List<Vector3> path = null;
-	private int path_index = -1;
+	private int pathIndex = -1;
 	private float exittimer = 0.0f;
 	private RecycleBGame.CharacterData character_data;
 	public enum eState
@@ -159,18 +159,18 @@ public class RecycleBHero : QueueHero
 		path = Game.PathFinder.find_path(transform.position, targetpos);
 		if(path != null)
 		{
-			path_index = 1;
+			pathIndex = 1;
 		}
 		else
 		{
-			path_index = -1;
+			pathIndex = -1;
 		}
 	}
 	public int PathIndex
 	{
 		set
 		{
-			path_index = value;
+			pathIndex = value;
 		}
 	}
 	public RecycleBGame.CharacterData CD
@@ -343,7 +343,7 @@ public class RecycleBHero : QueueHero
 				Vector3 target = Vector3.zero;
 				if (path != null)
 				{
-					target = path[path_index];
+					target = path[pathIndex];
 					float t;
 					if (RectCollider.segmentIntersection(RectCollider.ColliderType.Excluder,transform.position,path[path.Count-1],out t) == null)
 					{
@@ -366,8 +366,8 @@ public class RecycleBHero : QueueHero
 				float dist = vec.magnitude;
 				if (dist < vel * dt)
 				{
-					if (path != null && path_index < path.Count-1)
-						path_index++;
+					if (path != null && pathIndex < path.Count-1)
+						pathIndex++;
 					else
 					{
 						path = null;
