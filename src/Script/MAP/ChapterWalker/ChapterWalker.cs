@@ -78,9 +78,9 @@ public class ChapterWalker : MonoBehaviour
 	}
 
 	// Methods.
-	public void walk(SplineWalkerCutsceneComponent _swcsw)
+	public void walk(SplineWalkerCutsceneComponent _swcsc)
 	{
-		this.swcsc = _swcsw;
+		this.swcsc = _swcsc;
 		state = State.walk;
 
         spline_timer = 0f;
